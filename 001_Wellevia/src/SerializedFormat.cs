@@ -1,0 +1,8 @@
+namespace Wellevia
+{
+	public enum SerializedFormat
+	{
+		Binary,
+		Document
+	}
+}

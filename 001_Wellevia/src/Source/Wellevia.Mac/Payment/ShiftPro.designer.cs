@@ -1,0 +1,11 @@
+using MonoMac.Foundation;
+
+namespace Wellevia
+{
+    partial class ShiftPro
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

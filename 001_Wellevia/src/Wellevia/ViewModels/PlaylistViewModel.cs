@@ -1,0 +1,48 @@
+using Wellevia.Shared.Enums;
+using MonoMac.Foundation;
+using MonoMac.AppKit;
+using MonoMac.ObjCRuntime;
+using MonoMac.CoreAnimation;
+
+namespace Wellevia
+{
+	public partial class PlaylistIconViewModel : ViewModelBase
+	{
+		#region Member Variables
+
+		private PlaylistImageType _PlaylistImageType;
+
+		#endregion
+
+		public PlaylistIconViewModel(PlaylistImageType playlistImageType)
+		{
+			PlaylistImageType = playlistImageType;
+		}
+
+		public PlaylistImageType PlaylistImageType {
+			get { return _PlaylistImageType; }
+			set {
+				_PlaylistImageType = (PlaylistImageType)value;
+			}
+		}
+
+		public string GetImage()
+		{
+			switch (PlaylistImageType) {
+			case PlaylistImageType.Downloaded:
+				return ImageHelper.Playlist_Download;
+
+			case PlaylistImageType.Empty:
+				return ImageHelper.Playlist_Empty;
+			case PlaylistImageType.fromApple:
+				return ImageHelper.Playlist_Apple;
+			case PlaylistImageType.fromMyMusic:
+				return ImageHelper.Playlist_Music;
+			case PlaylistImageType.IsImportedList:
+				return ImageHelper.Playlist_List;
+			default:
+				return ImageHelper.Playlist_Apple;
+			}
+		}
+	}
+}

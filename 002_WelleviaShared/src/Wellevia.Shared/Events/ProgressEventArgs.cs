@@ -1,0 +1,14 @@
+using System;
+
+namespace Wellevia.Shared.Events
+{ 
+    public class ProgressEventArgs : System.EventArgs
+    {
+        public ProgressEventArgs(decimal percentageCompleted)
+        {
+            this.PercentageCompleted = percentageCompleted;
+        }
+
+        public decimal PercentageCompleted { get; set; }
+    }
+}
