@@ -1,11 +1,5 @@
-namespace Wellevia.Shared
+namespace Wellevia.Shared.Enums
 {
-    public class Enums
-    {
-        public Enums()
-        {
-        }
-
         public enum AudioFileTypes
         {
             mp3,
@@ -169,4 +163,3 @@ namespace Wellevia.Shared
             Unknown
         }
     }
-}
