@@ -9,7 +9,10 @@ namespace Wellevia.WelleviaWeb {
     public partial class WebServiceMac : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public WebServiceMac() {
-            this.Url = System.Configuration.ConfigurationManager.AppSettings["WebServiceUrl"];
+            string urlSetting = System.Configuration.ConfigurationManager.AppSettings["WebServiceUrl"];
+            if ((urlSetting != null)) {
+                this.Url = urlSetting;
+            }
         }
         
         /// <remarks/>

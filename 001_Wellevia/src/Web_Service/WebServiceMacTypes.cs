@@ -509,27 +509,39 @@ namespace Wellevia.WelleviaWeb {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
     public partial class GenericListItem {
         
-        private int idField;
+        private string displayTextField;
         
-        private string nameField;
+        private string valueField;
+        
+        private int valueIntField;
         
         /// <remarks/>
-        public int Id {
+        public string DisplayText {
             get {
-                return this.idField;
+                return this.displayTextField;
             }
             set {
-                this.idField = value;
+                this.displayTextField = value;
             }
         }
         
         /// <remarks/>
-        public string Name {
+        public string Value {
             get {
-                return this.nameField;
+                return this.valueField;
             }
             set {
-                this.nameField = value;
+                this.valueField = value;
+            }
+        }
+        
+        /// <remarks/>
+        public int ValueInt {
+            get {
+                return this.valueIntField;
+            }
+            set {
+                this.valueIntField = value;
             }
         }
     }
