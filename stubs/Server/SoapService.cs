@@ -68,7 +68,7 @@ namespace Wellevia.StubServer
 
                 var method = typeof(WebServiceMacService).GetMethod(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 if (method == null)
-                    throw new InvalidOperationException("Server did not recognize the value of HTTP Header SOAPAction: " + action + ".");
+                    throw new InvalidOperationException("Server did not recognize the value of HTTP Header SOAPAction: " + (action.Length > 0 ? action : name) + ".");
 
                 var parameters = method.GetParameters();
                 var args = new object[parameters.Length];

@@ -112,6 +112,23 @@ namespace Wellevia.Tests
 		}
 
 		[Fact]
+		public void Facebook_UnknownIdIsNotFoundUntilAnAccountIsCreatedForIt()
+		{
+			var service = Service();
+			var expires = new DateTime(2030, 1, 2, 3, 4, 5);
+			Assert.Null(service.Authorize(string.Empty, string.Empty, "machine-f", "fb-42", "token-1", expires));
+
+			var created = service.CreateFacebookUser(new ClientUser { FirstName = "Fay", LastName = "Book", Email = "fay@example.com", Password = "pw123456".EncryptPassword(), FacebookId = "fb-42", MachineId = "machine-f" });
+			Assert.True(string.IsNullOrEmpty(created.ErrorMessage));
+			Assert.Contains("already exists", service.CreateFacebookUser(new ClientUser { Email = "fay@example.com", FacebookId = "fb-43", MachineId = "machine-f" }).ErrorMessage);
+
+			var user = service.Authorize(string.Empty, string.Empty, "machine-f", "fb-42", "token-2", expires);
+			Assert.Equal(created.UserId, user.UserId);
+			Assert.Equal("token-2", user.FacebookAccessToken);
+			Assert.Equal(expires, user.FacebookAccessExpires);
+		}
+
+		[Fact]
 		public void Payment_IsDeclinedAndOnlyTheTestCallMarksPaid()
 		{
 			var service = Service();
