@@ -215,7 +215,7 @@ namespace Wellevia
                         var answer = AppDelegate.RadAlertConfirm("Do you already have a Wellevia account?", Wellevia.Shared.Enums.RadWindowTypes.Confirm);
                         if (answer == true)
                         {
-                            AppDelegate.RadAlertConfirm("Please login with your wellevia username and password ONCE so that we can link your Facebook account.", Wellevia.Shared.Enums.RadWindowTypes.Warning);
+                            AppDelegate.RadAlertConfirm("Please login with your wellevia username and password ONCE so that we can link your Facebook account.", Wellevia.Shared.Enums.RadWindowTypes.Alert);
 
                             // BACK TO MAIN LOGIN PAGE
                             BackToLoginClicked.RaiseSafe(this, EventArgs.Empty);
@@ -240,7 +240,7 @@ namespace Wellevia
 
                         if (!string.IsNullOrEmpty(result))
                         {
-                            AppDelegate.RadAlertConfirm("There was a problem creating an account for you - please contact support@songapp.example and we will quickly resolve this issue.", Wellevia.Shared.Enums.RadWindowTypes.Warning, NSAlertStyle.Critical);
+                            AppDelegate.RadAlertConfirm("There was a problem creating an account for you - please contact support@songapp.example and we will quickly resolve this issue.", Wellevia.Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Critical);
                             return;
                         }
                     }
@@ -253,7 +253,7 @@ namespace Wellevia
                     // ERROR CODE RETURNED FROM SERVICE
                     if (!string.IsNullOrEmpty(result))
                     {
-                        AppDelegate.RadAlertConfirm(result, Wellevia.Shared.Enums.RadWindowTypes.Warning, NSAlertStyle.Warning);
+                        AppDelegate.RadAlertConfirm(result, Wellevia.Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Warning);
                     }
                     else
                     {

@@ -61,7 +61,7 @@ namespace Wellevia
 
             HeaderImage.Image = new NSImage(ImageHelper.WelleviaLogo);
 
-            var box = new CustomBox(Wellevia.Shared.Enums.CustomBoxTypes.GrayBox) { Frame = new RectangleF(79, 185, 600, 3) };
+            var box = new CustomBox(Wellevia.Shared.Enums.CustomBoxTypes.HeaderLine) { Frame = new RectangleF(79, 185, 600, 3) };
             BoxWhite.AddSubview(box);
 
             UpdateYouTubeDL();

@@ -181,7 +181,7 @@ namespace Wellevia
 				Controller = Home;
 				
 				if (AppDelegate.ErrorCode == ErrorCodes.SingleActiveTrialPerMachine) {
-					AppDelegate.RadAlertConfirm ("There is already a trial account on this machine - please Shift to Pro to use this software.", Wellevia.Shared.Enums.RadWindowTypes.Ok, NSAlertStyle.Critical);
+					AppDelegate.RadAlertConfirm ("There is already a trial account on this machine - please Shift to Pro to use this software.", Wellevia.Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Critical);
 				}
 				
 				this.IsEnabled = true;
@@ -224,7 +224,7 @@ namespace Wellevia
 				Controller = Home;
 				
 				if (AppDelegate.ErrorCode == ErrorCodes.SingleActiveTrialPerMachine) {
-					AppDelegate.RadAlertConfirm ("There is already a trial account on this machine - please Shift to Pro to use this software.", Wellevia.Shared.Enums.RadWindowTypes.Ok, NSAlertStyle.Critical);
+					AppDelegate.RadAlertConfirm ("There is already a trial account on this machine - please Shift to Pro to use this software.", Wellevia.Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Critical);
 				}
 				
 				this.IsEnabled = true;

@@ -11,7 +11,7 @@ namespace Wellevia
 		public CustomBox (CustomBoxTypes customBoxType)
 		{
 			_CustomBoxType = customBoxType;
-			if (customBoxType == CustomBoxTypes.Default) {
+			if (customBoxType == CustomBoxTypes.BlueSteel) {
 				AutoresizingMask = NSViewResizingMask.MaxXMargin | NSViewResizingMask.MaxYMargin | NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
 			} else {
 				AutoresizingMask = NSViewResizingMask.MinXMargin | NSViewResizingMask.MinYMargin | NSViewResizingMask.MaxXMargin | NSViewResizingMask.MaxYMargin;
@@ -24,11 +24,11 @@ namespace Wellevia
 				NSGradient gradient = null;
 				switch(_CustomBoxType)
 				{
-				case CustomBoxTypes.Default:
+				case CustomBoxTypes.BlueSteel:
 					gradient = ColorHelper.GetBlueSteelGradient();
 					gradient.DrawInRect(dirtyRect, 270);
 					break;
-				case CustomBoxTypes.HomeHeader:
+				case CustomBoxTypes.HeaderLine:
 					gradient = ColorHelper.GetHeaderLineGradient();
 					gradient.DrawInRect(dirtyRect, 0);
 					break;

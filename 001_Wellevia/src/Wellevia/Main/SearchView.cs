@@ -5,7 +5,6 @@ using System.Linq;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 
-using AppleScriptSlim;
 
 using Wellevia.Searchers;
 using Wellevia.Shared.Enums;
@@ -128,7 +127,7 @@ namespace Wellevia
 			
 			try {
 				//Initialize the table
-				SearchTable = new CustomTableView (SearchArrayController, GridViewTypes.DetailedView);
+				SearchTable = new CustomTableView (SearchArrayController, GridViewTypes.SearchPreview);
 				SearchScrollView.DocumentView = SearchTable;
 			
 				SearchTable.ShowToolTip += SearchTable_ShowToolTip;
@@ -174,7 +173,7 @@ namespace Wellevia
 			try {
 				var hasSelection = HasSelection;
 			
-				Mediator.Instance.NotifySubscribers (MediatorMessageTypes.MainWindowSelectionChanged, hasSelection);
+				Mediator.Instance.NotifySubscribers (MediatorMessageTypes.SearchSongsSelected, hasSelection);
 				MenuItemDownload.Enabled = hasSelection;
 			} catch (Exception ex) {
 				ErrorHandling.LogError (ex);

@@ -29,16 +29,16 @@ namespace Wellevia
 		public string GetImage()
 		{
 			switch (PlaylistImageType) {
-			case PlaylistImageType.Downloaded:
+			case PlaylistImageType.Download:
 				return ImageHelper.Playlist_Download;
 
 			case PlaylistImageType.Empty:
 				return ImageHelper.Playlist_Empty;
-			case PlaylistImageType.fromApple:
+			case PlaylistImageType.iTunes:
 				return ImageHelper.Playlist_Apple;
-			case PlaylistImageType.fromMyMusic:
+			case PlaylistImageType.Playing:
 				return ImageHelper.Playlist_Music;
-			case PlaylistImageType.IsImportedList:
+			case PlaylistImageType.Selected:
 				return ImageHelper.Playlist_List;
 			default:
 				return ImageHelper.Playlist_Apple;

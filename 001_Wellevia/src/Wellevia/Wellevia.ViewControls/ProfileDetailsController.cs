@@ -125,7 +125,7 @@ namespace Wellevia
 
 				HeaderImage.Image = new NSImage(ImageHelper.WelleviaLogo);
 
-				var box = new CustomBox(CustomBoxTypes.Line) { Frame = new RectangleF(20, 221, 400, 3) };
+				var box = new CustomBox(CustomBoxTypes.HeaderLine) { Frame = new RectangleF(20, 221, 400, 3) };
 				BoxWhite.AddSubview(box);
 
 				//Initialize the back to login button

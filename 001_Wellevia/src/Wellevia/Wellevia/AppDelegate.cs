@@ -6,8 +6,6 @@ using System.IO;
 using System.Drawing;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
-using Google.GData.Client;
-using Google.GData.YouTube;
 using Wellevia.Shared.Enums;
 using Wellevia.Audio;
 using Wellevia.WelleviaWeb;
@@ -76,7 +74,7 @@ namespace Wellevia
             Mediator.Instance.Register(o =>
             {
                 FileNewPlaylistFromSelectionMenuItem.Enabled = (bool)o;
-            }, MediatorMessageTypes.SelectedSongsChanged);
+            }, MediatorMessageTypes.SearchSongsSelected);
 
             Mediator.Instance.Register(o =>
             {
@@ -101,17 +99,17 @@ namespace Wellevia
             Mediator.Instance.Register(o =>
             {
                 FileExportSongsMenuItem.Enabled = (bool)o;
-            }, MediatorMessageTypes.SongsCheckedToggled);
+            }, MediatorMessageTypes.PlaylistSongsSelected);
 
             Mediator.Instance.Register(o =>
             {
                 ControlsNextSongMenuItem.Enabled = (bool)o;
-            }, MediatorMessageTypes.PlaylistNextSongEnabled);
+            }, MediatorMessageTypes.NextSongButtonEnabled);
 
             Mediator.Instance.Register(o =>
             {
                 ControlsPreviousSongMenuItem.Enabled = (bool)o;
-            }, MediatorMessageTypes.PlaylistPreviousSongEnabled);
+            }, MediatorMessageTypes.PreviousSongButtonEnabled);
 
             Mediator.Instance.Register(o =>
             {
@@ -184,19 +182,19 @@ namespace Wellevia
             //AudioQualityType toggles
             switch ((AudioQualityTypes)CurrentUserSettings.AudioQualityType)
             {
-                case AudioQualityTypes.Kbps128:
+                case AudioQualityTypes.ABR128:
                     OptionsAudioOptions128MenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioQualityTypes.Kbps192:
+                case AudioQualityTypes.ABR192:
                     OptionsAudioOptions192MenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioQualityTypes.Kbps256:
+                case AudioQualityTypes.ABR256:
                     OptionsAudioOptions256MenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioQualityTypes.Kbps320:
+                case AudioQualityTypes.ABR320:
                     OptionsAudioOptions320MenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioQualityTypes.Best:
+                case AudioQualityTypes.VBR:
                     OptionsAudioOptionsBestMenuItem.State = NSCellStateValue.On;
                     break;
                 default:
@@ -207,19 +205,19 @@ namespace Wellevia
             //AudioFormat of Selection
             switch ((AudioFileTypes)CurrentUserSettings.AudioFileType)
             {
-                case AudioFileTypes.AAC:
+                case AudioFileTypes.aac:
                     OptionsAudioFormatAACMenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioFileTypes.AIFF:
+                case AudioFileTypes.aif:
                     OptionsAudioFormatAIFFMenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioFileTypes.M4A:
+                case AudioFileTypes.m4a:
                     OptionsAudioFormatM4AMenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioFileTypes.MP3:
+                case AudioFileTypes.mp3:
                     OptionsAudioFormatMP3MenuItem.State = NSCellStateValue.On;
                     break;
-                case AudioFileTypes.WAV:
+                case AudioFileTypes.wav:
                     OptionsAudioFormatWAVMenuItem.State = NSCellStateValue.On;
                     break;
                 default:
@@ -296,7 +294,7 @@ namespace Wellevia
             }
         }
 
-        public static bool? RadAlertConfirm(string content, RadWindowTypes windowType, NSAlertStyle alertStyle)
+        public static bool? RadAlertConfirm(string content, RadWindowTypes windowType = RadWindowTypes.Alert, NSAlertStyle alertStyle = NSAlertStyle.Informational)
         {
             var alert = new NSAlert()
             {

@@ -81,7 +81,8 @@ namespace Wellevia.Shared.Enums
             PlaylistSongsSelected,
             NextSongButtonEnabled,
             PreviousSongButtonEnabled,
-            DoProgramUpdates
+            DoProgramUpdates,
+            DownloadFailed
         }
 
         public enum PlaylistImageType

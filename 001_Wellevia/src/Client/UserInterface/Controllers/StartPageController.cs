@@ -94,7 +94,7 @@ namespace Wellevia
             {
 				SearchField.EditingEnded += SearchField_EditingEnded;
 				HeaderImage.Image = new NSImage(ImageHelper.WelleviaLogo);
-				CustomBox box1 = new CustomBox(CustomBoxTypes.SolidWhite);
+				CustomBox box1 = new CustomBox(CustomBoxTypes.HeaderLine);
 				box1.Frame = new System.Drawing.RectangleF(60, 56, 400, 3);
 				BoxWhite.AddSubview(box1);
             }

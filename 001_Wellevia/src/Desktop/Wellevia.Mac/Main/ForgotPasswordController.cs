@@ -98,7 +98,7 @@ namespace Wellevia
 
 				this.HeaderImage.Image = new NSImage (ImageHelper.WelleviaLogo);
 
-				CustomBox blackLine = new CustomBox (CustomBoxTypes.Horizontal) { Frame = new RectangleF (60f, 218f, 400f, 3f) };
+				CustomBox blackLine = new CustomBox (CustomBoxTypes.HeaderLine) { Frame = new RectangleF (60f, 218f, 400f, 3f) };
 				this.BoxWhite.AddSubview (blackLine);
 
 				// Setup Return To Login Button...
@@ -135,7 +135,7 @@ namespace Wellevia
 					feedback += (!string.IsNullOrEmpty (feedback) ? Environment.NewLine : string.Empty) + "Please enter a valid email!";
 
 				if (!string.IsNullOrEmpty (feedback)) {
-					AppDelegate.RadAlertConfirm (feedback, RadWindowTypes.Information, NSAlertStyle.Critical);
+					AppDelegate.RadAlertConfirm (feedback, RadWindowTypes.Alert, NSAlertStyle.Critical);
 					return;
 				}
 
@@ -159,9 +159,9 @@ namespace Wellevia
 
 						if (!string.IsNullOrEmpty (status)) {
 							this.ResetPasswordButton.Enabled = true;
-							AppDelegate.RadAlertConfirm (status, RadWindowTypes.Information, NSAlertStyle.Warning);
+							AppDelegate.RadAlertConfirm (status, RadWindowTypes.Alert, NSAlertStyle.Warning);
 						} else {
-							AppDelegate.RadAlertConfirm ("An email has been sent to you which will allow you to reset your password", RadWindowTypes.Information, NSAlertStyle.Informational);
+							AppDelegate.RadAlertConfirm ("An email has been sent to you which will allow you to reset your password", RadWindowTypes.Alert, NSAlertStyle.Informational);
 							EventHandlerExtensions.RaiseSafe (BackToLoginClicked, this, EventArgs.Empty);
 						}
 					};

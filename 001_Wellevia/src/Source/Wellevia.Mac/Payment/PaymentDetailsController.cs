@@ -288,32 +288,32 @@ namespace Wellevia
 
                             if (!string.IsNullOrEmpty(validationResult))
                             {
-                                AppDelegate.RadAlertConfirm("We were unable to process your credit card.  Please double check information and try again.", RadWindowTypes.Info, NSAlertStyle.Warning);
+                                AppDelegate.RadAlertConfirm("We were unable to process your credit card.  Please double check information and try again.", RadWindowTypes.Alert, NSAlertStyle.Warning);
                             }
                             else
                             {
                                 if (clientUser == null)
                                 {
-                                    AppDelegate.RadAlertConfirm("There was a technical issue with your request - please contact support@helpdesk.example", RadWindowTypes.Info, NSAlertStyle.Warning);
+                                    AppDelegate.RadAlertConfirm("There was a technical issue with your request - please contact support@helpdesk.example", RadWindowTypes.Alert, NSAlertStyle.Warning);
                                 }
                                 else if (!clientUser.IsPaid)
                                 {
-                                    AppDelegate.RadAlertConfirm("We were unable to process your credit card.  Please double check information and try again.", RadWindowTypes.Info, NSAlertStyle.Warning);
+                                    AppDelegate.RadAlertConfirm("We were unable to process your credit card.  Please double check information and try again.", RadWindowTypes.Alert, NSAlertStyle.Warning);
                                 }
                                 else
                                 {
                                     if (!isPaidOriginal)
                                     {
-                                        AppDelegate.RadAlertConfirm("Congratulations you have successfully upgraded to Wellevia Pro!", RadWindowTypes.Info, NSAlertStyle.Informational);
+                                        AppDelegate.RadAlertConfirm("Congratulations you have successfully upgraded to Wellevia Pro!", RadWindowTypes.Alert, NSAlertStyle.Informational);
                                     }
                                     else
                                     {
-                                        AppDelegate.RadAlertConfirm("Your credit card information has been updated!", RadWindowTypes.Info, NSAlertStyle.Informational);
+                                        AppDelegate.RadAlertConfirm("Your credit card information has been updated!", RadWindowTypes.Alert, NSAlertStyle.Informational);
                                     }
 
                                     if (!isPaidOriginal)
                                     {
-                                        Mediator.Instance.NotifySubscribers(MediatorMessageTypes.ClosePromotionWindow, null);
+                                        Mediator.Instance.NotifySubscribers(MediatorMessageTypes.UpgradeComplete, null);
                                         RaiseClosing();
                                     }
                                 }

@@ -56,7 +56,7 @@ namespace Wellevia
             {
                 HeaderImage.Image = new NSImage(ImageHelper.WelleviaLogo);
 
-                var box = new CustomBox(CustomBoxTypes.NSBox) { Frame = new RectangleF(20, 221, 400, 3) };
+                var box = new CustomBox(CustomBoxTypes.HeaderLine) { Frame = new RectangleF(20, 221, 400, 3) };
                 BoxWhite.AddSubview(box);
 
                 var paymentDetailsController = new PaymentDetailsController();               

@@ -341,12 +341,12 @@ namespace Wellevia
 			Mediator.Instance.Register ((o) =>
 			{
 				UpgradeComplete();
-			}, Wellevia.Shared.Enums.MediatorMessageTypes.UpdateMemberInfo);
+			}, Wellevia.Shared.Enums.MediatorMessageTypes.UpgradeComplete);
 
 			Mediator.Instance.Register ((o) =>
 			{
 				DoProgramUpdates();
-			}, Wellevia.Shared.Enums.MediatorMessageTypes.UpdateProgram);
+			}, Wellevia.Shared.Enums.MediatorMessageTypes.DoProgramUpdates);
 
 			Wellevia.Shared.FacebookHelper.ResumeSession (AppDelegate.CurrentUser.FacebookAccessToken, AppDelegate.CurrentUser.FacebookAccessExpires, (int) AppDelegate.CurrentUser.AutoShareEvery);
 		}
@@ -359,14 +359,14 @@ namespace Wellevia
 		{
 			try {
 				if (ofObject == NextSongButton) {
-					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.Enable_NextSong, NextSongButton.Enabled);
+					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.NextSongButtonEnabled, NextSongButton.Enabled);
 				} else if (ofObject == PreviousSongButton) {
-					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.Enable_PreviousSong, PreviousSongButton.Enabled);
+					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PreviousSongButtonEnabled, PreviousSongButton.Enabled);
 				} else if (ofObject == PlaylistShuffleButton || ofObject == PlaylistRepeatButton) {
-					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistShuffle, PlaylistShuffleButton.State);
-					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistRepeat, PlaylistRepeatButton.State);
+					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistShuffleToggled, PlaylistShuffleButton.State);
+					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistRepeatToggled, PlaylistRepeatButton.State);
 				} else if (ofObject == PlaylistiTunesAutoSyncButton) {
-					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistiTunesAutoSync, PlaylistiTunesAutoSyncButton.State);
+					Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistAutosyncToggled, PlaylistiTunesAutoSyncButton.State);
 				}
 			} catch (Exception ex) {
 				ErrorHandling.LogError (ex);
@@ -579,7 +579,7 @@ namespace Wellevia
 				PlaylistsArrayController.SelectsInsertedObjects = true;
 
 				//Songs Grid
-				SongsTable = new CustomTableView (SongsArrayController, Wellevia.Shared.Enums.GridViewTypes.Songs);
+				SongsTable = new CustomTableView (SongsArrayController, Wellevia.Shared.Enums.GridViewTypes.Playlist);
 				SongsTable.DropCompleted += SongsTable_DropCompleted;
 				SongsTable.ShowToolTip += SongsTable_ShowToolTip;
 				SongsTable.SelectionChanged += SongsTable_SelectionChanged;
@@ -617,7 +617,7 @@ namespace Wellevia
 					});
 					CountdownStopwatchTimer_Elapsed ();
 				}
-				Mediator.Instance.NotifySubscribers(Wellevia.Shared.Enums.MediatorMessageTypes.UpdateMemberInfo, null);
+				Mediator.Instance.NotifySubscribers(Wellevia.Shared.Enums.MediatorMessageTypes.UpgradeComplete, null);
 			} catch (Exception ex) {
 				ErrorHandling.LogError (ex);
 			}
@@ -749,7 +749,7 @@ namespace Wellevia
 				bg.DoWork += delegate(object s, DoWorkEventArgs args) {
 					using (new NSAutoreleasePool ()) {
 						try {
-							trialDetails = WelleviaWeb.DataAccessLayer.GetRemainingDownloadsAndTimer (AppDelegate.CurrentUser.UserId);
+							trialDetails = DataAccessLayer.GetRemainingDownloadsAndTimer (AppDelegate.CurrentUser.UserId);
 							if (trialDetails != null && trialDetails.CountdownTimeSpan != null) {
 								countdownStopWatch = ((trialDetails.CountdownTimeSpanHours < 10) ? "0" : string.Empty) + trialDetails.CountdownTimeSpanHours.ToString () + ":" +
 									((trialDetails.CountdownTimeSpanMinutes < 10) ? "0" : string.Empty) + trialDetails.CountdownTimeSpanMinutes.ToString ();
@@ -1396,7 +1396,7 @@ namespace Wellevia
 					hasSelection = tabController.HasSelection;
 				}
 				
-				Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.SearchTabChanged, hasSelection);
+				Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.SearchSongsSelected, hasSelection);
 			} catch (Exception ex) {
 				ErrorHandling.LogError (ex);
 			}
@@ -1499,8 +1499,8 @@ namespace Wellevia
 				PlaylistRepeatButton.State = NSCellStateValue.Off;
 			}
 
-			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistShuffle, PlaylistShuffleButton.State);
-			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistRepeat, PlaylistRepeatButton.State);
+			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistShuffleToggled, PlaylistShuffleButton.State);
+			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistRepeatToggled, PlaylistRepeatButton.State);
 		}
 
 		protected void PlaylistRepeatButton_Activated (object sender, EventArgs e)
@@ -1511,8 +1511,8 @@ namespace Wellevia
 				PlaylistShuffleButton.State = NSCellStateValue.Off;
 			}
 
-			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistShuffle, PlaylistShuffleButton.State);
-			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistRepeat, PlaylistRepeatButton.State);
+			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistShuffleToggled, PlaylistShuffleButton.State);
+			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistRepeatToggled, PlaylistRepeatButton.State);
 		}
 
 		protected void PlaylistiTunesAutoSyncButton_Activated (object sender, EventArgs e)
@@ -1521,7 +1521,7 @@ namespace Wellevia
 			StatusBarSyncImageView.Image = new NSImage (iTunesAutoSync ? ImageHelper.iTunes_Sync_Gold_16x16 : ImageHelper.iTunes_Sync_16x16);
 			PlaylistiTunesAutoSyncButton.Image = new NSImage (iTunesAutoSync ? ImageHelper.iTunes_Sync_Gold_24x24 : ImageHelper.iTunes_Sync_24x24);
 
-			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistiTunesAutoSync, PlaylistiTunesAutoSyncButton.State);
+			Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistAutosyncToggled, PlaylistiTunesAutoSyncButton.State);
 
 			var bg = new BackgroundWorker ();
 			bg.DoWork += delegate(object s, DoWorkEventArgs args) {
@@ -1842,7 +1842,7 @@ namespace Wellevia
 						if (isConnectedToInternet && !AppDelegate.IsCurrentUserPaid) {
 							var title = songList.First ().Title;
 							var url = songList.First ().Url;
-							downloadResult = WelleviaWeb.DataAccessLayer.DownloadAdd (AppDelegate.CurrentUser.UserId, title, url);
+							downloadResult = DataAccessLayer.DownloadAdd (AppDelegate.CurrentUser.UserId, title, url);
 							if (downloadResult != null && downloadResult.Length == 3) {
 								errors = downloadResult [0];
 								downloadId = Convert.ToInt32 (downloadResult [1]);
@@ -1955,7 +1955,7 @@ namespace Wellevia
 					try {
 						var internetConnected = Util.CheckForInternetConnection ();
 						if (internetConnected) {
-							result = WelleviaWeb.DataAccessLayer.DownloadDelete (song.DownloadId, AppDelegate.CurrentUser.UserId);
+							result = DataAccessLayer.DownloadDelete (song.DownloadId, AppDelegate.CurrentUser.UserId);
 							song.DownloadId = 0;
 							if (result != null && result.Length >= 2) {
 								Countdown = Convert.ToInt32 (result [1]);
@@ -2451,7 +2451,7 @@ namespace Wellevia
 		{
 			try {
 				bool hasSelection = HasSelection;
-				Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.SongsTableSelectionChanged, hasSelection);
+				Mediator.Instance.NotifySubscribers (Wellevia.Shared.Enums.MediatorMessageTypes.PlaylistSongsSelected, hasSelection);
 			} catch (Exception ex) {
 				ErrorHandling.LogError (ex);
 			}

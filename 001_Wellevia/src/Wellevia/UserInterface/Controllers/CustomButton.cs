@@ -43,7 +43,7 @@ namespace Wellevia
 
         public override void MouseEntered(NSEvent theEvent)
         {
-            AppDelegate.RadAlertConfirm("test", RadWindowTypes.Welcoming, NSAlertStyle.Critical);
+            AppDelegate.RadAlertConfirm("test", RadWindowTypes.Alert, NSAlertStyle.Critical);
         }
     }
 }

@@ -183,11 +183,11 @@ namespace Wellevia
             {
                 if (whiteIconCount == 0)
                 {
-                    _PlaylistView.Icon1 = GetImage(PlaylistImageType.Music, Selected);
+                    _PlaylistView.Icon1 = GetImage(PlaylistImageType.Playing, Selected);
                 }
                 else
                 {
-                    _PlaylistView.Icon2 = GetImage(PlaylistImageType.Music, Selected);
+                    _PlaylistView.Icon2 = GetImage(PlaylistImageType.Playing, Selected);
                 }
 
                 whiteIconCount++;
@@ -200,7 +200,7 @@ namespace Wellevia
                     if (isListImageVisible)
                     {
                         whiteIconCount++;
-                        _PlaylistView.Icon1 = GetImage(PlaylistImageType.List, Selected);
+                        _PlaylistView.Icon1 = GetImage(PlaylistImageType.Selected, Selected);
                     }
                     else if (isEmptyIconVisible)
                     {
@@ -214,19 +214,19 @@ namespace Wellevia
                     if (isListImageVisible)
                     {
                         whiteIconCount++;
-                        _PlaylistView.Icon2 = GetImage(PlaylistImageType.List, Selected);
+                        _PlaylistView.Icon2 = GetImage(PlaylistImageType.Selected, Selected);
                     }
                 }
             }
 
             if (whiteIconCount == 0)
             {
-                _PlaylistView.Icon1 = GetImage(PlaylistImageType.Clear, Selected);
-                _PlaylistView.Icon2 = GetImage(PlaylistImageType.Clear, Selected);
+                _PlaylistView.Icon1 = GetImage(PlaylistImageType.Blank, Selected);
+                _PlaylistView.Icon2 = GetImage(PlaylistImageType.Blank, Selected);
             }
             else if (whiteIconCount == 1)
             {
-                _PlaylistView.Icon2 = GetImage(PlaylistImageType.Clear, Selected);
+                _PlaylistView.Icon2 = GetImage(PlaylistImageType.Blank, Selected);
             }
 
             float x = (isEmptyIconVisible || whiteIconCount == 2) ? 30f : 40f;
@@ -253,13 +253,13 @@ namespace Wellevia
                 case PlaylistImageType.iTunes:
                     return new NSImage(isSelected ? ImageHelper.Playlist_Apple : ImageHelper.Playlist_Apple_White);
 
-                case PlaylistImageType.Music:
+                case PlaylistImageType.Playing:
                     return new NSImage(isSelected ? ImageHelper.Playlist_Music : ImageHelper.Playlist_Music_White);
 
-                case PlaylistImageType.List:
+                case PlaylistImageType.Selected:
                     return new NSImage(ImageHelper.Playlist_List);
 
-                case PlaylistImageType.Clear:
+                case PlaylistImageType.Blank:
                 default:
                     return new NSImage(string.Empty);
             }

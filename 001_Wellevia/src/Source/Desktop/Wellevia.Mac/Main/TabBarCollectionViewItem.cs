@@ -59,13 +59,12 @@ namespace Wellevia
 				return new PlaylistIconImage (ImageHelper.Playlist_Empty, playlistImageType);
 			case PlaylistImageType.iTunes:
 				return new PlaylistIconImage ((isSelected ? ImageHelper.Playlist_Apple : ImageHelper.Playlist_Apple_White), playlistImageType);
-			case PlaylistImageType.Library:
+			case PlaylistImageType.Playing:
 				return new PlaylistIconImage ((isSelected ? ImageHelper.Playlist_Music : ImageHelper.Playlist_Music_White), playlistImageType);
-			case PlaylistImageType.List:
+			case PlaylistImageType.Selected:
 				return new PlaylistIconImage (ImageHelper.Playlist_List, playlistImageType);
-			case PlaylistImageType.Star:
+			case PlaylistImageType.Blank:
 				return new PlaylistIconImage (string.Empty, playlistImageType);
-			case PlaylistImageType.Undefined:
 			default:
 				return new PlaylistIconImage (string.Empty, playlistImageType);
 			}
