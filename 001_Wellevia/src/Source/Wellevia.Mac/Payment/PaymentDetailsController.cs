@@ -340,7 +340,7 @@ namespace Wellevia
                 return "Credit Card Number is required";
 
             CardType cardType;
-            Enum.TryParse<CardType>(cardNumber.Replace(" ", string.Empty), out cardType);
+            Enum.TryParse<CardType>(_CCTypes.StringValue.Replace(" ", string.Empty), out cardType);
             bool isValid = CreditCardValidation.Validate(cardType, cardNumber);
 
             if(!isValid)

@@ -1782,6 +1782,7 @@ namespace Wellevia
 					AlertStyle = NSAlertStyle.Warning,
 				};
 				alert.AddButton ("OK");
+				alert.RunModal ();
 				return;
 			}
 			
