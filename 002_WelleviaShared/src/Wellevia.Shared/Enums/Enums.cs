@@ -85,6 +85,12 @@ namespace Wellevia.Shared.Enums
             DownloadFailed
         }
 
+        public enum OperatingSystems
+        {
+            Windows = 1,
+            MacOSX = 2
+        }
+
         public enum PlaylistImageType
         {
             Download,
