@@ -37,18 +37,18 @@ namespace Wellevia.StubServer
             if (!string.IsNullOrEmpty(stateDir))
                 Directory.CreateDirectory(stateDir);
 
-            SoapService.Start(stateDir);
+            var soapService = new SoapService(stateDir);
 
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
 
-            var thread = new Thread(() => Listen(listener)) { IsBackground = true, Name = "StubServer" };
+            var thread = new Thread(() => Listen(listener, soapService)) { IsBackground = true, Name = "StubServer" };
             thread.Start();
             return listener;
         }
 
-        private static void Listen(HttpListener listener)
+        private static void Listen(HttpListener listener, SoapService soapService)
         {
             while (listener.IsListening)
             {
@@ -61,17 +61,17 @@ namespace Wellevia.StubServer
                 {
                     break;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Dispatch(context));
+                ThreadPool.QueueUserWorkItem(_ => Dispatch(context, soapService));
             }
         }
 
-        private static void Dispatch(HttpListenerContext context)
+        private static void Dispatch(HttpListenerContext context, SoapService soapService)
         {
             try
             {
                 Console.WriteLine(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery);
 
-                if (YouTubeService.Handle(context) || FacebookService.Handle(context) || SoapService.Handle(context))
+                if (YouTubeService.Handle(context) || FacebookService.Handle(context) || soapService.Handle(context))
                     return;
 
                 if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath == "/")

@@ -11,26 +11,30 @@ using System.Xml.Serialization;
 
 namespace Wellevia.StubServer
 {
-    public static class SoapService
+    public class SoapService
     {
         #region Fields
 
         private const string Tempuri = "http://tempuri.org/";
         private const string SoapNamespace = "http://schemas.xmlsoap.org/soap/envelope/";
 
-        private static WebServiceMacService _Service;
+        private readonly WebServiceMacService _Service;
         private static readonly Dictionary<string, XmlSerializer> _Serializers = new Dictionary<string, XmlSerializer>();
+
+        #endregion
+
+        #region Constructors
+
+        public SoapService(string stateDir)
+        {
+            _Service = new WebServiceMacService(stateDir);
+        }
 
         #endregion
 
         #region Methods
 
-        public static void Start(string stateDir)
-        {
-            _Service = new WebServiceMacService(stateDir);
-        }
-
-        public static bool Handle(HttpListenerContext context)
+        public bool Handle(HttpListenerContext context)
         {
             var request = context.Request;
             var path = request.Url.AbsolutePath;
