@@ -1,0 +1,580 @@
+// Stand-in for MonoMac (Cocoa) for running Wellevia on Mono: the application, its main loop, panels and alerts, and the console user.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using MonoMac.Foundation;
+
+namespace MonoMac.AppKit
+{
+    #region Main loop
+
+    /// <summary>The main loop's queue: posted work and timers run on the main thread.</summary>
+    public static class NSRunLoopQueue
+    {
+        static readonly Queue<Action> _Queue = new Queue<Action>();
+        static readonly List<NSTimer> _Timers = new List<NSTimer>();
+        static readonly object _Lock = new object();
+
+        public static Thread MainThread { get; private set; }
+
+        public static bool IsMainThread { get { return MainThread == null || Thread.CurrentThread == MainThread; } }
+
+        class MainLoopContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { NSRunLoopQueue.Post(() => d(state)); }
+            public override void Send(SendOrPostCallback d, object state) { Invoke(() => d(state)); }
+            public override SynchronizationContext CreateCopy() { return this; }
+        }
+
+        /// <summary>Makes the calling thread the main thread (with a SynchronizationContext posting to this loop).</summary>
+        public static void BecomeMainThread()
+        {
+            MainThread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
+        }
+
+        public static void Post(Action action)
+        {
+            lock (_Lock)
+            {
+                _Queue.Enqueue(action);
+                Monitor.PulseAll(_Lock);
+            }
+        }
+
+        /// <summary>Runs the action on the main thread and waits for it (inline when already there).</summary>
+        public static void Invoke(Action action)
+        {
+            if (IsMainThread)
+            {
+                action();
+                return;
+            }
+            Exception error = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                Post(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                done.WaitOne();
+            }
+            if (error != null)
+                throw new TargetInvocationException(error);
+        }
+
+        internal static void AddTimer(NSTimer timer)
+        {
+            lock (_Lock)
+            {
+                _Timers.Add(timer);
+                Monitor.PulseAll(_Lock);
+            }
+        }
+
+        /// <summary>Runs queued work and due timers once, waiting up to timeout for something to do.</summary>
+        public static void RunOnce(TimeSpan timeout)
+        {
+            var work = new List<Action>();
+            lock (_Lock)
+            {
+                _Timers.RemoveAll(t => !t.IsValid);
+                if (_Queue.Count == 0)
+                {
+                    var wait = timeout;
+                    foreach (var t in _Timers)
+                    {
+                        var left = t.Due - DateTime.UtcNow;
+                        if (left < wait)
+                            wait = left;
+                    }
+                    if (wait > TimeSpan.Zero)
+                        Monitor.Wait(_Lock, wait);
+                }
+                while (_Queue.Count > 0)
+                    work.Add(_Queue.Dequeue());
+                var now = DateTime.UtcNow;
+                foreach (var t in _Timers.Where(t => t.IsValid && t.Due <= now).ToList())
+                {
+                    var timer = t;
+                    work.Add(() => timer.Fire());
+                    if (t.Repeats)
+                        t.Due = now.AddSeconds(Math.Max(t.Interval, 0.001));
+                    else
+                        t.IsValid = false;
+                }
+            }
+            foreach (var a in work)
+            {
+                try { a(); }
+                catch (Exception e) { NSConsole.WriteLine("[error] " + e.GetBaseException().Message); Console.Error.WriteLine(e); }
+            }
+        }
+
+        /// <summary>Runs the main loop until stop returns true.</summary>
+        public static void RunUntil(Func<bool> stop, TimeSpan timeout)
+        {
+            var end = DateTime.UtcNow + timeout;
+            while (!stop() && DateTime.UtcNow < end)
+                RunOnce(TimeSpan.FromMilliseconds(50));
+        }
+    }
+
+    #endregion
+
+    public enum NSApplicationTerminateReply { Cancel, Now, Later }
+
+    public class NSApplicationDelegate : NSObject
+    {
+        public virtual void FinishedLaunching(NSObject notification) { }
+        public virtual void WillTerminate(NSNotification notification) { }
+        public virtual bool ApplicationShouldTerminateAfterLastWindowClosed(NSApplication sender) { return false; }
+    }
+
+    public class NSApplication : NSResponder
+    {
+        static NSApplication _SharedApplication;
+        bool _Terminated;
+        internal readonly List<NSWindow> Windows = new List<NSWindow>();
+
+        public static NSApplication SharedApplication { get { return _SharedApplication ?? (_SharedApplication = new NSApplication()); } }
+
+        public NSApplicationDelegate Delegate { get; set; }
+
+        public NSMenu MainMenu { get; set; }
+
+        public NSWindow MainWindow { get { return Windows.LastOrDefault(w => w.IsVisible); } }
+
+        public NSWindow KeyWindow { get { return MainWindow; } }
+
+        public bool IsTerminated { get { return _Terminated; } }
+
+        public static void Init()
+        {
+            NSRunLoopQueue.BecomeMainThread();
+        }
+
+        internal static Type FindRegistered(string name)
+        {
+            var assemblies = new[] { Assembly.GetEntryAssembly(), typeof(NSObject).Assembly }.Where(a => a != null)
+                .Concat(AppDomain.CurrentDomain.GetAssemblies()).Distinct();
+            foreach (var a in assemblies)
+            {
+                Type[] types;
+                try { types = a.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (var t in types)
+                {
+                    var r = (RegisterAttribute)t.GetCustomAttributes(typeof(RegisterAttribute), false).FirstOrDefault();
+                    if (r != null && (r.Name ?? t.Name) == name)
+                        return t;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Starts the program: creates the AppDelegate, loads MainMenu, runs the main loop until Terminate.</summary>
+        public static void Main(string[] args)
+        {
+            if (NSRunLoopQueue.MainThread != Thread.CurrentThread)
+                NSRunLoopQueue.BecomeMainThread();
+            var app = SharedApplication;
+            var type = FindRegistered("AppDelegate");
+            if (type != null && app.Delegate == null)
+                app.Delegate = (NSApplicationDelegate)Activator.CreateInstance(type, true);
+            NibLoader.Load("MainMenu", app);
+            NSConsole.StartReader();
+            if (app.Delegate != null)
+                app.Delegate.FinishedLaunching(new NSNotification("NSApplicationDidFinishLaunchingNotification", app));
+            while (!app._Terminated)
+                NSRunLoopQueue.RunOnce(TimeSpan.FromMilliseconds(200));
+            if (app.Delegate != null)
+                app.Delegate.WillTerminate(new NSNotification("NSApplicationWillTerminateNotification", app));
+            NSConsole.WriteLine("[quit]");
+        }
+
+        public void Terminate(NSObject sender)
+        {
+            _Terminated = true;
+            NSRunLoopQueue.Post(() => { });
+        }
+
+        internal void WindowClosed(NSWindow window)
+        {
+            if (Windows.Any(w => w.IsVisible))
+                return;
+            if (Delegate != null && Delegate.ApplicationShouldTerminateAfterLastWindowClosed(this))
+                Terminate(this);
+        }
+
+        /// <summary>Sends an action: calls the target's method carrying [Action]/[Export] of that selector with the sender.</summary>
+        public static bool SendAction(NSObject target, string selector, NSObject sender)
+        {
+            if (target == null || string.IsNullOrEmpty(selector))
+                return false;
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var export = (ExportAttribute)m.GetCustomAttributes(typeof(ExportAttribute), true).FirstOrDefault();
+                    if (export == null || export.Selector != selector)
+                        continue;
+                    var ps = m.GetParameters();
+                    m.Invoke(target, ps.Length == 0 ? new object[0] : new object[] { sender });
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Sends an action to the first of target, the app delegate, the live nib owners that has it.</summary>
+        public bool SendAction(Selector action, NSObject target, NSObject sender)
+        {
+            if (SendAction(target, action.Name, sender))
+                return true;
+            foreach (var o in new NSObject[] { Delegate }.Concat(NibLoader.Owners))
+                if (SendAction(o, action.Name, sender))
+                    return true;
+            return false;
+        }
+
+        public void BeginSheet(NSWindow sheet, NSWindow docWindow)
+        {
+            sheet.MakeKeyAndOrderFront(this);
+        }
+
+        public void EndSheet(NSWindow sheet)
+        {
+            sheet.OrderOut(this);
+        }
+
+        public int RunModalForWindow(NSWindow window)
+        {
+            window.MakeKeyAndOrderFront(this);
+            _ModalStopped = false;
+            while (!_ModalStopped && !_Terminated && window.IsVisible)
+                NSRunLoopQueue.RunOnce(TimeSpan.FromMilliseconds(100));
+            return _ModalCode;
+        }
+
+        bool _ModalStopped;
+        int _ModalCode;
+
+        public void StopModal() { StopModalWithCode(0); }
+
+        public void StopModalWithCode(int code) { _ModalCode = code; _ModalStopped = true; }
+
+        public void ActivateIgnoringOtherApps(bool flag) { }
+    }
+
+    #region Alerts and panels
+
+    public enum NSAlertStyle { Warning = 0, Informational = 1, Critical = 2 }
+
+    public enum NSPanelButtonType { Cancel = 0, Ok = 1 }
+
+    public class NSAlert : NSObject
+    {
+        readonly List<string> _Buttons = new List<string>();
+
+        public string MessageText { get; set; }
+        public string InformativeText { get; set; }
+        public NSAlertStyle AlertStyle { get; set; }
+        public NSImage Icon { get; set; }
+
+        public NSButton AddButton(string title)
+        {
+            _Buttons.Add(title);
+            return new NSButton { Title = title };
+        }
+
+        public int RunModal()
+        {
+            NSConsole.WriteLine(("[alert] " + MessageText + " " + InformativeText).TrimEnd() + (_Buttons.Count > 1 ? " [" + string.Join("/", _Buttons) + "]" : ""));
+            int answer;
+            lock (NSConsole.AlertAnswers)
+                answer = NSConsole.AlertAnswers.Count > 0 ? NSConsole.AlertAnswers.Dequeue() : 1;
+            return 999 + Math.Max(1, answer);
+        }
+    }
+
+    public class NSSavePanel : NSPanel
+    {
+        protected List<string> _Paths = new List<string>();
+
+        public string Prompt { get; set; }
+        public string Message { get; set; }
+        public string NameFieldStringValue { get; set; }
+        public string[] AllowedFileTypes { get; set; }
+        public bool CanCreateDirectories { get; set; }
+
+        public NSUrl Url { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(_Paths[0]); } }
+
+        public string Filename { get { return _Paths.FirstOrDefault(); } }
+
+        public virtual int RunModal()
+        {
+            NSConsole.WriteLine("[open] " + (Prompt ?? Title ?? Message));
+            string[] paths = null;
+            lock (NSConsole.OpenAnswers)
+                if (NSConsole.OpenAnswers.Count > 0)
+                    paths = NSConsole.OpenAnswers.Dequeue();
+            _Paths = paths == null ? new List<string>() : paths.ToList();
+            return paths == null ? 0 : 1;
+        }
+    }
+
+    public class NSOpenPanel : NSSavePanel
+    {
+        public bool CanChooseDirectories { get; set; }
+        public bool CanChooseFiles { get; set; }
+        public bool AllowsMultipleSelection { get; set; }
+        public NSUrl[] Urls { get { return _Paths.Select(NSUrl.FromFilename).ToArray(); } }
+        public string[] Filenames { get { return _Paths.ToArray(); } }
+        public static NSOpenPanel OpenPanel { get { return new NSOpenPanel(); } }
+    }
+
+    #endregion
+
+    public class NSScreen : NSObject
+    {
+        public static NSScreen MainScreen { get { return new NSScreen(); } }
+        public RectangleF Frame { get { return new RectangleF(0, 0, 1440, 900); } }
+        public RectangleF VisibleFrame { get { return new RectangleF(0, 0, 1440, 878); } }
+    }
+
+    public class NSWorkspace : NSObject
+    {
+        static NSWorkspace _Shared;
+        public static NSWorkspace SharedWorkspace { get { return _Shared ?? (_Shared = new NSWorkspace()); } }
+
+        public bool OpenUrl(NSUrl url)
+        {
+            NSConsole.WriteLine("[openurl] " + url.AbsoluteString);
+            return true;
+        }
+
+        public bool OpenFile(string path)
+        {
+            NSConsole.WriteLine("[openfile] " + path);
+            return File.Exists(path) || Directory.Exists(path);
+        }
+    }
+
+    #region Console user
+
+    /// <summary>The user at the console: reads commands from standard input into the main loop and prints what shows on screen.</summary>
+    public static class NSConsole
+    {
+        internal static readonly Queue<int> AlertAnswers = new Queue<int>();
+        internal static readonly Queue<string[]> OpenAnswers = new Queue<string[]>();
+        static readonly List<string> _Lines = new List<string>();
+        static Thread _Reader;
+
+        /// <summary>The text field the user is typing in (editing ends when another control is used).</summary>
+        internal static NSTextField Editing;
+
+        public static void EndEditing()
+        {
+            var field = Editing;
+            Editing = null;
+            if (field != null)
+                field.DidEndEditing(new NSNotification("NSControlTextDidEndEditingNotification", field));
+        }
+
+        /// <summary>Raised for every printed line.</summary>
+        public static event Action<string> Output;
+
+        /// <summary>The lines printed so far.</summary>
+        public static List<string> Lines { get { lock (_Lines) return _Lines.ToList(); } }
+
+        public static void ClearLines() { lock (_Lines) _Lines.Clear(); }
+
+        public static void WriteLine(string line)
+        {
+            lock (_Lines)
+                _Lines.Add(line);
+            Console.WriteLine(line);
+            var h = Output;
+            if (h != null)
+                h(line);
+        }
+
+        internal static void StartReader()
+        {
+            if (_Reader != null)
+                return;
+            _Reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null)
+                {
+                    var l = line;
+                    if (l.Trim().StartsWith("sleep ", StringComparison.Ordinal))
+                    {
+                        int ms;
+                        if (int.TryParse(l.Trim().Substring(6), out ms))
+                            Thread.Sleep(ms);
+                        continue;
+                    }
+                    NSRunLoopQueue.Invoke(() => Do(l));
+                }
+            }) { IsBackground = true, Name = "console" };
+            _Reader.Start();
+        }
+
+        static NSObject FindOutlet(string name)
+        {
+            foreach (var owner in new NSObject[] { NSApplication.SharedApplication.Delegate }.Concat(NibLoader.Owners).Reverse())
+            {
+                if (owner == null)
+                    continue;
+                var p = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(x => x.Name == name && (x.IsDefined(typeof(OutletAttribute), true) || x.IsDefined(typeof(ConnectAttribute), true)));
+                var v = p == null ? null : p.GetValue(owner, null) as NSObject;
+                if (v != null)
+                    return v;
+            }
+            return null;
+        }
+
+        /// <summary>Does one user action (see the README of the stand-in for the commands).</summary>
+        public static void Do(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                return;
+            var space = line.IndexOf(' ');
+            var cmd = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? "" : line.Substring(space + 1);
+            var restSpace = rest.IndexOf(' ');
+            var name = restSpace < 0 ? rest : rest.Substring(0, restSpace);
+            var arg = restSpace < 0 ? "" : rest.Substring(restSpace + 1);
+            try
+            {
+                switch (cmd)
+                {
+                    case "quit":
+                        NSApplication.SharedApplication.Terminate(null);
+                        return;
+                    case "sleep":
+                        var end = DateTime.UtcNow.AddMilliseconds(int.Parse(rest));
+                        NSRunLoopQueue.RunUntil(() => false, end - DateTime.UtcNow);
+                        return;
+                    case "alert":
+                        lock (AlertAnswers)
+                            AlertAnswers.Enqueue(int.Parse(rest));
+                        return;
+                    case "open":
+                        lock (OpenAnswers)
+                            OpenAnswers.Enqueue(rest.Split('|'));
+                        return;
+                    case "menu":
+                        if (!NSApplication.SharedApplication.SendAction(new Selector(rest), null, FindOutlet(rest.TrimEnd(':')) ?? NSApplication.SharedApplication))
+                        {
+                            var item = FindOutlet(rest) as NSMenuItem;
+                            if (item == null)
+                                throw new ArgumentException("no menu action " + rest);
+                            item.PerformClick();
+                        }
+                        return;
+                }
+                var control = FindOutlet(name);
+                if (control == null)
+                    throw new ArgumentException("no outlet " + name);
+                switch (cmd)
+                {
+                    case "type":
+                        if (control is NSTextField)
+                            ((NSTextField)control).Typed(arg);
+                        else
+                            ((NSControl)control).StringValue = arg;
+                        return;
+                    case "click":
+                        if (Editing != control)
+                            EndEditing();
+                        if (control is NSMenuItem)
+                            ((NSMenuItem)control).PerformClick();
+                        else
+                            ((NSControl)control).PerformClick(null);
+                        return;
+                    case "state":
+                        var state = arg == "on" ? NSCellStateValue.On : NSCellStateValue.Off;
+                        if (control is NSMenuItem)
+                            ((NSMenuItem)control).State = state;
+                        else
+                            ((NSButton)control).State = state;
+                        return;
+                    case "select":
+                        var indexes = arg.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => uint.Parse(s.Trim())).ToArray();
+                        Select(control, new NSIndexSet(indexes));
+                        return;
+                    case "show":
+                        WriteLine("[show] " + name + " " + Show(control));
+                        return;
+                }
+                throw new ArgumentException("unknown command " + cmd);
+            }
+            catch (Exception e)
+            {
+                WriteLine("[error] " + line + ": " + e.GetBaseException().Message);
+            }
+        }
+
+        static void Select(NSObject control, NSIndexSet indexes)
+        {
+            if (control is NSTableView)
+                ((NSTableView)control).SelectRows(indexes, false);
+            else if (control is NSCollectionView)
+                ((NSCollectionView)control).SelectionIndexes = indexes;
+            else if (control is NSArrayController)
+                ((NSArrayController)control).SetSelectionIndexes(indexes);
+            else if (control is NSTabView)
+                ((NSTabView)control).SelectAt((int)indexes.FirstIndex);
+            else if (control is NSPopUpButton)
+                ((NSPopUpButton)control).SelectItem((int)indexes.FirstIndex);
+            else
+                throw new ArgumentException("cannot select in " + control.GetType().Name);
+        }
+
+        static string Show(NSObject control)
+        {
+            var view = control as NSView;
+            var hidden = view != null ? view.Hidden : control is NSMenuItem && ((NSMenuItem)control).Hidden;
+            if (control is NSMenuItem)
+            {
+                var m = (NSMenuItem)control;
+                return string.Format("title={0} state={1} enabled={2} hidden={3}", m.Title, m.State, m.Enabled, hidden);
+            }
+            if (control is NSButton)
+            {
+                var b = (NSButton)control;
+                return string.Format("title={0} state={1} enabled={2} hidden={3}", b.Title, b.State, b.Enabled, hidden);
+            }
+            if (control is NSControl)
+            {
+                var c = (NSControl)control;
+                return string.Format("value={0} enabled={1} hidden={2}", c.StringValue, c.Enabled, hidden);
+            }
+            if (control is NSTableView)
+            {
+                var t = (NSTableView)control;
+                return string.Format("rows={0} selected={1} hidden={2}", t.RowCount, string.Join(",", t.SelectedRows), hidden);
+            }
+            if (control is NSArrayController)
+            {
+                var a = (NSArrayController)control;
+                return string.Format("count={0} selected={1}", a.ArrangedObjects().Length, string.Join(",", a.SelectionIndexes));
+            }
+            return string.Format("{0} hidden={1}", control.GetType().Name, hidden);
+        }
+    }
+
+    #endregion
+}
