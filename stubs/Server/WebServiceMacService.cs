@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Wellevia.Shared;
 using Wellevia.WelleviaWeb;
 using GenericListItem = Wellevia.WelleviaWeb.GenericListItem;
@@ -112,7 +113,7 @@ namespace Wellevia.StubServer
             if (userProfileDetails == null)
                 return "No profile details were sent.";
             var email = (userProfileDetails.Email ?? string.Empty).Trim();
-            if (!email.IsValidEmail())
+            if (!IsEmail(email))
                 return "Please enter a valid email address.";
             if (string.IsNullOrEmpty(userProfileDetails.FirstName) || string.IsNullOrEmpty(userProfileDetails.LastName))
                 return "Please enter your first and last name.";
@@ -180,7 +181,7 @@ namespace Wellevia.StubServer
         {
             if (clientUser == null || string.IsNullOrEmpty(clientUser.FacebookId))
                 return Error(ErrorCodes.None, "The Facebook account could not be read.");
-            if (!(clientUser.Email ?? string.Empty).IsValidEmail())
+            if (!IsEmail(clientUser.Email))
                 return Error(ErrorCodes.None, "Facebook did not give a valid email address for this account.");
             if (FindByEmail(clientUser.Email) != null)
                 return Error(ErrorCodes.None, EmailTaken + " Please log in with your email and password once to link your Facebook account.");
@@ -302,7 +303,7 @@ namespace Wellevia.StubServer
         public string CreateProAccountFromSoftware(ClientUser clientUser, UserProfileDetails userProfileDetails)
         {
             var email = userProfileDetails != null ? userProfileDetails.Email : clientUser != null ? clientUser.Email : null;
-            if (!(email ?? string.Empty).IsValidEmail())
+            if (!IsEmail(email))
                 return "Please enter a valid email address.";
             if (FindByEmail(email) != null)
                 return EmailTaken;
@@ -435,6 +436,11 @@ namespace Wellevia.StubServer
             {
                 return password;
             }
+        }
+
+        private static bool IsEmail(string email)
+        {
+            return email != null && Regex.IsMatch(email.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         }
 
         private static bool SamePassword(string stored, string given)
