@@ -81,7 +81,14 @@ namespace Wellevia.Shared.Enums
             PlaylistSongsSelected,
             NextSongButtonEnabled,
             PreviousSongButtonEnabled,
-            DoProgramUpdates
+            DoProgramUpdates,
+            DownloadFailed
+        }
+
+        public enum OperatingSystems
+        {
+            Windows = 1,
+            MacOSX = 2
         }
 
         public enum PlaylistImageType
