@@ -318,6 +318,8 @@ namespace MonoMac.AppKit
 
         public string Filename { get { return _Paths.FirstOrDefault(); } }
 
+        public NSUrl DirectoryUrl { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(Directory.Exists(_Paths[0]) ? _Paths[0] : Path.GetDirectoryName(_Paths[0])); } }
+
         public virtual int RunModal()
         {
             NSConsole.WriteLine("[open] " + (Prompt ?? Title ?? Message));

@@ -52,6 +52,8 @@ namespace MonoMac.AppKit
         public NSResponder NextResponder { get; set; }
         public NSMenu Menu { get; set; }
 
+        public virtual bool BecomeFirstResponder() { return true; }
+        public virtual bool ResignFirstResponder() { return true; }
         public virtual void MouseDown(NSEvent theEvent) { }
         public virtual void MouseUp(NSEvent theEvent) { }
         public virtual void MouseEntered(NSEvent theEvent) { }
@@ -118,7 +120,8 @@ namespace MonoMac.AppKit
         public NSView Animator { get { _Animating = true; return this; } }
         public float AlphaValue { get; set; }
         public virtual bool IsFlipped { get { return false; } }
-        public string[] RegisteredDragTypes { get; private set; }
+        string[] _DragTypes = new string[0];
+        public string[] RegisteredDragTypes() { return _DragTypes; }
 
         public virtual void AddSubview(NSView view)
         {
@@ -159,8 +162,8 @@ namespace MonoMac.AppKit
         public virtual void DrawRect(RectangleF dirtyRect) { }
         public int AddTrackingRect(RectangleF rect, NSObject owner, IntPtr data, bool assumeInside) { return 1; }
         public void RemoveTrackingRect(int tag) { }
-        public void RegisterForDraggedTypes(string[] newTypes) { RegisteredDragTypes = newTypes; }
-        public void UnregisterDraggedTypes() { RegisteredDragTypes = null; }
+        public void RegisterForDraggedTypes(string[] newTypes) { _DragTypes = newTypes; }
+        public void UnregisterDraggedTypes() { _DragTypes = new string[0]; }
         public PointF ConvertPointFromView(PointF aPoint, NSView aView) { return aPoint; }
         public PointF ConvertPointToView(PointF aPoint, NSView aView) { return aPoint; }
         public RectangleF ConvertRectToView(RectangleF aRect, NSView aView) { return aRect; }
@@ -238,6 +241,7 @@ namespace MonoMac.AppKit
         public NSButtonCell() { }
         public NSButtonCell(IntPtr handle) : base(handle) { }
         public NSButtonCell(NSCoder coder) : base(coder) { }
+        public NSButtonCell(string title) { Title = title; }
         public NSBezelStyle BezelStyle { get; set; }
         public NSColor BackgroundColor { get; set; }
         public NSImage AlternateImage { get; set; }
@@ -493,8 +497,8 @@ namespace MonoMac.AppKit
         public NSObject SelectedValue { get { return _Selected < 0 || _Selected >= _Items.Count ? null : _Items[_Selected]; } }
         public NSObject[] Values { get { return _Items.ToArray(); } }
 
-        public void Add(NSObject value) { _Items.Add(value); }
-        public void Add(NSObject[] values) { _Items.AddRange(values); }
+        public void Add(params NSObject[] values) { _Items.AddRange(values); }
+        public void Select(NSObject value) { SelectItem(value); }
         public void RemoveAll() { _Items.Clear(); _Selected = -1; }
         public void RemoveAt(int index) { _Items.RemoveAt(index); }
         public NSObject GetItemObject(int index) { return _Items[index]; }

@@ -22,7 +22,7 @@ namespace MonoMac.AppKit
         public NSImage(CGImage cgImage, SizeF size) { Size = size; }
 
         public string FileName { get; private set; }
-        public string Name { get; private set; }
+        public string Name { get; set; }
         public SizeF Size { get; set; }
         public bool Template { get; set; }
 

@@ -334,7 +334,7 @@ namespace MonoMac.Foundation
 
         public int Length { get { return _Value.Length; } }
 
-        public static explicit operator NSString(string value) { return value == null ? null : new NSString(value); }
+        public static implicit operator NSString(string value) { return value == null ? null : new NSString(value); }
 
         public static implicit operator string(NSString value) { return value == null ? null : value._Value; }
 
@@ -361,6 +361,9 @@ namespace MonoMac.Foundation
         public long LongValue { get { return Convert.ToInt64(Value); } }
         public float FloatValue { get { return Convert.ToSingle(Value); } }
         public double DoubleValue { get { return Convert.ToDouble(Value); } }
+        public static explicit operator NSNumber(int value) { return new NSNumber(value); }
+        public static explicit operator NSNumber(bool value) { return new NSNumber(value); }
+        public static explicit operator NSNumber(double value) { return new NSNumber(value); }
         public static NSNumber FromBoolean(bool value) { return new NSNumber(value); }
         public static NSNumber FromInt32(int value) { return new NSNumber(value); }
         public static NSNumber FromDouble(double value) { return new NSNumber(value); }

@@ -274,6 +274,9 @@ namespace MonoMac.AppKit
             }
         }
 
+        /// <summary>The row of the last click (ClickCell), -1 when none.</summary>
+        public int ClickedRow { get; private set; } = -1;
+
         public int SelectedRow { get { return _Selected.Count == 0 ? -1 : (int)_Selected.FirstIndex; } }
 
         public NSIndexSet SelectedRows { get { return _Selected; } }
@@ -350,6 +353,7 @@ namespace MonoMac.AppKit
             var column = _Columns.FirstOrDefault(c => c.Identifier == columnIdentifier);
             if (column == null)
                 throw new ArgumentException("no column " + columnIdentifier);
+            ClickedRow = row;
             SelectRow(row, false);
             if (Delegate != null)
             {
@@ -481,8 +485,6 @@ namespace MonoMac.AppKit
                 if (_Items[i].Selected != _Selection.Contains(i))
                     _Items[i].Selected = _Selection.Contains(i);
         }
-
-        public bool BecomeFirstResponder() { return true; }
 
         protected internal override void BindingChanged(string binding, NSObject observable, string keyPath)
         {
