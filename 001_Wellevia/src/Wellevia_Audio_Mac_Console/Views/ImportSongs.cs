@@ -171,7 +171,7 @@ namespace Wellevia
 			{
 				if (this.ImportSongs == null || this.ImportSongs.Count() == 0)
 				{
-					AppDelegate.RadAlertConfirm("You must choose at least 1 song to import", Enums.RadWindowTypes.Alert, NSAlertStyle.Informational);
+					AppDelegate.RadAlertConfirm("You must choose at least 1 song to import", Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Informational);
 					return;
 				}
 				
@@ -247,7 +247,7 @@ namespace Wellevia
 					{
 						if (importSongs == null || importSongs.Count == 0)
 						{
-							AppDelegate.RadAlertConfirm("No valid music files (.mp3, .wav) found!", Enums.RadWindowTypes.Alert, NSAlertStyle.Warning);
+							AppDelegate.RadAlertConfirm("No valid music files (.mp3, .wav) found!", Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Warning);
 							Close (); return;
 						}
 

@@ -146,7 +146,7 @@ namespace Wellevia
 							
 							if (!success)
 							{
-								AppDelegate.RadAlertConfirm("An error occurred while trying to update your password - please contact support@musicapp.example!", Enums.RadWindowTypes.Alert, NSAlertStyle.Critical);
+								AppDelegate.RadAlertConfirm("An error occurred while trying to update your password - please contact support@musicapp.example!", Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Critical);
 								return;
 							}
 							
@@ -159,7 +159,7 @@ namespace Wellevia
 							AppDelegate.CurrentUser.Password = pwEncrypted;
 							
 							// alert user
-							AppDelegate.RadAlertConfirm("Your password has been updated!", Enums.RadWindowTypes.Alert, NSAlertStyle.Informational);
+							AppDelegate.RadAlertConfirm("Your password has been updated!", Shared.Enums.RadWindowTypes.Alert, NSAlertStyle.Informational);
 							
 						}
 						catch (Exception x)
@@ -284,7 +284,7 @@ namespace Wellevia
 			{
 				this.HeaderImage.Image = new NSImage (ImageHelper.WelleviaLogo);
 				
-				CustomBox customBox =new CustomBox(Enums.CustomBoxTypes.HeaderLine)
+				CustomBox customBox =new CustomBox(Shared.Enums.CustomBoxTypes.HeaderLine)
 				{
 					Frame = new System.Drawing.RectangleF(20, 221,400,3),
 				};
