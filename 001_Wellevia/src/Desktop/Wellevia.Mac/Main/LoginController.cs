@@ -11,8 +11,8 @@ namespace Wellevia
 	[Register ("LoginController")]
 	public class LoginController : ViewControllerBase
 	{
-		LinkButton _CreateAccountButton;
-		LinkButton _ForgotPasswordButton;
+		NSButton _CreateAccountButton;
+		NSButton _ForgotPasswordButton;
 		NSImageView _HeaderImage;
 		NSTextField _EmailTextField;
 		NSSecureTextField _PasswordTextField;
@@ -20,19 +20,7 @@ namespace Wellevia
 		NSButton _LoginButton;
 		NSButton _FacebookLoginButton;
 		NSProgressIndicator _BusyIndicator;
-		NSView _CreateAccountContainer;
-		NSView _ForgotPasswordContainer;
 		NSBox _BoxWhite;
-
-		public LinkButton CreateAccountButton {
-			get { return _CreateAccountButton; }
-			set { _CreateAccountButton = value; }
-		}
-
-		public LinkButton ForgotPasswordButton {
-			get { return _ForgotPasswordButton; }
-			set { _ForgotPasswordButton = value; }
-		}
 
 		public new Login View {
 			get { return (Login)base.View; }
@@ -86,15 +74,15 @@ namespace Wellevia
 		}
 
 		[Outlet]
-		NSView CreateAccountContainer {
-			get { return _CreateAccountContainer; }
-			set { _CreateAccountContainer = value; }
+		NSButton CreateAccountButton {
+			get { return _CreateAccountButton; }
+			set { _CreateAccountButton = value; }
 		}
 
 		[Outlet]
-		NSView ForgotPasswordContainer {
-			get { return _ForgotPasswordContainer; }
-			set { _ForgotPasswordContainer = value; }
+		NSButton ForgotPasswordButton {
+			get { return _ForgotPasswordButton; }
+			set { _ForgotPasswordButton = value; }
 		}
 
 		[Outlet]
@@ -144,15 +132,6 @@ namespace Wellevia
 				CustomBox blackLine = new CustomBox (CustomBoxTypes.HeaderLine) { Frame = new RectangleF (60f, 218f, 400f, 3f) };
 				this.BoxWhite.AddSubview (blackLine);
 
-				// Setup Create Account and Forgot Password Buttons...
-				CreateAccountButton = new LinkButton (new RectangleF (0, 0, 120, 20), "Create Account");
-				CreateAccountButton.Activated += CreateAccountButton_Activated;
-				CreateAccountContainer.AddSubview (CreateAccountButton);
-
-				ForgotPasswordButton = new LinkButton (new RectangleF (0, 0, 120, 20), "Forgot Password");
-				ForgotPasswordButton.Activated += ForgotPasswordButton_Activated;
-				ForgotPasswordContainer.AddSubview (ForgotPasswordButton);
-
 				// Fill in the remembered account...
 				var settings = AppDelegate.CurrentUserSettings;
 				if (settings != null && settings.RememberMe) {
@@ -170,14 +149,16 @@ namespace Wellevia
 			}
 		}
 
-		protected void CreateAccountButton_Activated (object sender, EventArgs e)
+		[Action ("CreateAccountButton_Action:")]
+		void CreateAccountButton_Action (NSButton sender)
 		{
-			CreateAccountClicked.RaiseSafe (this, e);
+			CreateAccountClicked.RaiseSafe (this, EventArgs.Empty);
 		}
 
-		protected void ForgotPasswordButton_Activated (object sender, EventArgs e)
+		[Action ("ForgotPasswordButton_Action:")]
+		void ForgotPasswordButton_Action (NSButton sender)
 		{
-			ForgotPasswordClicked.RaiseSafe (this, e);
+			ForgotPasswordClicked.RaiseSafe (this, EventArgs.Empty);
 		}
 
 		[Action ("FacebookLoginButton_Action:")]
@@ -317,14 +298,14 @@ namespace Wellevia
 				BusyIndicator = null;
 			}
 
-			if (CreateAccountContainer != null) {
-				CreateAccountContainer.Dispose ();
-				CreateAccountContainer = null;
+			if (CreateAccountButton != null) {
+				CreateAccountButton.Dispose ();
+				CreateAccountButton = null;
 			}
 
-			if (ForgotPasswordContainer != null) {
-				ForgotPasswordContainer.Dispose ();
-				ForgotPasswordContainer = null;
+			if (ForgotPasswordButton != null) {
+				ForgotPasswordButton.Dispose ();
+				ForgotPasswordButton = null;
 			}
 
 			if (BoxWhite != null) {
