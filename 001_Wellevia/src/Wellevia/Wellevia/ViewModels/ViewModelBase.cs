@@ -67,6 +67,16 @@ namespace Wellevia
             if (member == null)
                 Throw.ArgumentException<Expression<Func<T>>>("The expression must name a property.", () => property);
 
+            // Key-value observers (bindings) know the property by its exported name
+            var export = (ExportAttribute)Attribute.GetCustomAttribute(member.Member, typeof(ExportAttribute));
+            string key = export != null && !string.IsNullOrEmpty(export.Selector) ? export.Selector : member.Member.Name;
+
+            if (key != member.Member.Name)
+            {
+                WillChangeValue(key);
+                DidChangeValue(key);
+            }
+
             OnPropertyChanged(member.Member.Name);
         }
         protected void OnPropertyChanged(string propertyName)
