@@ -126,7 +126,7 @@ namespace MonoMac.Foundation
 
         #region Key-value coding
 
-        internal static PropertyInfo FindProperty(Type type, string key)
+        internal static PropertyInfo FindProperty(Type type, string key, bool writable = false)
         {
             for (var t = type; t != null; t = t.BaseType)
             {
@@ -134,12 +134,12 @@ namespace MonoMac.Foundation
                 {
                     var export = p.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().FirstOrDefault();
                     var connect = p.GetCustomAttributes(typeof(ConnectAttribute), true).OfType<ConnectAttribute>().FirstOrDefault();
-                    if ((export != null && export.Selector == key) || (connect != null && connect.Name == key))
+                    if (((export != null && export.Selector == key) || (connect != null && connect.Name == key)) && (!writable || p.CanWrite))
                         return p;
                 }
             }
             return type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .Where(p => string.Equals(p.Name, key, StringComparison.OrdinalIgnoreCase) && p.GetIndexParameters().Length == 0)
+                .Where(p => string.Equals(p.Name, key, StringComparison.OrdinalIgnoreCase) && p.GetIndexParameters().Length == 0 && (!writable || p.CanWrite))
                 .OrderBy(p => p.Name == key ? 0 : 1).ThenBy(p => p.DeclaringType == type ? 0 : 1).FirstOrDefault();
         }
 
@@ -202,8 +202,8 @@ namespace MonoMac.Foundation
 
         internal void SetKey(string key, object value)
         {
-            var p = FindProperty(GetType(), key);
-            if (p != null && p.CanWrite)
+            var p = FindProperty(GetType(), key, true);
+            if (p != null)
             {
                 var old = p.CanRead ? p.GetValue(this, null) : null;
                 var v = ToType(value, p.PropertyType);
@@ -288,8 +288,8 @@ namespace MonoMac.Foundation
         /// <summary>Pushes a bound value into this object (a binding named like a property sets that property).</summary>
         protected internal virtual void BindingChanged(string binding, NSObject observable, string keyPath)
         {
-            var p = FindProperty(GetType(), binding);
-            if (p != null && p.CanWrite && !keyPath.Contains("."))
+            var p = FindProperty(GetType(), binding, true);
+            if (p != null && !keyPath.Contains("."))
                 p.SetValue(this, ToType(observable.GetKeyPath(keyPath), p.PropertyType), null);
         }
 
@@ -640,16 +640,35 @@ namespace MonoMac.Foundation
         public NSObject StandardError { get; set; }
         public NSObject StandardInput { get; set; }
 
+        /// <summary>The program to run: the launch path, else (a Mac path missing here) the program of that name on PATH.</summary>
+        static string Resolve(string launchPath)
+        {
+            if (File.Exists(launchPath))
+                return launchPath;
+            var name = System.IO.Path.GetFileName(launchPath);
+            foreach (var dir in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(System.IO.Path.PathSeparator))
+                if (dir.Length > 0 && File.Exists(System.IO.Path.Combine(dir, name)))
+                    return System.IO.Path.Combine(dir, name);
+            return launchPath;
+        }
+
         public void Launch()
         {
-            var info = new ProcessStartInfo(LaunchPath, string.Join(" ", (Arguments ?? new string[0]).Select(Quote)))
+            var input = StandardInput is NSPipe ? ((NSPipe)StandardInput).ReadHandle.Stream : null;
+            var info = new ProcessStartInfo(Resolve(LaunchPath), string.Join(" ", (Arguments ?? new string[0]).Select(Quote)))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = StandardOutput is NSPipe,
                 RedirectStandardError = StandardError is NSPipe,
+                RedirectStandardInput = input != null,
                 WorkingDirectory = CurrentDirectoryPath ?? Environment.CurrentDirectory
             };
             _Process = Process.Start(info);
+            if (input != null)
+            {
+                var stdin = _Process.StandardInput.BaseStream;
+                new System.Threading.Thread(() => { try { input.CopyTo(stdin); } catch (IOException) { } finally { stdin.Close(); } }) { IsBackground = true }.Start();
+            }
             if (StandardOutput is NSPipe)
                 ((NSPipe)StandardOutput).ReadHandle.Stream = _Process.StandardOutput.BaseStream;
             if (StandardError is NSPipe)

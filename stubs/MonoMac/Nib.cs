@@ -233,7 +233,7 @@ namespace MonoMac.AppKit
                 ((NSApplication)obj).Delegate = (NSApplicationDelegate)value;
                 return;
             }
-            var p = NSObject.FindProperty(obj.GetType(), name);
+            var p = NSObject.FindProperty(obj.GetType(), name, true);
             if (p == null || !p.CanWrite)
             {
                 var f = obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
