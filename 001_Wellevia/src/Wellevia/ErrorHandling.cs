@@ -28,7 +28,7 @@ namespace Wellevia
 		{
 			if (error == null)
 				return;
-			LogError ("NSError: " + error.Description);
+			LogError ("NSError: " + error.LocalizedDescription);
 		}
 
 		public static void LogError (string message)
