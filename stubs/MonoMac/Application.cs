@@ -431,19 +431,63 @@ namespace MonoMac.AppKit
             _Reader.Start();
         }
 
-        static NSObject FindOutlet(string name)
+        static bool IsOnScreen(NSObject owner)
         {
-            foreach (var owner in new NSObject[] { NSApplication.SharedApplication.Delegate }.Concat(NibLoader.Owners).Reverse())
+            var view = owner is NSViewController && ((NSViewController)owner).IsViewLoaded ? ((NSViewController)owner).View : null;
+            var window = owner is NSWindowController ? ((NSWindowController)owner).Window : view != null ? view.Window : null;
+            return owner is NSApplicationDelegate || (window != null && window.IsVisible && (view == null || !view.IsHiddenOrHasHiddenAncestor));
+        }
+
+        /// <summary>The object held by the outlet (else any property or field) of that name on the live nib owners: on screen first, most recent first.
+        /// "name:i" is the view of item i of a collection view (or tab i of a tab view).</summary>
+        public static NSObject FindOutlet(string name)
+        {
+            var colon = name.LastIndexOf(':');
+            int index;
+            if (colon > 0 && int.TryParse(name.Substring(colon + 1), out index))
             {
-                if (owner == null)
-                    continue;
-                var p = owner.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == name && (x.IsDefined(typeof(OutletAttribute), true) || x.IsDefined(typeof(ConnectAttribute), true)));
-                var v = p == null ? null : p.GetValue(owner, null) as NSObject;
-                if (v != null)
-                    return v;
+                var holder = Document(FindOutlet(name.Substring(0, colon)));
+                if (holder is NSCollectionView)
+                    return ((NSCollectionView)holder).ItemAtIndex(index).View;
+                if (holder is NSTabView)
+                    return ((NSTabView)holder).Item(index).View;
+                throw new ArgumentException(name.Substring(0, colon) + " has no items");
+            }
+            var owners = new NSObject[] { NSApplication.SharedApplication.Delegate }.Concat(NibLoader.Owners).Where(o => o != null).Reverse().ToList();
+            owners = owners.Where(IsOnScreen).Concat(owners.Where(o => !IsOnScreen(o))).ToList();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (var outletsOnly in new[] { true, false })
+            {
+                foreach (var owner in owners)
+                {
+                    for (var t = owner.GetType(); t != null && t != typeof(NSObject); t = t.BaseType)
+                    {
+                        var p = t.GetProperty(name, flags | BindingFlags.DeclaredOnly);
+                        if (p != null && p.GetIndexParameters().Length == 0 && (!outletsOnly || p.IsDefined(typeof(OutletAttribute), true) || p.IsDefined(typeof(ConnectAttribute), true)))
+                        {
+                            var v = p.GetValue(owner, null) as NSObject;
+                            if (v != null)
+                                return v;
+                        }
+                        var f = outletsOnly ? null : t.GetField(name, flags | BindingFlags.DeclaredOnly);
+                        if (f != null && f.GetValue(owner) is NSObject)
+                            return (NSObject)f.GetValue(owner);
+                    }
+                }
             }
             return null;
+        }
+
+        /// <summary>A scroll view stands for its document view.</summary>
+        static NSObject Document(NSObject o)
+        {
+            return o is NSScrollView ? ((NSScrollView)o).DocumentView : o;
+        }
+
+        static NSMenuItem MenuItemWithAction(string selector)
+        {
+            var menu = NSApplication.SharedApplication.MainMenu;
+            return menu == null ? null : menu.AllItems().FirstOrDefault(i => i.Action != null && i.Action.Name == selector);
         }
 
         /// <summary>Does one user action (see the README of the stand-in for the commands).</summary>
@@ -454,7 +498,7 @@ namespace MonoMac.AppKit
                 return;
             var space = line.IndexOf(' ');
             var cmd = space < 0 ? line : line.Substring(0, space);
-            var rest = space < 0 ? "" : line.Substring(space + 1);
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
             var restSpace = rest.IndexOf(' ');
             var name = restSpace < 0 ? rest : rest.Substring(0, restSpace);
             var arg = restSpace < 0 ? "" : rest.Substring(restSpace + 1);
@@ -477,19 +521,27 @@ namespace MonoMac.AppKit
                         lock (OpenAnswers)
                             OpenAnswers.Enqueue(rest.Split('|'));
                         return;
+                    case "close":
+                        EndEditing();
+                        var toClose = rest.Length == 0 ? NSApplication.SharedApplication.MainWindow : FindOutlet(rest) as NSWindow;
+                        if (toClose == null)
+                            throw new ArgumentException("no window " + rest);
+                        toClose.PerformClose(null);
+                        return;
                     case "menu":
-                        if (!NSApplication.SharedApplication.SendAction(new Selector(rest), null, FindOutlet(rest.TrimEnd(':')) ?? NSApplication.SharedApplication))
-                        {
-                            var item = FindOutlet(rest) as NSMenuItem;
-                            if (item == null)
-                                throw new ArgumentException("no menu action " + rest);
+                        EndEditing();
+                        var item = MenuItemWithAction(rest) ?? FindOutlet(rest) as NSMenuItem;
+                        if (item != null)
                             item.PerformClick();
-                        }
+                        else if (!NSApplication.SharedApplication.SendAction(new Selector(rest), null, NSApplication.SharedApplication))
+                            throw new ArgumentException("no menu action " + rest);
                         return;
                 }
                 var control = FindOutlet(name);
                 if (control == null)
                     throw new ArgumentException("no outlet " + name);
+                if (Editing != control)
+                    EndEditing();
                 switch (cmd)
                 {
                     case "type":
@@ -499,12 +551,31 @@ namespace MonoMac.AppKit
                             ((NSControl)control).StringValue = arg;
                         return;
                     case "click":
-                        if (Editing != control)
-                            EndEditing();
                         if (control is NSMenuItem)
                             ((NSMenuItem)control).PerformClick();
                         else
                             ((NSControl)control).PerformClick(null);
+                        return;
+                    case "doubleclick":
+                        var clicked = new[] { (NSView)control }.Concat(((NSView)control).Descendants())
+                            .FirstOrDefault(v => v.GetType().GetMethod("MouseDown").DeclaringType.Assembly != typeof(NSView).Assembly);
+                        if (clicked == null)
+                            throw new ArgumentException(name + " takes no clicks");
+                        clicked.MouseDown(new NSEvent { ClickCount = 2 });
+                        return;
+                    case "rightclick":
+                        var menu = new[] { (NSView)Document(control) }.Concat(((NSView)Document(control)).Descendants()).Select(v => v.Menu).FirstOrDefault(m => m != null);
+                        if (menu == null)
+                            throw new ArgumentException(name + " has no menu");
+                        menu.Open();
+                        WriteLine("[menu] " + string.Join(" | ", menu.ItemArray().Where(i => !i.Hidden).Select(i => i.Title + (i.Enabled ? "" : " (disabled)"))));
+                        if (arg.Length > 0)
+                        {
+                            var choice = menu.ItemWithTitle(arg);
+                            if (choice == null)
+                                throw new ArgumentException("no menu item " + arg);
+                            choice.PerformClick();
+                        }
                         return;
                     case "state":
                         var state = arg == "on" ? NSCellStateValue.On : NSCellStateValue.Off;
@@ -515,10 +586,19 @@ namespace MonoMac.AppKit
                         return;
                     case "select":
                         var indexes = arg.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => uint.Parse(s.Trim())).ToArray();
-                        Select(control, new NSIndexSet(indexes));
+                        Select(Document(control), new NSIndexSet(indexes));
+                        return;
+                    case "cell":
+                        var parts = arg.Split(' ');
+                        ((NSTableView)Document(control)).ClickCell(int.Parse(parts[0]), parts[1]);
+                        return;
+                    case "drag":
+                        var words = arg.Split(' ');
+                        var rows = new NSIndexSet(words[0].Split(',').Select(s => uint.Parse(s.Trim())));
+                        Drag((NSTableView)Document(control), rows, Document(FindOutlet(words[1])));
                         return;
                     case "show":
-                        WriteLine("[show] " + name + " " + Show(control));
+                        WriteLine("[show] " + name + " " + Show(Document(control)));
                         return;
                 }
                 throw new ArgumentException("unknown command " + cmd);
@@ -527,6 +607,30 @@ namespace MonoMac.AppKit
             {
                 WriteLine("[error] " + line + ": " + e.GetBaseException().Message);
             }
+        }
+
+        /// <summary>Drags rows of a table onto a table (its data source accepts them) or a view (draggingEntered:, performDragOperation:).</summary>
+        static void Drag(NSTableView source, NSIndexSet rows, NSObject target)
+        {
+            if (target is NSTableView)
+            {
+                WriteLine("[drop] " + ((NSTableView)target).DropRows(source, rows, 0));
+                return;
+            }
+            var view = target as NSView;
+            if (view == null)
+                throw new ArgumentException("cannot drop on " + target);
+            var pboard = NSPasteboard.FromName("Apple CFPasteboard drag");
+            pboard.ClearContents();
+            var m = source.DataSource == null ? null : source.DataSource.GetType().GetMethods().FirstOrDefault(x => x.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == "tableView:writeRowsWithIndexes:toPasteboard:"));
+            if (m == null || !(bool)m.Invoke(source.DataSource, new object[] { source, rows, pboard }))
+            {
+                WriteLine("[drop] False");
+                return;
+            }
+            var info = new NSDraggingInfo(pboard, source);
+            var accepted = view.DraggingEntered(info) != NSDragOperation.None && view.PrepareForDragOperation(info) && view.PerformDragOperation(info);
+            WriteLine("[drop] " + accepted);
         }
 
         static void Select(NSObject control, NSIndexSet indexes)
@@ -541,38 +645,71 @@ namespace MonoMac.AppKit
                 ((NSTabView)control).SelectAt((int)indexes.FirstIndex);
             else if (control is NSPopUpButton)
                 ((NSPopUpButton)control).SelectItem((int)indexes.FirstIndex);
+            else if (control is NSComboBox)
+                ((NSComboBox)control).SelectItem((int)indexes.FirstIndex);
             else
                 throw new ArgumentException("cannot select in " + control.GetType().Name);
         }
 
-        static string Show(NSObject control)
+        static string Label(NSObject o)
+        {
+            return Convert.ToString(o.GetKey("Name") ?? o.GetKey("Title") ?? o.ToString());
+        }
+
+        /// <summary>What the user sees of a control.</summary>
+        public static string Show(NSObject control)
         {
             var view = control as NSView;
-            var hidden = view != null ? view.Hidden : control is NSMenuItem && ((NSMenuItem)control).Hidden;
+            var hidden = view != null ? view.IsHiddenOrHasHiddenAncestor : control is NSMenuItem && ((NSMenuItem)control).Hidden;
             if (control is NSMenuItem)
             {
                 var m = (NSMenuItem)control;
-                return string.Format("title={0} state={1} enabled={2} hidden={3}", m.Title, m.State, m.Enabled, hidden);
+                return string.Format("title={0} state={1} enabled={2} hidden={3}", m.Title, m.State, m.IsChoosable, hidden);
             }
             if (control is NSButton)
             {
                 var b = (NSButton)control;
                 return string.Format("title={0} state={1} enabled={2} hidden={3}", b.Title, b.State, b.Enabled, hidden);
             }
+            if (control is NSTableView)
+            {
+                var t = (NSTableView)control;
+                var rows = new List<string>();
+                for (int r = 0; r < t.RowCount; r++)
+                    rows.Add(string.Join("; ", t.TableColumns().Where(c => c.Bindings.ContainsKey("value") && !(c.DataCell is NSImageCell)).Select(c => Convert.ToString(t.ValueOf(c, r)))));
+                return string.Format("rows={0} selected={1} hidden={2}{3}", t.RowCount, string.Join(",", t.SelectedRows), hidden, string.Concat(rows.Select((r, i) => "\n  " + i + ": " + r)));
+            }
+            if (control is NSComboBox)
+            {
+                var c = (NSComboBox)control;
+                return string.Format("value={0} items={1} enabled={2} hidden={3}", c.StringValue, c.Count, c.Enabled, hidden);
+            }
             if (control is NSControl)
             {
                 var c = (NSControl)control;
                 return string.Format("value={0} enabled={1} hidden={2}", c.StringValue, c.Enabled, hidden);
             }
-            if (control is NSTableView)
-            {
-                var t = (NSTableView)control;
-                return string.Format("rows={0} selected={1} hidden={2}", t.RowCount, string.Join(",", t.SelectedRows), hidden);
-            }
             if (control is NSArrayController)
             {
                 var a = (NSArrayController)control;
                 return string.Format("count={0} selected={1}", a.ArrangedObjects().Length, string.Join(",", a.SelectionIndexes));
+            }
+            if (control is NSCollectionView)
+            {
+                var c = (NSCollectionView)control;
+                return string.Format("count={0} selected={1} hidden={2} items={3}", c.Content.Length, string.Join(",", c.SelectionIndexes), hidden, string.Join(" | ", c.Content.Select(Label)));
+            }
+            if (control is NSTabView)
+            {
+                var t = (NSTabView)control;
+                return string.Format("tabs={0} selected={1} hidden={2}", string.Join(" | ", t.Items.Select(i => i.Label)), t.Selected == null ? -1 : t.IndexOf(t.Selected), hidden);
+            }
+            if (control is NSBox)
+                return string.Format("title={0} hidden={1}", ((NSBox)control).Title, hidden);
+            if (control is NSWindow)
+            {
+                var w = (NSWindow)control;
+                return string.Format("title={0} visible={1} frame={2}", w.Title, w.IsVisible, w.Frame);
             }
             return string.Format("{0} hidden={1}", control.GetType().Name, hidden);
         }

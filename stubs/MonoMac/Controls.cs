@@ -319,6 +319,19 @@ namespace MonoMac.AppKit
 
         protected virtual NSCell CreateCell() { return new NSActionCell(); }
 
+        protected internal override void BindingChanged(string binding, NSObject observable, string keyPath)
+        {
+            var v = observable.GetKeyPath(keyPath);
+            if (binding == "value")
+                StringValue = v == null ? string.Empty : Convert.ToString(v, System.Globalization.CultureInfo.CurrentCulture);
+            else if (binding == "enabled")
+                Enabled = v is bool ? (bool)v : v != null && Convert.ToBoolean(v.ToString());
+            else if (binding == "hidden")
+                Hidden = v is bool ? (bool)v : v != null && Convert.ToBoolean(v.ToString());
+            else
+                base.BindingChanged(binding, observable, keyPath);
+        }
+
         public virtual void PerformClick(NSObject sender)
         {
             if (!Enabled || Hidden)

@@ -171,7 +171,7 @@ namespace MonoMac.Foundation
             return new NSWrapped(value);
         }
 
-        internal object GetKey(string key)
+        internal virtual object GetKey(string key)
         {
             var p = FindProperty(GetType(), key);
             if (p != null && p.CanRead)
@@ -200,13 +200,27 @@ namespace MonoMac.Foundation
             return o;
         }
 
-        internal void SetKey(string key, object value)
+        /// <summary>Sets the value at a key path and tells the observers of the last object.</summary>
+        internal void SetKeyPath(string keyPath, object value)
+        {
+            var dot = keyPath.LastIndexOf('.');
+            var target = dot < 0 ? this : GetKeyPath(keyPath.Substring(0, dot)) as NSObject;
+            if (target == null)
+                return;
+            var key = keyPath.Substring(dot + 1);
+            target.SetKey(key, value);
+            target.DidChangeValue(key);
+        }
+
+        internal virtual void SetKey(string key, object value)
         {
             var p = FindProperty(GetType(), key, true);
             if (p != null)
             {
                 var old = p.CanRead ? p.GetValue(this, null) : null;
-                var v = ToType(value, p.PropertyType);
+                object v;
+                try { v = ToType(value, p.PropertyType); }
+                catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) { return; }
                 if (!Equals(old, v))
                     p.SetValue(this, v, null);
             }
@@ -605,6 +619,32 @@ namespace MonoMac.Foundation
             var doc = new XDocument(new XElement("defaults", _Values.Select(kv => new XElement("entry", new XAttribute("key", kv.Key), kv.Value))));
             doc.Save(_Path);
             return true;
+        }
+    }
+
+    /// <summary>The user defaults seen through bindings ("values.Key").</summary>
+    public class NSUserDefaultsController : NSObject
+    {
+        public NSUserDefaultsController() { }
+        public NSUserDefaultsController(NSCoder coder) : base(coder) { }
+
+        public NSObject Values { get { return new DefaultsValues(); } }
+
+        class DefaultsValues : NSObject
+        {
+            internal override object GetKey(string key)
+            {
+                var v = NSUserDefaults.StandardUserDefaults.StringForKey(key);
+                return v == "1" || v == "0" ? (object)(v == "1") : v;
+            }
+
+            internal override void SetKey(string key, object value)
+            {
+                if (value is bool)
+                    NSUserDefaults.StandardUserDefaults.SetBool((bool)value, key);
+                else
+                    NSUserDefaults.StandardUserDefaults.SetString(value == null ? null : value.ToString(), key);
+            }
         }
     }
 

@@ -28,7 +28,7 @@ namespace MonoMac.AppKit
             { "progressIndicator", typeof(NSProgressIndicator) }, { "comboBox", typeof(NSComboBox) },
             { "popUpButton", typeof(NSPopUpButton) }, { "menu", typeof(NSMenu) }, { "menuItem", typeof(NSMenuItem) },
             { "webView", typeof(MonoMac.WebKit.WebView) }, { "customObject", typeof(NSObject) },
-            { "collectionViewItem", typeof(NSCollectionViewItem) }, { "viewController", typeof(NSViewController) }
+            { "collectionViewItem", typeof(NSCollectionViewItem) }, { "userDefaultsController", typeof(NSUserDefaultsController) }, { "viewController", typeof(NSViewController) }
         };
 
         static readonly HashSet<string> _Skipped = new HashSet<string> { "connections", "outlet", "action", "binding", "rect", "size", "point" };

@@ -403,6 +403,12 @@ namespace MonoMac.AppKit
                 NSConsole.WriteLine("[menu] " + Title + " is disabled");
                 return;
             }
+            KeyValuePair<NSObject, string> value;
+            if (Bindings.TryGetValue("value", out value))
+            {
+                State = State == NSCellStateValue.On ? NSCellStateValue.Off : NSCellStateValue.On;
+                value.Key.SetKeyPath(value.Value, State == NSCellStateValue.On);
+            }
             var h = Activated;
             if (h != null)
                 h(this, EventArgs.Empty);
@@ -417,6 +423,8 @@ namespace MonoMac.AppKit
                 Enabled = v is bool ? (bool)v : v != null && Convert.ToBoolean(v.ToString());
             else if (binding == "hidden")
                 Hidden = v is bool ? (bool)v : v != null && Convert.ToBoolean(v.ToString());
+            else if (binding == "value")
+                State = (v is bool ? (bool)v : v != null && (v.ToString() == "1" || string.Equals(v.ToString(), "true", StringComparison.OrdinalIgnoreCase))) ? NSCellStateValue.On : NSCellStateValue.Off;
             else
                 base.BindingChanged(binding, observable, keyPath);
         }
