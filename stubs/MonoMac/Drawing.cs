@@ -179,7 +179,7 @@ namespace MonoMac.AppKit
             text.AppendLine(View.GetType().Name);
             foreach (var table in new[] { View }.Concat(View.Descendants()).OfType<NSTableView>())
             {
-                var columns = table.TableColumns().Where(c => !c.Hidden).ToArray();
+                var columns = table.TableColumns().Where(c => !c.Hidden && !(c.DataCell is NSImageCell)).ToArray();
                 text.AppendLine(string.Join("\t", columns.Select(c => c.HeaderCell.Title ?? c.Identifier)));
                 for (int row = 0; row < table.RowCount; row++)
                     text.AppendLine(string.Join("\t", columns.Select(c => Convert.ToString(table.ValueOf(c, row)))));

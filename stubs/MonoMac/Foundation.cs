@@ -217,12 +217,10 @@ namespace MonoMac.Foundation
             var p = FindProperty(GetType(), key, true);
             if (p != null)
             {
-                var old = p.CanRead ? p.GetValue(this, null) : null;
                 object v;
                 try { v = ToType(value, p.PropertyType); }
                 catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) { return; }
-                if (!Equals(old, v))
-                    p.SetValue(this, v, null);
+                p.SetValue(this, v, null);
             }
             else
             {
