@@ -185,9 +185,12 @@ namespace MonoMac.AppKit
             if (NSRunLoopQueue.MainThread != Thread.CurrentThread)
                 NSRunLoopQueue.BecomeMainThread();
             var app = SharedApplication;
+            app._Terminated = false;
+            app.MainMenu = null;
+            app.Windows.Clear();
+            NibLoader.Clear();
             var type = FindRegistered("AppDelegate");
-            if (type != null && app.Delegate == null)
-                app.Delegate = (NSApplicationDelegate)Activator.CreateInstance(type, true);
+            app.Delegate = type == null ? null : (NSApplicationDelegate)Activator.CreateInstance(type, true);
             NibLoader.Load("MainMenu", app);
             NSConsole.StartReader();
             if (app.Delegate != null)
@@ -490,7 +493,11 @@ namespace MonoMac.AppKit
             return menu == null ? null : menu.AllItems().FirstOrDefault(i => i.Action != null && i.Action.Name == selector);
         }
 
-        /// <summary>Does one user action (see the README of the stand-in for the commands).</summary>
+        /// <summary>Does one user action:
+        /// type OUTLET TEXT | click OUTLET | doubleclick OUTLET | rightclick OUTLET [ITEM TITLE] | menu SELECTOR-OR-OUTLET |
+        /// state OUTLET on|off | select OUTLET I[,J...] | cell OUTLET ROW COLUMN-ID | drag OUTLET ROWS TARGET-OUTLET |
+        /// show OUTLET | alert N | open PATH[|PATH...] | close [WINDOW-OUTLET] | sleep MS | quit.
+        /// OUTLET may be "Name:i" for item i of a collection view or tab view.</summary>
         public static void Do(string line)
         {
             line = line.Trim();
@@ -551,6 +558,8 @@ namespace MonoMac.AppKit
                             ((NSControl)control).StringValue = arg;
                         return;
                     case "click":
+                        if (control is NSControl && (!((NSControl)control).Enabled || ((NSView)control).IsHiddenOrHasHiddenAncestor))
+                            WriteLine("[click] " + name + " is " + (((NSView)control).IsHiddenOrHasHiddenAncestor ? "hidden" : "disabled"));
                         if (control is NSMenuItem)
                             ((NSMenuItem)control).PerformClick();
                         else

@@ -36,6 +36,8 @@ namespace MonoMac.AppKit
         /// <summary>The owners of loaded nibs, oldest first.</summary>
         public static IEnumerable<NSObject> Owners { get { return _Owners.ToArray(); } }
 
+        internal static void Clear() { _Owners.Clear(); }
+
         internal static string FindNib(string name)
         {
             var dir = AppDomain.CurrentDomain.BaseDirectory;

@@ -591,6 +591,7 @@ namespace MonoMac.AppKit
             if (will != null)
                 will(this, new NSTabViewItemEventArgs(item));
             Selected = item;
+            NSConsole.WriteLine("[tab] " + item.Label);
             foreach (var i in _Items)
                 if (i.View != null)
                     i.View.Hidden = i != item;
