@@ -128,8 +128,6 @@ namespace MonoMac.AppKit
 
     #endregion
 
-    public enum NSApplicationTerminateReply { Cancel, Now, Later }
-
     public class NSApplicationDelegate : NSObject
     {
         public virtual void FinishedLaunching(NSObject notification) { }
@@ -150,8 +148,6 @@ namespace MonoMac.AppKit
         public NSMenu MainMenu { get; set; }
 
         public NSWindow MainWindow { get { return Windows.LastOrDefault(w => w.IsVisible); } }
-
-        public NSWindow KeyWindow { get { return MainWindow; } }
 
         public bool IsTerminated { get { return _Terminated; } }
 
@@ -246,34 +242,6 @@ namespace MonoMac.AppKit
                     return true;
             return false;
         }
-
-        public void BeginSheet(NSWindow sheet, NSWindow docWindow)
-        {
-            sheet.MakeKeyAndOrderFront(this);
-        }
-
-        public void EndSheet(NSWindow sheet)
-        {
-            sheet.OrderOut(this);
-        }
-
-        public int RunModalForWindow(NSWindow window)
-        {
-            window.MakeKeyAndOrderFront(this);
-            _ModalStopped = false;
-            while (!_ModalStopped && !_Terminated && window.IsVisible)
-                NSRunLoopQueue.RunOnce(TimeSpan.FromMilliseconds(100));
-            return _ModalCode;
-        }
-
-        bool _ModalStopped;
-        int _ModalCode;
-
-        public void StopModal() { StopModalWithCode(0); }
-
-        public void StopModalWithCode(int code) { _ModalCode = code; _ModalStopped = true; }
-
-        public void ActivateIgnoringOtherApps(bool flag) { }
     }
 
     #region Alerts and panels
@@ -289,7 +257,6 @@ namespace MonoMac.AppKit
         public string MessageText { get; set; }
         public string InformativeText { get; set; }
         public NSAlertStyle AlertStyle { get; set; }
-        public NSImage Icon { get; set; }
 
         public NSButton AddButton(string title)
         {
@@ -313,13 +280,10 @@ namespace MonoMac.AppKit
 
         public string Prompt { get; set; }
         public string Message { get; set; }
-        public string NameFieldStringValue { get; set; }
         public string[] AllowedFileTypes { get; set; }
         public bool CanCreateDirectories { get; set; }
 
         public NSUrl Url { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(_Paths[0]); } }
-
-        public string Filename { get { return _Paths.FirstOrDefault(); } }
 
         public NSUrl DirectoryUrl { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(Directory.Exists(_Paths[0]) ? _Paths[0] : Path.GetDirectoryName(_Paths[0])); } }
 
@@ -341,8 +305,6 @@ namespace MonoMac.AppKit
         public bool CanChooseFiles { get; set; }
         public bool AllowsMultipleSelection { get; set; }
         public NSUrl[] Urls { get { return _Paths.Select(NSUrl.FromFilename).ToArray(); } }
-        public string[] Filenames { get { return _Paths.ToArray(); } }
-        public static NSOpenPanel OpenPanel { get { return new NSOpenPanel(); } }
     }
 
     #endregion
@@ -352,24 +314,6 @@ namespace MonoMac.AppKit
         public static NSScreen MainScreen { get { return new NSScreen(); } }
         public RectangleF Frame { get { return new RectangleF(0, 0, 1440, 900); } }
         public RectangleF VisibleFrame { get { return new RectangleF(0, 0, 1440, 878); } }
-    }
-
-    public class NSWorkspace : NSObject
-    {
-        static NSWorkspace _Shared;
-        public static NSWorkspace SharedWorkspace { get { return _Shared ?? (_Shared = new NSWorkspace()); } }
-
-        public bool OpenUrl(NSUrl url)
-        {
-            NSConsole.WriteLine("[openurl] " + url.AbsoluteString);
-            return true;
-        }
-
-        public bool OpenFile(string path)
-        {
-            NSConsole.WriteLine("[openfile] " + path);
-            return File.Exists(path) || Directory.Exists(path);
-        }
     }
 
     #region Console user
@@ -652,8 +596,6 @@ namespace MonoMac.AppKit
                 ((NSArrayController)control).SetSelectionIndexes(indexes);
             else if (control is NSTabView)
                 ((NSTabView)control).SelectAt((int)indexes.FirstIndex);
-            else if (control is NSPopUpButton)
-                ((NSPopUpButton)control).SelectItem((int)indexes.FirstIndex);
             else if (control is NSComboBox)
                 ((NSComboBox)control).SelectItem((int)indexes.FirstIndex);
             else

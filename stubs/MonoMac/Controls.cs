@@ -27,16 +27,6 @@ namespace MonoMac.AppKit
 
     public enum NSLevelIndicatorStyle { Relevancy = 0, ContinuousCapacity = 1, DiscreteCapacity = 2, RatingLevel = 3 }
 
-    public enum NSBorderType { NoBorder = 0, LineBorder = 1, BezelBorder = 2, GrooveBorder = 3 }
-
-    public enum NSBoxType { Primary = 0, Secondary = 1, Separator = 2, OldStyle = 3, Custom = 4 }
-
-    public enum NSTitlePosition { NoTitle = 0, AboveTop = 1, AtTop = 2, BelowTop = 3, AboveBottom = 4, AtBottom = 5, BelowBottom = 6 }
-
-    public enum NSImageScaling { ProportionallyDown = 0, AxesIndependently = 1, None = 2, ProportionallyUpOrDown = 3 }
-
-    public enum NSProgressIndicatorStyle { Bar = 0, Spinning = 1 }
-
     [Flags]
     public enum NSDragOperation : uint { None = 0, Copy = 1, Link = 2, Generic = 4, Private = 8, Move = 16, Delete = 32, AllObsolete = 15, All = uint.MaxValue }
 
@@ -49,16 +39,12 @@ namespace MonoMac.AppKit
         public NSResponder(NSCoder coder) : base(coder) { }
         public NSResponder(NSObjectFlag t) : base(t) { }
 
-        public NSResponder NextResponder { get; set; }
         public NSMenu Menu { get; set; }
 
         public virtual bool BecomeFirstResponder() { return true; }
-        public virtual bool ResignFirstResponder() { return true; }
         public virtual void MouseDown(NSEvent theEvent) { }
-        public virtual void MouseUp(NSEvent theEvent) { }
         public virtual void MouseEntered(NSEvent theEvent) { }
         public virtual void MouseExited(NSEvent theEvent) { }
-        public virtual void KeyDown(NSEvent theEvent) { }
     }
 
     public partial class NSView : NSResponder
@@ -82,8 +68,6 @@ namespace MonoMac.AppKit
         #endregion
 
         public virtual RectangleF Frame { get { return _Frame; } set { _Frame = value; } }
-        public virtual RectangleF Bounds { get { return new RectangleF(PointF.Empty, _Frame.Size); } set { } }
-        public PointF FrameOrigin { get { return _Frame.Location; } set { _Frame.Location = value; } }
         public SizeF FrameSize { get { return _Frame.Size; } set { _Frame.Size = value; } }
         float _FrameCenterRotation;
         bool _Animating;
@@ -108,18 +92,14 @@ namespace MonoMac.AppKit
         public NSView Superview { get; private set; }
         internal NSWindow _Window;
         public NSWindow Window { get { return _Window ?? (Superview == null ? null : Superview.Window); } }
-        public bool NeedsDisplay { get; set; }
         public NSViewResizingMask AutoresizingMask { get; set; }
         public bool AutoresizesSubviews { get; set; }
-        public bool WantsLayer { get; set; }
-        public virtual CALayer Layer { get; set; }
         public string ToolTip { get; set; }
         public virtual int Tag { get; set; }
         public NSFocusRingType FocusRingType { get; set; }
         public NSDictionary Animations { get; set; }
         public NSView Animator { get { _Animating = true; return this; } }
         public float AlphaValue { get; set; }
-        public virtual bool IsFlipped { get { return false; } }
         string[] _DragTypes = new string[0];
         public string[] RegisteredDragTypes() { return _DragTypes; }
 
@@ -143,33 +123,12 @@ namespace MonoMac.AppKit
             Superview = null;
         }
 
-        public void ReplaceSubviewWith(NSView oldView, NSView newView)
-        {
-            var i = _Subviews.IndexOf(oldView);
-            AddSubview(newView);
-            if (i >= 0)
-            {
-                oldView.RemoveFromSuperview();
-                _Subviews.Remove(newView);
-                _Subviews.Insert(i, newView);
-            }
-        }
-
         public void SetFrameSize(SizeF size) { FrameSize = size; }
-        public void SetFrameOrigin(PointF origin) { FrameOrigin = origin; }
-        public void SetNeedsDisplayInRect(RectangleF rect) { NeedsDisplay = true; }
-        public void Display() { }
         public virtual void DrawRect(RectangleF dirtyRect) { }
         public int AddTrackingRect(RectangleF rect, NSObject owner, IntPtr data, bool assumeInside) { return 1; }
-        public void RemoveTrackingRect(int tag) { }
         public void RegisterForDraggedTypes(string[] newTypes) { _DragTypes = newTypes; }
-        public void UnregisterDraggedTypes() { _DragTypes = new string[0]; }
-        public PointF ConvertPointFromView(PointF aPoint, NSView aView) { return aPoint; }
-        public PointF ConvertPointToView(PointF aPoint, NSView aView) { return aPoint; }
-        public RectangleF ConvertRectToView(RectangleF aRect, NSView aView) { return aRect; }
         public virtual void DragImage(NSImage anImage, PointF viewLocation, SizeF initialOffset, NSEvent theEvent, NSPasteboard pboard, NSObject sourceObj, bool slideFlag) { }
         public virtual NSDragOperation DraggingEntered(NSDraggingInfo sender) { return NSDragOperation.None; }
-        public virtual void DraggingExited(NSDraggingInfo sender) { }
         public virtual bool PrepareForDragOperation(NSDraggingInfo sender) { return true; }
         public virtual bool PerformDragOperation(NSDraggingInfo sender) { return false; }
 
@@ -205,29 +164,13 @@ namespace MonoMac.AppKit
         public bool Editable { get; set; }
         public bool Selectable { get; set; }
         public bool Bordered { get; set; }
-        public bool Bezeled { get; set; }
-        public bool Highlighted { get; set; }
-        public bool Wraps { get; set; }
-        public bool Scrollable { get; set; }
-        public bool TruncatesLastVisibleLine { get; set; }
-        public NSLineBreakMode LineBreakMode { get; set; }
         public NSTextAlignment Alignment { get; set; }
-        public NSFont Font { get; set; }
-        public NSObject ObjectValue { get; set; }
-        public NSView ControlView { get; set; }
         public NSObject RepresentedObject { get; set; }
         public NSObject Target { get; set; }
         public Selector Action { get; set; }
-        public NSBackgroundStyle BackgroundStyle { get; set; }
         public float DoubleValue { get; set; }
         public NSFocusRingType FocusRingType { get; set; }
-        public virtual void DrawWithFrame(RectangleF cellFrame, NSView inView) { }
-        public virtual void DrawInteriorWithFrame(RectangleF cellFrame, NSView inView) { }
     }
-
-    public enum NSLineBreakMode { ByWordWrapping = 0, CharWrapping = 1, Clipping = 2, TruncatingHead = 3, TruncatingTail = 4, TruncatingMiddle = 5 }
-
-    public enum NSBackgroundStyle { Light = 0, Dark = 1, Raised = 2, Lowered = 3 }
 
     public class NSActionCell : NSCell
     {
@@ -255,9 +198,7 @@ namespace MonoMac.AppKit
         public NSTextFieldCell(IntPtr handle) : base(handle) { }
         public NSTextFieldCell(NSCoder coder) : base(coder) { }
         public NSTextFieldCell(string aString) : base() { StringValue = aString; }
-        public NSColor TextColor { get; set; }
         public NSColor BackgroundColor { get; set; }
-        public bool DrawsBackground { get; set; }
         public string PlaceholderString { get; set; }
     }
 
@@ -266,11 +207,7 @@ namespace MonoMac.AppKit
         public NSImageCell() { }
         public NSImageCell(IntPtr handle) : base(handle) { }
         public NSImageCell(NSCoder coder) : base(coder) { }
-        public NSImageScaling ImageScaling { get; set; }
-        public NSImageFrameStyle ImageFrameStyle { get; set; }
     }
-
-    public enum NSImageFrameStyle { None = 0, Photo = 1, GrayBezel = 2, Groove = 3, Button = 4 }
 
     public class NSLevelIndicatorCell : NSActionCell
     {
@@ -279,8 +216,6 @@ namespace MonoMac.AppKit
         public NSLevelIndicatorStyle LevelIndicatorStyle { get; set; }
         public double MinValue { get; set; }
         public double MaxValue { get; set; }
-        public double WarningValue { get; set; }
-        public double CriticalValue { get; set; }
     }
 
     #endregion
@@ -291,7 +226,6 @@ namespace MonoMac.AppKit
     {
         string _StringValue = string.Empty;
         bool _Enabled = true;
-        NSCell _Cell;
 
         public NSControl() { }
         public NSControl(IntPtr handle) : base(handle) { }
@@ -303,21 +237,11 @@ namespace MonoMac.AppKit
         public event EventHandler Activated;
 
         public virtual string StringValue { get { return _StringValue; } set { value = value ?? string.Empty; if (_StringValue == value) return; _StringValue = value; DidChangeValue("stringValue"); } }
-        public virtual int IntValue { get { int i; return int.TryParse(StringValue, out i) ? i : (int)DoubleValue; } set { StringValue = value.ToString(); } }
         public virtual double DoubleValue { get { double d; return double.TryParse(StringValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : 0; } set { StringValue = value.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
-        public virtual float FloatValue { get { return (float)DoubleValue; } set { DoubleValue = value; } }
-        public virtual NSObject ObjectValue { get { return new NSString(StringValue); } set { StringValue = value == null ? string.Empty : value.ToString(); } }
-        public virtual NSAttributedString AttributedStringValue { get { return new NSAttributedString(StringValue); } set { StringValue = value == null ? string.Empty : value.Value; } }
         public virtual bool Enabled { get { return _Enabled; } set { if (_Enabled == value) return; _Enabled = value; DidChangeValue("enabled"); } }
-        public virtual NSCell Cell { get { return _Cell ?? (_Cell = CreateCell()); } set { _Cell = value; } }
         public NSObject Target { get; set; }
         public Selector Action { get; set; }
         public NSTextAlignment Alignment { get; set; }
-        public NSFont Font { get; set; }
-        public bool Continuous { get; set; }
-        public bool IgnoresMultiClick { get; set; }
-
-        protected virtual NSCell CreateCell() { return new NSActionCell(); }
 
         protected internal override void BindingChanged(string binding, NSObject observable, string keyPath)
         {
@@ -353,8 +277,6 @@ namespace MonoMac.AppKit
         {
             return NSApplication.SharedApplication.SendAction(theAction, theTarget, this);
         }
-
-        public void SizeToFit() { }
     }
 
     public class NSButton : NSControl
@@ -368,21 +290,14 @@ namespace MonoMac.AppKit
         public NSButton(RectangleF frameRect) : base(frameRect) { }
 
         public string Title { get { return StringValue; } set { StringValue = value; } }
-        public string AlternateTitle { get; set; }
         public NSAttributedString AttributedTitle { get { return new NSAttributedString(Title); } set { Title = value == null ? string.Empty : value.Value; } }
         public NSImage Image { get; set; }
         public NSImage AlternateImage { get; set; }
-        public NSCellPosition ImagePosition { get; set; }
         public NSBezelStyle BezelStyle { get; set; }
         public bool Bordered { get; set; }
-        public bool Transparent { get; set; }
-        public bool AllowsMixedState { get; set; }
         public string KeyEquivalent { get; set; }
         public NSButtonType ButtonType { get; private set; }
         public NSCellStateValue State { get { return _State; } set { if (_State == value) return; _State = value; DidChangeValue("state"); } }
-        public override int IntValue { get { return (int)State; } set { State = (NSCellStateValue)value; } }
-
-        protected override NSCell CreateCell() { return new NSButtonCell(); }
 
         public void SetButtonType(NSButtonType aType) { ButtonType = aType; }
 
@@ -395,8 +310,6 @@ namespace MonoMac.AppKit
             SendActivated();
         }
     }
-
-    public enum NSCellPosition { NoImage = 0, ImageOnly = 1, ImageLeft = 2, ImageRight = 3, ImageBelow = 4, ImageAbove = 5, ImageOverlaps = 6 }
 
     public class NSTextField : NSControl
     {
@@ -413,15 +326,10 @@ namespace MonoMac.AppKit
         public bool Editable { get; set; } = true;
         public bool Selectable { get; set; } = true;
         public bool Bordered { get; set; }
-        public bool Bezeled { get; set; }
-        public bool DrawsBackground { get; set; }
         public NSColor BackgroundColor { get; set; }
-        public NSColor TextColor { get; set; }
         public string PlaceholderString { get; set; }
         public bool AllowsEditingTextAttributes { get; set; }
         public NSObject Delegate { get; set; }
-
-        protected override NSCell CreateCell() { return new NSTextFieldCell(); }
 
         public virtual void DidBeginEditing(NSNotification notification)
         {
@@ -443,8 +351,6 @@ namespace MonoMac.AppKit
             if (h != null)
                 h(this, EventArgs.Empty);
         }
-
-        public void SelectText(NSObject sender) { NSConsole.Editing = this; }
 
         /// <summary>The user typed text: the value changes and the field is being edited.</summary>
         internal void Typed(string text)
@@ -486,8 +392,6 @@ namespace MonoMac.AppKit
         public NSSearchField(IntPtr handle) : base(handle) { }
         public NSSearchField(NSCoder coder) : base(coder) { }
         public NSSearchField(RectangleF frameRect) : base(frameRect) { }
-        public string[] RecentSearches { get; set; }
-        public bool SendsWholeSearchString { get; set; }
     }
 
     public class NSComboBox : NSTextField
@@ -503,18 +407,12 @@ namespace MonoMac.AppKit
         public event EventHandler SelectionChanged;
 
         public bool Completes { get; set; }
-        public bool UsesDataSource { get; set; }
-        public int VisibleItems { get; set; }
         public int Count { get { return _Items.Count; } }
-        public int SelectedIndex { get { return _Selected; } }
         public NSObject SelectedValue { get { return _Selected < 0 || _Selected >= _Items.Count ? null : _Items[_Selected]; } }
-        public NSObject[] Values { get { return _Items.ToArray(); } }
 
         public void Add(params NSObject[] values) { _Items.AddRange(values); }
         public void Select(NSObject value) { SelectItem(value); }
         public void RemoveAll() { _Items.Clear(); _Selected = -1; }
-        public void RemoveAt(int index) { _Items.RemoveAt(index); }
-        public NSObject GetItemObject(int index) { return _Items[index]; }
         public int IndexOf(NSObject value) { return _Items.FindIndex(i => Equals(i.ToString(), value.ToString())); }
 
         public void SelectItem(int index)
@@ -527,29 +425,6 @@ namespace MonoMac.AppKit
         }
 
         public void SelectItem(NSObject value) { SelectItem(IndexOf(value)); }
-        public void DeselectItem(int index) { if (_Selected == index) _Selected = -1; }
-    }
-
-    public class NSPopUpButton : NSButton
-    {
-        readonly NSMenu _Menu = new NSMenu();
-        int _Selected = -1;
-
-        public NSPopUpButton() { }
-        public NSPopUpButton(IntPtr handle) : base(handle) { }
-        public NSPopUpButton(NSCoder coder) : base(coder) { }
-        public NSPopUpButton(RectangleF frameRect, bool pullsDown) : base(frameRect) { }
-
-        public NSMenuItem[] Items() { return _Menu.ItemArray(); }
-        public int ItemCount { get { return _Menu.Count; } }
-        public int IndexOfSelectedItem { get { return _Selected; } }
-        public NSMenuItem SelectedItem { get { return _Selected < 0 || _Selected >= _Menu.Count ? null : _Menu.ItemAt(_Selected); } }
-        public string TitleOfSelectedItem { get { var i = SelectedItem; return i == null ? null : i.Title; } }
-        public void AddItem(string title) { _Menu.AddItem(new NSMenuItem(title)); if (_Selected < 0) SelectItem(0); }
-        public void AddItems(string[] titles) { foreach (var t in titles) AddItem(t); }
-        public void RemoveAllItems() { _Menu.RemoveAllItems(); _Selected = -1; }
-        public void SelectItem(int index) { _Selected = index; Title = TitleOfSelectedItem ?? string.Empty; }
-        public void SelectItemWithTitle(string title) { SelectItem(Array.FindIndex(_Menu.ItemArray(), i => i.Title == title)); }
     }
 
     public class NSSlider : NSControl
@@ -571,14 +446,9 @@ namespace MonoMac.AppKit
         public double DoubleValue { get; set; }
         public double MinValue { get; set; }
         public double MaxValue { get; set; }
-        public bool Indeterminate { get; set; }
         public bool IsAnimating { get; private set; }
-        public bool UsesThreadedAnimation { get; set; }
-        public bool IsDisplayedWhenStopped { get; set; }
-        public NSProgressIndicatorStyle Style { get; set; }
         public void StartAnimation(NSObject sender) { IsAnimating = true; }
         public void StopAnimation(NSObject sender) { IsAnimating = false; }
-        public void IncrementBy(double delta) { DoubleValue += delta; }
     }
 
     public class NSImageView : NSControl
@@ -589,15 +459,8 @@ namespace MonoMac.AppKit
         public NSImageView(NSObjectFlag t) : base(t) { }
         public NSImageView(RectangleF frameRect) : base(frameRect) { }
         public NSImage Image { get; set; }
-        public NSImageScaling ImageScaling { get; set; }
-        public NSImageFrameStyle ImageFrameStyle { get; set; }
-        public NSImageAlignment ImageAlignment { get; set; }
         public bool Editable { get; set; }
-        public bool Animates { get; set; }
-        protected override NSCell CreateCell() { return new NSImageCell(); }
     }
-
-    public enum NSImageAlignment { Center = 0, Top = 1, TopLeft = 2, TopRight = 3, Left = 4, Bottom = 5, BottomLeft = 6, BottomRight = 7, Right = 8 }
 
     public class NSBox : NSView
     {
@@ -607,14 +470,6 @@ namespace MonoMac.AppKit
         public NSBox(NSObjectFlag t) : base(t) { }
         public NSBox(RectangleF frameRect) : base(frameRect) { }
         public string Title { get; set; }
-        public NSBoxType BoxType { get; set; }
-        public NSBorderType BorderType { get; set; }
-        public NSTitlePosition TitlePosition { get; set; }
-        public NSColor FillColor { get; set; }
-        public NSColor BorderColor { get; set; }
-        public float BorderWidth { get; set; }
-        public float CornerRadius { get; set; }
-        public bool Transparent { get; set; }
 
         /// <summary>The box's content view (the subviews of a box live in it).</summary>
         public NSView ContentView
@@ -630,9 +485,7 @@ namespace MonoMac.AppKit
         public NSClipView(IntPtr handle) : base(handle) { }
         public NSClipView(NSCoder coder) : base(coder) { }
         public NSColor BackgroundColor { get; set; }
-        public bool DrawsBackground { get; set; }
         public NSView DocumentView { get { return Subviews.FirstOrDefault(); } set { Subviews = value == null ? new NSView[0] : new[] { value }; } }
-        public void ScrollToPoint(PointF newOrigin) { }
     }
 
     public class NSScrollView : NSView
@@ -645,13 +498,7 @@ namespace MonoMac.AppKit
         public NSScrollView(RectangleF frameRect) : base(frameRect) { AddSubview(_ContentView); }
         public NSView DocumentView { get { return _ContentView.DocumentView; } set { _ContentView.DocumentView = value; } }
         public NSClipView ContentView { get { return _ContentView; } }
-        public bool HasVerticalScroller { get; set; }
-        public bool HasHorizontalScroller { get; set; }
-        public bool AutohidesScrollers { get; set; }
-        public NSBorderType BorderType { get; set; }
-        public bool DrawsBackground { get; set; }
         public NSColor BackgroundColor { get; set; }
-        public SizeF ContentSize { get { return Frame.Size; } }
     }
 
     public class NSSplitView : NSView
@@ -661,10 +508,6 @@ namespace MonoMac.AppKit
         public NSSplitView(NSCoder coder) : base(coder) { }
         public NSSplitView(RectangleF frameRect) : base(frameRect) { }
         public NSSplitViewDelegate Delegate { get; set; }
-        public bool IsVertical { get; set; }
-        public float DividerThickness { get { return 1; } }
-        public void AdjustSubviews() { }
-        public void SetPositionOfDivider(float position, int dividerIndex) { }
     }
 
     public class NSSplitViewDelegate : NSObject
@@ -676,41 +519,19 @@ namespace MonoMac.AppKit
 
     #region Fonts, events, drag and drop
 
-    public class NSFont : NSObject
-    {
-        public NSFont(string name, float size) { FontName = name; PointSize = size; }
-        public string FontName { get; private set; }
-        public float PointSize { get; private set; }
-        public static NSFont FromFontName(string fontName, float fontSize) { return new NSFont(fontName, fontSize); }
-        public static NSFont SystemFontOfSize(float fontSize) { return new NSFont("System", fontSize); }
-        public static NSFont BoldSystemFontOfSize(float fontSize) { return new NSFont("System Bold", fontSize); }
-        public static NSFont LabelFontOfSize(float fontSize) { return new NSFont("System", fontSize); }
-        public static float SystemFontSize { get { return 13; } }
-        public static float SmallSystemFontSize { get { return 11; } }
-    }
-
     public class NSEvent : NSObject
     {
         public NSEvent() { ClickCount = 1; }
         public int ClickCount { get; set; }
         public PointF LocationInWindow { get; set; }
-        public NSEventModifierMask ModifierFlags { get; set; }
         public NSWindow Window { get; set; }
-        public string Characters { get; set; }
-        public ushort KeyCode { get; set; }
         public static PointF CurrentMouseLocation { get { return PointF.Empty; } }
     }
-
-    [Flags]
-    public enum NSEventModifierMask : uint { ShiftKeyMask = 1 << 17, ControlKeyMask = 1 << 18, AlternateKeyMask = 1 << 19, CommandKeyMask = 1 << 20 }
 
     public class NSPasteboard : NSObject
     {
         readonly Dictionary<string, string> _Strings = new Dictionary<string, string>();
         static NSPasteboard _Drag;
-
-        public static NSString NSFilenamesType = new NSString("NSFilenamesPboardType");
-        public static NSString NSStringType = new NSString("NSStringPboardType");
 
         public static NSPasteboard FromName(string name) { return _Drag ?? (_Drag = new NSPasteboard()); }
 
@@ -720,8 +541,6 @@ namespace MonoMac.AppKit
 
         public string GetStringForType(string dataType) { string v; return _Strings.TryGetValue(dataType, out v) ? v : null; }
 
-        public int DeclareTypes(string[] newTypes, NSObject newOwner) { _Strings.Clear(); return 1; }
-
         public void ClearContents() { _Strings.Clear(); }
     }
 
@@ -730,8 +549,6 @@ namespace MonoMac.AppKit
         public NSDraggingInfo(NSPasteboard pasteboard, NSObject source) { DraggingPasteboard = pasteboard; DraggingSource = source; }
         public NSPasteboard DraggingPasteboard { get; private set; }
         public NSObject DraggingSource { get; private set; }
-        public PointF DraggingLocation { get; set; }
-        public NSDragOperation DraggingSourceOperationMask { get { return NSDragOperation.All; } }
     }
 
     #endregion

@@ -24,9 +24,7 @@ namespace MonoMac.AppKit
         public string FileName { get; private set; }
         public string Name { get; set; }
         public SizeF Size { get; set; }
-        public bool Template { get; set; }
 
-        public static NSImage ImageNamed(string name) { return new NSImage(NSBundle.MainBundle.PathForResource(name, null) ?? name) { Name = name }; }
         public static NSImage FromFile(string path) { return File.Exists(path) ? new NSImage(path) : null; }
 
         static SizeF ReadSize(string fileName)
@@ -54,8 +52,6 @@ namespace MonoMac.AppKit
             return SizeF.Empty;
         }
 
-        public void LockFocus() { }
-        public void UnlockFocus() { }
         public void Draw(RectangleF rect, RectangleF fromRect, NSCompositingOperation op, float delta) { }
         public void DrawInRect(RectangleF rect, RectangleF fromRect, NSCompositingOperation op, float delta) { }
         public override string ToString() { return FileName ?? Name ?? "NSImage"; }
@@ -72,18 +68,12 @@ namespace MonoMac.AppKit
         public float AlphaComponent { get; private set; }
 
         public static NSColor FromCalibratedRgba(float red, float green, float blue, float alpha) { return new NSColor(null, red, green, blue, alpha); }
-        public static NSColor FromDeviceRgba(float red, float green, float blue, float alpha) { return new NSColor(null, red, green, blue, alpha); }
         public static NSColor Red { get { return new NSColor("Red", 1, 0, 0, 1); } }
         public static NSColor White { get { return new NSColor("White", 1, 1, 1, 1); } }
-        public static NSColor Black { get { return new NSColor("Black", 0, 0, 0, 1); } }
         public static NSColor Clear { get { return new NSColor("Clear", 0, 0, 0, 0); } }
-        public static NSColor Gray { get { return new NSColor("Gray", 0.5f, 0.5f, 0.5f, 1); } }
         public static NSColor KeyboardFocusIndicator { get { return new NSColor("KeyboardFocusIndicator", 0.23f, 0.6f, 0.99f, 1); } }
-        public static NSColor ControlBackground { get { return new NSColor("ControlBackground", 1, 1, 1, 1); } }
 
         public void Set() { }
-        public void SetFill() { }
-        public void SetStroke() { }
         public override string ToString() { return ColorName ?? string.Format("rgba({0},{1},{2},{3})", RedComponent, GreenComponent, BlueComponent, AlphaComponent); }
         public override bool Equals(object obj) { var c = obj as NSColor; return c != null && c.RedComponent == RedComponent && c.GreenComponent == GreenComponent && c.BlueComponent == BlueComponent && c.AlphaComponent == AlphaComponent; }
         public override int GetHashCode() { return (RedComponent + GreenComponent * 3 + BlueComponent * 7 + AlphaComponent * 11).GetHashCode(); }
@@ -96,46 +86,12 @@ namespace MonoMac.AppKit
         public NSColor[] Colors { get; private set; }
         public float[] Locations { get; private set; }
         public void DrawInRect(RectangleF rect, float angle) { }
-        public void DrawInBezierPath(NSBezierPath path, float angle) { }
-    }
-
-    public class NSBezierPath : NSObject
-    {
-        public NSBezierPath() { }
-        public float LineWidth { get; set; }
-        public static NSBezierPath FromRect(RectangleF rect) { return new NSBezierPath { Bounds = rect }; }
-        public static NSBezierPath FromRoundedRect(RectangleF rect, float xRadius, float yRadius) { return new NSBezierPath { Bounds = rect }; }
-        public static NSBezierPath FromOvalInRect(RectangleF rect) { return new NSBezierPath { Bounds = rect }; }
-        public static void FillRect(RectangleF rect) { }
-        public static void StrokeRect(RectangleF rect) { }
-        public static void StrokeLine(PointF p1, PointF p2) { }
-        public RectangleF Bounds { get; private set; }
-        public void MoveTo(PointF point) { }
-        public void LineTo(PointF point) { }
-        public void ClosePath() { }
-        public void Fill() { }
-        public void Stroke() { }
-        public void AddClip() { }
-        public void AppendPathWithRect(RectangleF rect) { Bounds = RectangleF.Union(Bounds, rect); }
-    }
-
-    public class NSGraphicsContext : NSObject
-    {
-        static NSGraphicsContext _Current;
-        public static NSGraphicsContext CurrentContext { get { return _Current ?? (_Current = new NSGraphicsContext()); } }
-        public CGContext GraphicsPort { get { return new CGContext(); } }
-        public bool ShouldAntialias { get; set; }
-        public void SaveGraphicsState() { }
-        public void RestoreGraphicsState() { }
-        public static void GlobalSaveGraphicsState() { }
-        public static void GlobalRestoreGraphicsState() { }
     }
 
     public class NSAttributedString : NSObject
     {
         public static readonly NSString ForegroundColorAttributeName = new NSString("NSColor");
         public static readonly NSString UnderlineStyleAttributeName = new NSString("NSUnderline");
-        public static readonly NSString FontAttributeName = new NSString("NSFont");
 
         protected readonly List<KeyValuePair<NSRange, KeyValuePair<NSString, NSObject>>> _Attributes = new List<KeyValuePair<NSRange, KeyValuePair<NSString, NSObject>>>();
 
@@ -157,12 +113,8 @@ namespace MonoMac.AppKit
             _Attributes.Add(new KeyValuePair<NSRange, KeyValuePair<NSString, NSObject>>(range, new KeyValuePair<NSString, NSObject>(attributeName, value)));
         }
 
-        public void BeginEditing() { }
         public void EndEditing() { }
-        public void SetAlignment(NSTextAlignment alignment, NSRange range) { }
     }
-
-    public enum NSPrintingOrientation { Portrait = 0, Landscape = 1 }
 
     /// <summary>Printing: what would be printed (the view's class and its table's rows) goes to a text file in the temp folder.</summary>
     public class NSPrintOperation : NSObject
@@ -224,26 +176,10 @@ namespace MonoMac.CoreGraphics
 
         public void Dispose() { }
     }
-
-    public class CGContext : IDisposable
-    {
-        public void SaveState() { }
-        public void RestoreState() { }
-        public void SetFillColor(float red, float green, float blue, float alpha) { }
-        public void FillRect(System.Drawing.RectangleF rect) { }
-        public void Dispose() { }
-    }
 }
 
 namespace MonoMac.CoreAnimation
 {
-    public class CALayer : NSObject
-    {
-        public float CornerRadius { get; set; }
-        public float BorderWidth { get; set; }
-        public bool MasksToBounds { get; set; }
-    }
-
     public class CAMediaTimingFunction : NSObject
     {
         public CAMediaTimingFunction(float c1x, float c1y, float c2x, float c2y) { }
@@ -259,7 +195,6 @@ namespace MonoMac.CoreAnimation
     {
         public double Duration { get; set; }
         public CAMediaTimingFunction TimingFunction { get; set; }
-        public bool RemovedOnCompletion { get; set; }
         public event EventHandler AnimationStarted;
         public event EventHandler<CAAnimationStateEventArgs> AnimationStopped;
 
@@ -278,14 +213,8 @@ namespace MonoMac.CoreAnimation
         }
     }
 
-    public class CAPropertyAnimation : CAAnimation
+    public class CABasicAnimation : CAAnimation
     {
-        public string KeyPath { get; set; }
-    }
-
-    public class CABasicAnimation : CAPropertyAnimation
-    {
-        public NSObject From { get; set; }
         public NSObject To { get; set; }
     }
 }
@@ -294,6 +223,5 @@ namespace MonoMac.ObjCRuntime
 {
     public static class Runtime
     {
-        public static void RegisterAssembly(System.Reflection.Assembly a) { }
     }
 }

@@ -80,8 +80,6 @@ namespace MonoMac.Foundation
     {
         #region Fields
 
-        static int _NextHandle;
-        readonly IntPtr _Handle;
         Dictionary<string, List<Observation>> _Observers;
         Dictionary<string, object> _Values;
 
@@ -97,14 +95,12 @@ namespace MonoMac.Foundation
 
         #region Constructors
 
-        public NSObject() { _Handle = new IntPtr(System.Threading.Interlocked.Increment(ref _NextHandle)); }
+        public NSObject() { }
         public NSObject(IntPtr handle) : this() { }
         public NSObject(NSCoder coder) : this() { }
         public NSObject(NSObjectFlag x) : this() { }
 
         #endregion
-
-        public IntPtr Handle { get { return _Handle; } }
 
         public virtual void AwakeFromNib() { }
 
@@ -232,8 +228,6 @@ namespace MonoMac.Foundation
 
         public virtual NSObject ValueForKey(NSString key) { return FromObject(GetKey(key.ToString())); }
 
-        public virtual NSObject ValueForKeyPath(NSString keyPath) { return FromObject(GetKeyPath(keyPath.ToString())); }
-
         public virtual void SetValueForKey(NSObject value, NSString key)
         {
             SetKey(key.ToString(), value);
@@ -272,13 +266,6 @@ namespace MonoMac.Foundation
             Observe(keyPath.ToString(), observer, options, context, null);
         }
 
-        public void RemoveObserver(NSObject observer, NSString keyPath)
-        {
-            List<Observation> list;
-            if (_Observers != null && _Observers.TryGetValue(keyPath.ToString(), out list))
-                list.RemoveAll(o => o.Observer == observer && o.Setter == null);
-        }
-
         public virtual void ObserveValue(NSString keyPath, NSObject ofObject, NSDictionary change, IntPtr context) { }
 
         internal Dictionary<string, KeyValuePair<NSObject, string>> Bindings = new Dictionary<string, KeyValuePair<NSObject, string>>();
@@ -292,11 +279,6 @@ namespace MonoMac.Foundation
             BindingChanged(binding, observable, keyPath);
         }
 
-        public virtual void Unbind(string binding)
-        {
-            Bindings.Remove(binding);
-        }
-
         /// <summary>Pushes a bound value into this object (a binding named like a property sets that property).</summary>
         protected internal virtual void BindingChanged(string binding, NSObject observable, string keyPath)
         {
@@ -306,12 +288,6 @@ namespace MonoMac.Foundation
         }
 
         #endregion
-
-        public virtual void PerformSelector(Selector sel, NSObject obj, double delay)
-        {
-            var target = this;
-            NSTimer.CreateScheduledTimer(delay, delegate { MonoMac.AppKit.NSApplication.SendAction(target, sel.Name, obj); });
-        }
     }
 
     /// <summary>A plain .NET object held where an NSObject is expected.</summary>
@@ -369,17 +345,10 @@ namespace MonoMac.Foundation
         public NSNumber(object value) { Value = value; }
         public object Value { get; private set; }
         public bool BoolValue { get { return Convert.ToBoolean(Value); } }
-        public int IntValue { get { return Convert.ToInt32(Value); } }
-        public long LongValue { get { return Convert.ToInt64(Value); } }
-        public float FloatValue { get { return Convert.ToSingle(Value); } }
         public double DoubleValue { get { return Convert.ToDouble(Value); } }
         public static explicit operator NSNumber(int value) { return new NSNumber(value); }
         public static explicit operator NSNumber(bool value) { return new NSNumber(value); }
         public static explicit operator NSNumber(double value) { return new NSNumber(value); }
-        public static NSNumber FromBoolean(bool value) { return new NSNumber(value); }
-        public static NSNumber FromInt32(int value) { return new NSNumber(value); }
-        public static NSNumber FromDouble(double value) { return new NSNumber(value); }
-        public static NSNumber FromFloat(float value) { return new NSNumber(value); }
         public override string ToString() { return Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is NSNumber && Equals(((NSNumber)obj).Value, Value); }
         public override int GetHashCode() { return Value == null ? 0 : Value.GetHashCode(); }
@@ -390,7 +359,6 @@ namespace MonoMac.Foundation
         public NSData(byte[] bytes) { Bytes = bytes; }
         public byte[] Bytes { get; private set; }
         public uint Length { get { return (uint)Bytes.Length; } }
-        public static NSData FromArray(byte[] bytes) { return new NSData(bytes); }
         public static NSData FromFile(string path) { return File.Exists(path) ? new NSData(File.ReadAllBytes(path)) : null; }
         public override string ToString() { return Encoding.UTF8.GetString(Bytes); }
     }
@@ -416,17 +384,9 @@ namespace MonoMac.Foundation
         public NSArray(IEnumerable<NSObject> items) { _Items.AddRange(items); }
         public uint Count { get { return (uint)_Items.Count; } }
         public NSObject this[int index] { get { return _Items[index]; } }
-        public IntPtr ValueAt(uint index) { return _Items[(int)index].Handle; }
-        public static NSArray FromObjects(params NSObject[] items) { return new NSArray(items); }
-        public static NSArray FromNSObjects(params NSObject[] items) { return new NSArray(items); }
         public static T[] ArrayFromHandle<T>(NSArray array) where T : NSObject { return array._Items.OfType<T>().ToArray(); }
         public IEnumerator<NSObject> GetEnumerator() { return _Items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
-    public class NSMutableArray : NSArray
-    {
-        public void Add(NSObject item) { _Items.Add(item); }
     }
 
     public class NSDictionary : NSObject, IEnumerable<KeyValuePair<NSObject, NSObject>>
@@ -452,8 +412,6 @@ namespace MonoMac.Foundation
 
         public NSObject[] Keys { get { return _Items.Keys.ToArray(); } }
 
-        public NSObject[] Values { get { return _Items.Values.ToArray(); } }
-
         public NSObject this[NSObject key] { get { return ObjectForKey(key); } }
 
         public NSObject this[string key] { get { return ObjectForKey(new NSString(key)); } }
@@ -470,11 +428,6 @@ namespace MonoMac.Foundation
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public class NSMutableDictionary : NSDictionary
-    {
-        public void SetValueForKey(NSObject value, NSString key) { _Items[key] = value; }
-    }
-
     public class NSIndexSet : NSObject, IEnumerable<uint>
     {
         protected readonly SortedSet<uint> _Indexes = new SortedSet<uint>();
@@ -483,10 +436,6 @@ namespace MonoMac.Foundation
         public NSIndexSet(uint index) { _Indexes.Add(index); }
         public NSIndexSet(int index) { _Indexes.Add((uint)index); }
         public NSIndexSet(IEnumerable<uint> indexes) { foreach (var i in indexes) _Indexes.Add(i); }
-
-        public static NSIndexSet FromIndex(int index) { return new NSIndexSet(index); }
-        public static NSIndexSet FromArray(int[] items) { return new NSIndexSet(items.Select(i => (uint)i)); }
-        public static NSIndexSet FromArray(uint[] items) { return new NSIndexSet(items); }
 
         public uint Count { get { return (uint)_Indexes.Count; } }
         public uint FirstIndex { get { return _Indexes.Count == 0 ? uint.MaxValue : _Indexes.Min; } }
@@ -500,16 +449,6 @@ namespace MonoMac.Foundation
 
         public IEnumerator<uint> GetEnumerator() { return _Indexes.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
-    public class NSMutableIndexSet : NSIndexSet
-    {
-        public NSMutableIndexSet() { }
-        public NSMutableIndexSet(IEnumerable<uint> indexes) : base(indexes) { }
-        public void Add(uint index) { _Indexes.Add(index); }
-        public void Add(NSIndexSet other) { foreach (var i in other) _Indexes.Add(i); }
-        public void Remove(uint index) { _Indexes.Remove(index); }
-        public void Clear() { _Indexes.Clear(); }
     }
 
     public class NSSortDescriptor : NSObject
@@ -535,23 +474,7 @@ namespace MonoMac.Foundation
 
         public static NSBundle MainBundle { get { return _MainBundle ?? (_MainBundle = new NSBundle()); } }
 
-        public string BundlePath { get { return AppDomain.CurrentDomain.BaseDirectory; } }
-
         public string ResourcePath { get { return AppDomain.CurrentDomain.BaseDirectory; } }
-
-        public string PathForResource(string name, string ofType)
-        {
-            var file = string.IsNullOrEmpty(ofType) ? name : name + "." + ofType;
-            foreach (var dir in new[] { ResourcePath, Path.Combine(ResourcePath, "Resources") })
-                if (File.Exists(Path.Combine(dir, file)))
-                    return Path.Combine(dir, file);
-            return null;
-        }
-
-        public NSArray LoadNib(string nibName, NSObject owner, NSDictionary options)
-        {
-            return new NSArray(MonoMac.AppKit.NibLoader.Load(nibName, owner));
-        }
     }
 
     public class NSUserDefaults : NSObject
@@ -604,12 +527,10 @@ namespace MonoMac.Foundation
         public bool BoolForKey(string key) { var v = Get(key); return v == "1" || string.Equals(v, "true", StringComparison.OrdinalIgnoreCase) || string.Equals(v, "yes", StringComparison.OrdinalIgnoreCase); }
         public int IntForKey(string key) { return (int)Number(Get(key)); }
         public float FloatForKey(string key) { return (float)Number(Get(key)); }
-        public double DoubleForKey(string key) { return Number(Get(key)); }
         public void SetString(string value, string key) { Set(key, value); }
         public void SetBool(bool value, string key) { Set(key, value ? "1" : "0"); }
         public void SetInt(int value, string key) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
         public void SetFloat(float value, string key) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public void SetDouble(double value, string key) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public void RemoveObject(string key) { Set(key, null); }
 
         public bool Synchronize()
@@ -626,6 +547,7 @@ namespace MonoMac.Foundation
         public NSUserDefaultsController() { }
         public NSUserDefaultsController(NSCoder coder) : base(coder) { }
 
+        /// <summary>Read by bindings through the key path "values.Key".</summary>
         public NSObject Values { get { return new DefaultsValues(); } }
 
         class DefaultsValues : NSObject
@@ -657,8 +579,6 @@ namespace MonoMac.Foundation
                 Stream.CopyTo(ms);
             return new NSData(ms.ToArray());
         }
-
-        public NSData AvailableData() { return ReadDataToEndOfFile(); }
     }
 
     public class NSPipe : NSObject
@@ -718,9 +638,7 @@ namespace MonoMac.Foundation
             return a.Length > 0 && a.IndexOfAny(new[] { ' ', '"', '\t' }) < 0 ? a : "\"" + a.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
-        public void WaitUntilExit() { _Process.WaitForExit(); }
         public bool IsRunning { get { return _Process != null && !_Process.HasExited; } }
-        public int TerminationStatus { get { return _Process.ExitCode; } }
         public void Terminate() { if (IsRunning) _Process.Kill(); }
     }
 

@@ -55,7 +55,6 @@ namespace MonoMac.QTKit
         public string FileName { get; private set; }
         public double DurationSeconds { get; private set; }
         public float Volume { get; set; } = 1;
-        public bool Muted { get; set; }
         public bool IsPlaying { get { return _Started != null && Seconds < DurationSeconds; } }
 
         void Open(string fileName)
@@ -111,8 +110,6 @@ namespace MonoMac.QTKit
             _Started = null;
             NSConsole.WriteLine("[stop] " + Path.GetFileName(FileName));
         }
-
-        public void GotoBeginning() { CurrentTime = new QTTime(0, Scale); }
     }
 
     [Register("QTMovieView")]
@@ -124,8 +121,6 @@ namespace MonoMac.QTKit
         public QTMovieView(RectangleF frameRect) : base(frameRect) { }
 
         public QTMovie Movie { get; set; }
-        public bool ControllerVisible { get; set; }
-        public bool PreservesAspectRatio { get; set; }
 
         public void Play(NSObject sender) { if (Movie != null) Movie.Play(); }
         public void Pause(NSObject sender) { if (Movie != null) Movie.Stop(); }
@@ -138,12 +133,6 @@ namespace MonoMac.WebKit
     {
         public WebFrameEventArgs(WebFrame forFrame) { ForFrame = forFrame; }
         public WebFrame ForFrame { get; private set; }
-    }
-
-    public class WebFrameErrorEventArgs : WebFrameEventArgs
-    {
-        public WebFrameErrorEventArgs(WebFrame forFrame, NSError error) : base(forFrame) { Error = error; }
-        public NSError Error { get; private set; }
     }
 
     public class WebFrame : NSObject
@@ -165,8 +154,6 @@ namespace MonoMac.WebKit
         public WebView(RectangleF frameRect, string frameName, string groupName) : base(frameRect) { MainFrame = new WebFrame(this); }
 
         public event EventHandler<WebFrameEventArgs> ReceivedServerRedirectForProvisionalLoad;
-        public event EventHandler<WebFrameEventArgs> FinishedLoad;
-        public event EventHandler<WebFrameErrorEventArgs> FailedLoadWithError;
 
         public WebFrame MainFrame { get; private set; }
 
@@ -240,9 +227,6 @@ namespace MonoMac.WebKit
                             if (load != _Load)
                                 return;
                             NSConsole.WriteLine("[web] loaded " + _MainFrameUrl);
-                            var h = FinishedLoad;
-                            if (h != null)
-                                h(this, new WebFrameEventArgs(MainFrame));
                         });
                         return;
                     }
@@ -250,13 +234,7 @@ namespace MonoMac.WebKit
             }
             catch (Exception e)
             {
-                NSRunLoopQueue.Invoke(() =>
-                {
-                    NSConsole.WriteLine("[web] failed " + url + ": " + e.GetBaseException().Message);
-                    var h = FailedLoadWithError;
-                    if (h != null)
-                        h(this, new WebFrameErrorEventArgs(MainFrame, new NSError(e.GetBaseException().Message)));
-                });
+                NSConsole.WriteLine("[web] failed " + url + ": " + e.GetBaseException().Message);
             }
         }
     }

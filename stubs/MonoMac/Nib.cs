@@ -24,9 +24,8 @@ namespace MonoMac.AppKit
             { "scrollView", typeof(NSScrollView) }, { "tableView", typeof(NSTableView) },
             { "tableColumn", typeof(NSTableColumn) }, { "splitView", typeof(NSSplitView) }, { "tabView", typeof(NSTabView) },
             { "tabViewItem", typeof(NSTabViewItem) }, { "arrayController", typeof(NSArrayController) },
-            { "collectionView", typeof(NSCollectionView) }, { "slider", typeof(NSSlider) },
-            { "progressIndicator", typeof(NSProgressIndicator) }, { "comboBox", typeof(NSComboBox) },
-            { "popUpButton", typeof(NSPopUpButton) }, { "menu", typeof(NSMenu) }, { "menuItem", typeof(NSMenuItem) },
+            { "collectionView", typeof(NSCollectionView) }, { "slider", typeof(NSSlider) }, { "buttonCell", typeof(NSButtonCell) },
+            { "progressIndicator", typeof(NSProgressIndicator) }, { "comboBox", typeof(NSComboBox) }, { "menu", typeof(NSMenu) }, { "menuItem", typeof(NSMenuItem) },
             { "webView", typeof(MonoMac.WebKit.WebView) }, { "customObject", typeof(NSObject) },
             { "collectionViewItem", typeof(NSCollectionViewItem) }, { "userDefaultsController", typeof(NSUserDefaultsController) }, { "viewController", typeof(NSViewController) }
         };

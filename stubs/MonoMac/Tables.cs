@@ -22,17 +22,8 @@ namespace MonoMac.AppKit
 
     #region Array controller
 
-    public class NSObjectController : NSObject
-    {
-        public NSObjectController() { }
-        public NSObjectController(IntPtr handle) : base(handle) { }
-        public NSObjectController(NSCoder coder) : base(coder) { }
-        public virtual NSObject Content { get; set; }
-        public bool Editable { get; set; }
-    }
-
     /// <summary>Keeps its content, the arranged objects (content in order) and the selection; bound views follow its changes.</summary>
-    public class NSArrayController : NSObjectController
+    public class NSArrayController : NSObject
     {
         readonly List<NSObject> _Objects = new List<NSObject>();
         NSIndexSet _Selection = new NSIndexSet();
@@ -44,11 +35,9 @@ namespace MonoMac.AppKit
         public bool SelectsInsertedObjects { get; set; }
         public bool AvoidsEmptySelection { get; set; }
         public bool PreservesSelection { get; set; }
-        public bool AutomaticallyRearrangesObjects { get; set; }
-        public bool AlwaysUsesMultipleValuesMarker { get; set; }
         public NSSortDescriptor[] SortDescriptors { get; set; }
 
-        public override NSObject Content
+        public NSObject Content
         {
             get { return new NSArray(_Objects); }
             set
@@ -103,11 +92,6 @@ namespace MonoMac.AppKit
             return SetSelectionIndex(index < 0 ? uint.MaxValue : (uint)index);
         }
 
-        public bool SetSelectedObjects(NSObject[] objects)
-        {
-            return SetSelectionIndexes(new NSIndexSet(objects.Select(o => _Objects.IndexOf(o)).Where(i => i >= 0).Select(i => (uint)i)));
-        }
-
         /// <summary>Keeps the same objects selected after a change of the content (the old selection when it still holds).</summary>
         NSIndexSet Kept(NSObject[] selected)
         {
@@ -118,13 +102,6 @@ namespace MonoMac.AppKit
         }
 
         public void AddObject(NSObject obj) { Insert(obj, _Objects.Count); }
-
-        public void AddObjects(NSObject[] objects)
-        {
-            var selected = SelectedObjects;
-            _Objects.AddRange(objects);
-            Changed(SelectsInsertedObjects && objects.Length > 0 ? new NSIndexSet(objects.Select(o => (uint)_Objects.IndexOf(o))) : Kept(selected));
-        }
 
         public void Insert(NSObject obj, int index)
         {
@@ -147,13 +124,7 @@ namespace MonoMac.AppKit
             Changed(kept);
         }
 
-        public void RemoveAt(int index) { RemoveObject(_Objects[index]); }
-
         public void Remove(NSObject sender) { RemoveObjects(SelectedObjects); }
-
-        public void RemoveObjectsAtArrangedObjectIndexes(NSIndexSet indexes) { RemoveObjects(indexes.Select(i => _Objects[(int)i]).ToArray()); }
-
-        public void Rearrange() { Changed(_Selection); }
     }
 
     #endregion
@@ -162,7 +133,7 @@ namespace MonoMac.AppKit
 
     public class NSTableColumn : NSObject
     {
-        public NSTableColumn() { DataCell = new NSTextFieldCell(); HeaderCell = new NSTableHeaderCell(); Width = 100; }
+        public NSTableColumn() { DataCell = new NSTextFieldCell(); HeaderCell = new NSTextFieldCell(); Width = 100; }
         public NSTableColumn(IntPtr handle) : this() { }
         public NSTableColumn(NSCoder coder) : this() { }
         public NSTableColumn(string identifier) : this() { Identifier = identifier; }
@@ -173,10 +144,7 @@ namespace MonoMac.AppKit
         public NSTableColumnResizing ResizingMask { get; set; }
         public bool Editable { get; set; }
         public float Width { get; set; }
-        public float MinWidth { get; set; }
-        public float MaxWidth { get; set; }
         public bool Hidden { get; set; }
-        public string HeaderToolTip { get; set; }
         public NSSortDescriptor SortDescriptorPrototype { get; set; }
         public NSTableView TableView { get; internal set; }
 
@@ -194,10 +162,6 @@ namespace MonoMac.AppKit
         }
     }
 
-    public class NSTableHeaderCell : NSTextFieldCell
-    {
-    }
-
     public class NSTableViewDataSource : NSObject
     {
         public NSTableViewDataSource() { }
@@ -213,7 +177,6 @@ namespace MonoMac.AppKit
         public NSTableViewDelegate() { }
         public NSTableViewDelegate(IntPtr handle) : base(handle) { }
         public virtual void SelectionDidChange(NSNotification notification) { }
-        public virtual void WillDisplayCell(NSTableView tableView, NSObject cell, NSTableColumn tableColumn, int row) { }
     }
 
     /// <summary>Rows come from the "content" binding when bound, else from the data source; the selection follows "selectionIndexes".</summary>
@@ -240,19 +203,12 @@ namespace MonoMac.AppKit
         public bool UsesAlternatingRowBackgroundColors { get; set; }
         public NSTableViewSelectionHighlightStyle SelectionHighlightStyle { get; set; }
         public NSTableViewColumnAutoresizingStyle ColumnAutoresizingStyle { get; set; }
-        public float RowHeight { get; set; }
-        public NSView HeaderView { get; set; }
         public NSColor BackgroundColor { get; set; }
-        public Selector DoubleAction { get; set; }
         public NSSortDescriptor[] SortDescriptors { get; set; }
 
         public NSTableColumn[] TableColumns() { return _Columns.ToArray(); }
 
         public void AddColumn(NSTableColumn tableColumn) { _Columns.Add(tableColumn); tableColumn.TableView = this; }
-
-        public void RemoveColumn(NSTableColumn tableColumn) { _Columns.Remove(tableColumn); }
-
-        public NSTableColumn FindTableColumn(NSString identifier) { return _Columns.FirstOrDefault(c => c.Identifier == identifier.ToString()); }
 
         NSArrayController BoundController(string binding)
         {
@@ -277,13 +233,7 @@ namespace MonoMac.AppKit
         /// <summary>The row of the last click (ClickCell), -1 when none.</summary>
         public int ClickedRow { get; private set; } = -1;
 
-        public int SelectedRow { get { return _Selected.Count == 0 ? -1 : (int)_Selected.FirstIndex; } }
-
         public NSIndexSet SelectedRows { get { return _Selected; } }
-
-        public int SelectedRowCount { get { return (int)_Selected.Count; } }
-
-        public bool IsRowSelected(int row) { return _Selected.Contains(row); }
 
         /// <summary>The value of a cell (the column's binding, else the data source).</summary>
         public object ValueOf(NSTableColumn column, int row)
@@ -313,8 +263,6 @@ namespace MonoMac.AppKit
         }
 
         public void DeselectAll(NSObject sender) { SetSelected(new NSIndexSet()); }
-
-        public void DeselectRow(int row) { SetSelected(new NSIndexSet(_Selected.Where(i => i != row))); }
 
         void SetSelected(NSIndexSet rows)
         {
@@ -417,11 +365,6 @@ namespace MonoMac.AppKit
         public NSCollectionViewItem ItemPrototype { get; set; }
         public bool Selectable { get; set; }
         public bool AllowsMultipleSelection { get; set; }
-        public SizeF MinItemSize { get; set; }
-        public SizeF MaxItemSize { get; set; }
-        public int MaxNumberOfColumns { get; set; }
-        public int MaxNumberOfRows { get; set; }
-        public NSColor[] BackgroundColors { get; set; }
 
         public NSObject[] Content
         {
@@ -512,8 +455,6 @@ namespace MonoMac.AppKit
         public NSTabViewItem Item { get; private set; }
     }
 
-    public delegate bool NSTabViewPredicate(NSTabView tabView, NSTabViewItem item);
-
     public class NSTabViewItem : NSObject
     {
         public NSTabViewItem() { }
@@ -525,10 +466,8 @@ namespace MonoMac.AppKit
         public NSView View { get; set; }
         public string ToolTip { get; set; }
         public NSTabView TabView { get; internal set; }
-        public NSColor Color { get; set; }
 
         public virtual void DrawLabel(bool shouldTruncateLabel, RectangleF labelRect) { }
-        public virtual SizeF SizeOfLabel(bool computeMin) { return new SizeF((Label ?? "").Length * 7, 17); }
     }
 
     public class NSTabView : NSView
@@ -542,12 +481,10 @@ namespace MonoMac.AppKit
 
         public event EventHandler<NSTabViewItemEventArgs> DidSelect;
         public event EventHandler<NSTabViewItemEventArgs> WillSelect;
-        public NSTabViewPredicate ShouldSelectTabViewItem { get; set; }
 
         public NSTabViewItem[] Items { get { return _Items.ToArray(); } }
         public int Count { get { return _Items.Count; } }
         public NSTabViewItem Selected { get; private set; }
-        public bool DrawsBackground { get; set; }
 
         public NSTabViewItem Item(int index) { return _Items[index]; }
         public int IndexOf(NSTabViewItem item) { return _Items.IndexOf(item); }
@@ -585,8 +522,6 @@ namespace MonoMac.AppKit
         {
             if (item == null || item == Selected || !_Items.Contains(item))
                 return;
-            if (ShouldSelectTabViewItem != null && !ShouldSelectTabViewItem(this, item))
-                return;
             var will = WillSelect;
             if (will != null)
                 will(this, new NSTabViewItemEventArgs(item));
@@ -601,8 +536,6 @@ namespace MonoMac.AppKit
         }
 
         public void SelectAt(int index) { if (index >= 0 && index < _Items.Count) Select(_Items[index]); }
-        public void SelectFirst(NSObject sender) { SelectAt(0); }
-        public void SelectLast(NSObject sender) { SelectAt(_Items.Count - 1); }
         public void SelectNext(NSObject sender) { SelectAt(_Items.IndexOf(Selected) + 1); }
         public void SelectPrevious(NSObject sender) { SelectAt(_Items.IndexOf(Selected) - 1); }
     }

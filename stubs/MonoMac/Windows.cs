@@ -10,8 +10,6 @@ namespace MonoMac.AppKit
     [Flags]
     public enum NSWindowStyle : uint { Borderless = 0, Titled = 1, Closable = 2, Miniaturizable = 4, Resizable = 8, Utility = 16, DocModal = 64, NonactivatingPanel = 128, Hud = 8192 }
 
-    public enum NSBackingStore { Retained = 0, Nonretained = 1, Buffered = 2 }
-
     #region Windows
 
     public class NSWindowDelegate : NSObject
@@ -32,13 +30,6 @@ namespace MonoMac.AppKit
         public NSWindow() { ContentView = new NSView(); }
         public NSWindow(IntPtr handle) : base(handle) { ContentView = new NSView(); }
         public NSWindow(NSCoder coder) : base(coder) { ContentView = new NSView(); }
-        public NSWindow(RectangleF contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation)
-        {
-            _Frame = contentRect;
-            StyleMask = aStyle;
-            ContentView = new NSView(new RectangleF(PointF.Empty, contentRect.Size));
-        }
-
         public event EventHandler WillClose;
         public event EventHandler DidResize;
 
@@ -47,15 +38,9 @@ namespace MonoMac.AppKit
         public string Title { get; set; }
         public NSWindowStyle StyleMask { get; set; }
         public bool ReleasedWhenClosed { get; set; }
-        public bool HasShadow { get; set; }
-        public bool IsOpaque { get; set; }
         public NSColor BackgroundColor { get; set; }
         public float AlphaValue { get; set; }
-        public SizeF MinSize { get; set; }
-        public SizeF MaxSize { get; set; }
-        public bool HidesOnDeactivate { get; set; }
         public NSWindow ParentWindow { get; private set; }
-        public bool IsKeyWindow { get { return NSApplication.SharedApplication.KeyWindow == this; } }
 
         public RectangleF Frame { get { return _Frame; } }
 
@@ -122,7 +107,6 @@ namespace MonoMac.AppKit
 
         public void MakeKeyAndOrderFront(NSObject sender) { Show(); }
         public void OrderFront(NSObject sender) { Show(); }
-        public void MakeKeyWindow() { Show(); }
 
         public void OrderOut(NSObject sender)
         {
@@ -133,10 +117,6 @@ namespace MonoMac.AppKit
         {
             childWindow.ParentWindow = this;
         }
-
-        public void RemoveChildWindow(NSWindow childWindow) { childWindow.ParentWindow = null; }
-
-        public bool MakeFirstResponder(NSResponder aResponder) { return true; }
 
         /// <summary>A click on the close button: asks the delegate, then closes.</summary>
         public void PerformClose(NSObject sender)
@@ -166,9 +146,6 @@ namespace MonoMac.AppKit
         public NSPanel() { }
         public NSPanel(IntPtr handle) : base(handle) { }
         public NSPanel(NSCoder coder) : base(coder) { }
-        public NSPanel(RectangleF contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation) : base(contentRect, aStyle, bufferingType, deferCreation) { }
-        public bool FloatingPanel { get; set; }
-        public bool BecomesKeyOnlyIfNeeded { get; set; }
     }
 
     #endregion
@@ -186,8 +163,6 @@ namespace MonoMac.AppKit
         public NSWindowController(NSCoder coder) : base(coder) { }
         public NSWindowController(string windowNibName) { _NibName = windowNibName; }
         public NSWindowController(NSWindow window) { _Window = window; window.WindowController = this; }
-
-        public string WindowNibName { get { return _NibName; } }
 
         /// <summary>The window; the nib is loaded on first access (then WindowDidLoad).</summary>
         public NSWindow Window
@@ -213,12 +188,8 @@ namespace MonoMac.AppKit
             }
         }
 
-        public bool IsWindowLoaded { get { return _Window != null; } }
-
         public virtual void WindowWillLoad() { }
         public virtual void WindowDidLoad() { }
-
-        public void ShowWindow(NSObject sender) { Window.MakeKeyAndOrderFront(sender); }
 
         public void Close() { if (_Window != null) _Window.Close(); }
     }
@@ -235,7 +206,6 @@ namespace MonoMac.AppKit
         public NSViewController(string nibNameOrNull, NSBundle nibBundleOrNull) { _NibName = nibNameOrNull; }
 
         public string NibName { get { return _NibName; } }
-        public NSBundle NibBundle { get { return NSBundle.MainBundle; } }
         public string Title { get; set; }
         public virtual NSObject RepresentedObject { get; set; }
         public bool IsViewLoaded { get { return _View != null; } }
@@ -278,9 +248,7 @@ namespace MonoMac.AppKit
         public NSMenuDelegate() { }
         public NSMenuDelegate(IntPtr handle) : base(handle) { }
         public virtual void MenuWillOpen(NSMenu menu) { }
-        public virtual void MenuDidClose(NSMenu menu) { }
         public virtual void MenuWillHighlightItem(NSMenu menu, NSMenuItem item) { }
-        public virtual void NeedsUpdate(NSMenu menu) { }
     }
 
     public class NSMenu : NSObject
@@ -300,9 +268,7 @@ namespace MonoMac.AppKit
         public int Count { get { return _Items.Count; } }
 
         public NSMenuItem[] ItemArray() { return _Items.ToArray(); }
-        public NSMenuItem ItemAt(int index) { return _Items[index]; }
         public NSMenuItem ItemWithTitle(string title) { return _Items.FirstOrDefault(i => i.Title == title); }
-        public NSMenuItem ItemWithTag(int tag) { return _Items.FirstOrDefault(i => i.Tag == tag); }
         public int IndexOf(NSMenuItem item) { return _Items.IndexOf(item); }
 
         public void AddItem(NSMenuItem newItem) { InsertItem(newItem, _Items.Count); }
@@ -313,18 +279,12 @@ namespace MonoMac.AppKit
             newItem.Menu = this;
         }
 
-        public void RemoveItem(NSMenuItem item) { _Items.Remove(item); item.Menu = null; }
-        public void RemoveItemAt(int index) { RemoveItem(_Items[index]); }
-        public void RemoveAllItems() { foreach (var i in _Items.ToArray()) RemoveItem(i); }
-
         /// <summary>Opens the menu (a right click): the delegate hears MenuWillOpen.</summary>
         public void Open()
         {
             if (Delegate != null)
                 Delegate.MenuWillOpen(this);
         }
-
-        public static void PopUpContextMenu(NSMenu menu, NSEvent theEvent, NSView view) { menu.Open(); }
 
         /// <summary>Every item of this menu and its submenus.</summary>
         internal IEnumerable<NSMenuItem> AllItems()
@@ -354,8 +314,6 @@ namespace MonoMac.AppKit
         public NSMenuItem(string title, string charCode, EventHandler handler) { Title = title; KeyEquivalent = charCode; Activated += handler; }
         public NSMenuItem(string title, Selector selectorAction, string charCode) { Title = title; Action = selectorAction; KeyEquivalent = charCode; }
 
-        public static NSMenuItem SeparatorItem { get { return new NSMenuItem { IsSeparatorItem = true }; } }
-
         public event EventHandler Activated;
 
         public string Title { get; set; }
@@ -369,7 +327,6 @@ namespace MonoMac.AppKit
         public bool IsSeparatorItem { get; private set; }
         public NSMenu Menu { get; internal set; }
         public NSMenu Submenu { get { return _Submenu; } set { _Submenu = value; if (value != null) value.Supermenu = Menu; } }
-        public bool HasSubmenu { get { return _Submenu != null; } }
         public NSCellStateValue State { get { return _State; } set { if (_State == value) return; _State = value; DidChangeValue("state"); } }
         public bool Enabled { get { return _Enabled; } set { if (_Enabled == value) return; _Enabled = value; DidChangeValue("enabled"); } }
         public bool Hidden { get { return _Hidden; } set { if (_Hidden == value) return; _Hidden = value; DidChangeValue("hidden"); } }
