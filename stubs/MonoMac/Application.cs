@@ -312,8 +312,7 @@ namespace MonoMac.AppKit
     public class NSScreen : NSObject
     {
         public static NSScreen MainScreen { get { return new NSScreen(); } }
-        public RectangleF Frame { get { return new RectangleF(0, 0, 1440, 900); } }
-        public RectangleF VisibleFrame { get { return new RectangleF(0, 0, 1440, 878); } }
+        public RectangleF VisibleFrame { get { return new RectangleF(0, 0, 1440, 900); } }
     }
 
     #region Console user
@@ -363,19 +362,24 @@ namespace MonoMac.AppKit
             {
                 string line;
                 while ((line = Console.In.ReadLine()) != null)
-                {
-                    var l = line;
-                    if (l.Trim().StartsWith("sleep ", StringComparison.Ordinal))
-                    {
-                        int ms;
-                        if (int.TryParse(l.Trim().Substring(6), out ms))
-                            Thread.Sleep(ms);
-                        continue;
-                    }
-                    NSRunLoopQueue.Invoke(() => Do(l));
-                }
+                    Do(line);
             }) { IsBackground = true, Name = "console" };
             _Reader.Start();
+        }
+
+        /// <summary>Waits (running the main loop when called on it) until a printed line contains the text; false after the timeout.</summary>
+        public static bool WaitFor(string text, int timeoutMs)
+        {
+            Func<bool> seen = () => Lines.Any(l => l.Contains(text));
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!seen() && DateTime.UtcNow < end)
+            {
+                if (NSRunLoopQueue.IsMainThread)
+                    NSRunLoopQueue.RunOnce(TimeSpan.FromMilliseconds(50));
+                else
+                    Thread.Sleep(50);
+            }
+            return seen();
         }
 
         static bool IsOnScreen(NSObject owner)
@@ -447,6 +451,15 @@ namespace MonoMac.AppKit
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#"))
                 return;
+            if (!NSRunLoopQueue.IsMainThread)
+            {
+                int ms;
+                if (line.StartsWith("sleep ", StringComparison.Ordinal) && int.TryParse(line.Substring(6), out ms))
+                    Thread.Sleep(ms);
+                else
+                    NSRunLoopQueue.Invoke(() => Do(line));
+                return;
+            }
             var space = line.IndexOf(' ');
             var cmd = space < 0 ? line : line.Substring(0, space);
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();

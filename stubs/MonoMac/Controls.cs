@@ -54,6 +54,11 @@ namespace MonoMac.AppKit
         RectangleF _Frame;
         bool _Hidden;
         readonly List<NSView> _Subviews = new List<NSView>();
+        float _FrameCenterRotation;
+        bool _Animating;
+        string[] _DragTypes = new string[0];
+        internal NSWindow _Window;
+        internal NSViewController ViewController;
 
         #endregion
 
@@ -69,9 +74,6 @@ namespace MonoMac.AppKit
 
         public virtual RectangleF Frame { get { return _Frame; } set { _Frame = value; } }
         public SizeF FrameSize { get { return _Frame.Size; } set { _Frame.Size = value; } }
-        float _FrameCenterRotation;
-        bool _Animating;
-        internal NSViewController ViewController;
 
         /// <summary>Set through Animator, the animation kept in Animations under "frameCenterRotation" runs.</summary>
         public virtual float FrameCenterRotation
@@ -90,7 +92,6 @@ namespace MonoMac.AppKit
         public bool IsHiddenOrHasHiddenAncestor { get { return _Hidden || (Superview != null && Superview.IsHiddenOrHasHiddenAncestor); } }
         public virtual NSView[] Subviews { get { return _Subviews.ToArray(); } set { foreach (var v in _Subviews.ToArray()) v.RemoveFromSuperview(); foreach (var v in value) AddSubview(v); } }
         public NSView Superview { get; private set; }
-        internal NSWindow _Window;
         public NSWindow Window { get { return _Window ?? (Superview == null ? null : Superview.Window); } }
         public NSViewResizingMask AutoresizingMask { get; set; }
         public bool AutoresizesSubviews { get; set; }
@@ -100,7 +101,6 @@ namespace MonoMac.AppKit
         public NSDictionary Animations { get; set; }
         public NSView Animator { get { _Animating = true; return this; } }
         public float AlphaValue { get; set; }
-        string[] _DragTypes = new string[0];
         public string[] RegisteredDragTypes() { return _DragTypes; }
 
         public virtual void AddSubview(NSView view)

@@ -277,10 +277,10 @@ namespace MonoMac.AppKit
                     NSConsole.WriteLine("[nib] attribute " + name + "=" + a.Value + " on " + obj.GetType().Name + ": " + ex.GetBaseException().Message);
                 }
             }
-            var type = (string)e.Attribute("type");
+            var type = (string)e.Attribute("type") ?? e.Elements("buttonCell").Select(c => (string)c.Attribute("type")).FirstOrDefault();
             if (type != null && obj is NSButton)
             {
-                var types = new Dictionary<string, NSButtonType> { { "check", NSButtonType.Switch }, { "radio", NSButtonType.Radio }, { "pushOnPushOff", NSButtonType.PushOnPushOff }, { "toggle", NSButtonType.Toggle }, { "push", NSButtonType.MomentaryPushIn } };
+                var types = new Dictionary<string, NSButtonType> { { "check", NSButtonType.Switch }, { "radio", NSButtonType.Radio }, { "pushOnPushOff", NSButtonType.PushOnPushOff }, { "toggle", NSButtonType.Toggle }, { "onOff", NSButtonType.OnOff }, { "push", NSButtonType.MomentaryPushIn } };
                 NSButtonType t;
                 if (types.TryGetValue(type, out t))
                     ((NSButton)obj).SetButtonType(t);
