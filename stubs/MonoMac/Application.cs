@@ -232,12 +232,14 @@ namespace MonoMac.AppKit
             return false;
         }
 
-        /// <summary>Sends an action to the first of target, the app delegate, the live nib owners that has it.</summary>
+        /// <summary>Sends an action to the target, else (no target: the first responder) to the first that has it of the nib owners, most recent first, and the app delegate.</summary>
         public bool SendAction(Selector action, NSObject target, NSObject sender)
         {
             if (SendAction(target, action.Name, sender))
                 return true;
-            foreach (var o in new NSObject[] { Delegate }.Concat(NibLoader.Owners))
+            if (target != null)
+                return false;
+            foreach (var o in NibLoader.Owners.Reverse().Concat(new NSObject[] { Delegate }))
                 if (SendAction(o, action.Name, sender))
                     return true;
             return false;
@@ -651,8 +653,13 @@ namespace MonoMac.AppKit
             if (control is NSControl)
             {
                 var c = (NSControl)control;
-                return string.Format("value={0} enabled={1} hidden={2}", c.StringValue, c.Enabled, hidden);
+                var field = c as NSTextField;
+                return string.Format("value={0} enabled={1} hidden={2}", c.StringValue, c.Enabled, hidden)
+                    + (field != null && field.BackgroundColor != null ? " background=" + field.BackgroundColor : "")
+                    + (string.IsNullOrEmpty(c.ToolTip) ? "" : " tooltip=" + c.ToolTip);
             }
+            if (control is NSProgressIndicator)
+                return string.Format("busy={0} value={1} hidden={2}", ((NSProgressIndicator)control).IsAnimating, ((NSProgressIndicator)control).DoubleValue, hidden);
             if (control is NSArrayController)
             {
                 var a = (NSArrayController)control;

@@ -319,9 +319,7 @@ namespace MonoMac.AppKit
         public NSTextField(NSObjectFlag t) : base(t) { }
         public NSTextField(RectangleF frameRect) : base(frameRect) { }
 
-        public event EventHandler Changed;
         public event EventHandler EditingEnded;
-        public event EventHandler EditingBegan;
 
         public bool Editable { get; set; } = true;
         public bool Selectable { get; set; } = true;
@@ -331,19 +329,7 @@ namespace MonoMac.AppKit
         public bool AllowsEditingTextAttributes { get; set; }
         public NSObject Delegate { get; set; }
 
-        public virtual void DidBeginEditing(NSNotification notification)
-        {
-            var h = EditingBegan;
-            if (h != null)
-                h(this, EventArgs.Empty);
-        }
-
-        public virtual void DidChange(NSNotification notification)
-        {
-            var h = Changed;
-            if (h != null)
-                h(this, EventArgs.Empty);
-        }
+        public virtual void DidChange(NSNotification notification) { }
 
         public virtual void DidEndEditing(NSNotification notification)
         {
@@ -359,7 +345,6 @@ namespace MonoMac.AppKit
             {
                 NSConsole.EndEditing();
                 NSConsole.Editing = this;
-                DidBeginEditing(new NSNotification("NSControlTextDidBeginEditingNotification", this));
             }
             StringValue = text;
             DidChange(new NSNotification("NSControlTextDidChangeNotification", this));
@@ -397,34 +382,23 @@ namespace MonoMac.AppKit
     public class NSComboBox : NSTextField
     {
         readonly List<NSObject> _Items = new List<NSObject>();
-        int _Selected = -1;
 
         public NSComboBox() { }
         public NSComboBox(IntPtr handle) : base(handle) { }
         public NSComboBox(NSCoder coder) : base(coder) { }
         public NSComboBox(RectangleF frameRect) : base(frameRect) { }
 
-        public event EventHandler SelectionChanged;
-
         public bool Completes { get; set; }
         public int Count { get { return _Items.Count; } }
-        public NSObject SelectedValue { get { return _Selected < 0 || _Selected >= _Items.Count ? null : _Items[_Selected]; } }
+
+        /// <summary>The item whose text is in the field (chosen from the list or typed).</summary>
+        public NSObject SelectedValue { get { return _Items.FirstOrDefault(i => i.ToString() == StringValue); } }
 
         public void Add(params NSObject[] values) { _Items.AddRange(values); }
-        public void Select(NSObject value) { SelectItem(value); }
-        public void RemoveAll() { _Items.Clear(); _Selected = -1; }
-        public int IndexOf(NSObject value) { return _Items.FindIndex(i => Equals(i.ToString(), value.ToString())); }
 
-        public void SelectItem(int index)
-        {
-            _Selected = index;
-            StringValue = index < 0 || index >= _Items.Count ? string.Empty : _Items[index].ToString();
-            var h = SelectionChanged;
-            if (h != null)
-                h(this, EventArgs.Empty);
-        }
+        public void Select(NSObject value) { SelectItem(_Items.FindIndex(i => i.ToString() == Convert.ToString(value))); }
 
-        public void SelectItem(NSObject value) { SelectItem(IndexOf(value)); }
+        public void SelectItem(int index) { StringValue = index < 0 || index >= _Items.Count ? string.Empty : _Items[index].ToString(); }
     }
 
     public class NSSlider : NSControl

@@ -81,10 +81,7 @@ namespace MonoMac.AppKit
 
     public class NSGradient : NSObject
     {
-        public NSGradient(NSColor[] colors, float[] locations) { Colors = colors; Locations = locations; }
-        public NSGradient(NSColor startingColor, NSColor endingColor) { Colors = new[] { startingColor, endingColor }; Locations = new[] { 0f, 1f }; }
-        public NSColor[] Colors { get; private set; }
-        public float[] Locations { get; private set; }
+        public NSGradient(NSColor[] colors, float[] locations) { }
         public void DrawInRect(RectangleF rect, float angle) { }
     }
 
@@ -195,15 +192,11 @@ namespace MonoMac.CoreAnimation
     {
         public double Duration { get; set; }
         public CAMediaTimingFunction TimingFunction { get; set; }
-        public event EventHandler AnimationStarted;
         public event EventHandler<CAAnimationStateEventArgs> AnimationStopped;
 
         /// <summary>Runs the animation by the clock: started now, stopped (finished) after Duration.</summary>
         internal void Run()
         {
-            var h = AnimationStarted;
-            if (h != null)
-                h(this, EventArgs.Empty);
             NSTimer.CreateScheduledTimer(Duration > 0 ? Duration : 0.25, delegate
             {
                 var s = AnimationStopped;

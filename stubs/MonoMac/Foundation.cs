@@ -453,9 +453,7 @@ namespace MonoMac.Foundation
 
     public class NSSortDescriptor : NSObject
     {
-        public NSSortDescriptor(string key, bool ascending) { Key = key; Ascending = ascending; }
-        public string Key { get; private set; }
-        public bool Ascending { get; private set; }
+        public NSSortDescriptor(string key, bool ascending) { }
     }
 
     public class NSUrl : NSObject
@@ -593,7 +591,6 @@ namespace MonoMac.Foundation
 
         public string LaunchPath { get; set; }
         public string[] Arguments { get; set; }
-        public string CurrentDirectoryPath { get; set; }
         public NSObject StandardOutput { get; set; }
         public NSObject StandardError { get; set; }
         public NSObject StandardInput { get; set; }
@@ -619,7 +616,7 @@ namespace MonoMac.Foundation
                 RedirectStandardOutput = StandardOutput is NSPipe,
                 RedirectStandardError = StandardError is NSPipe,
                 RedirectStandardInput = input != null,
-                WorkingDirectory = CurrentDirectoryPath ?? Environment.CurrentDirectory
+                WorkingDirectory = Environment.CurrentDirectory
             };
             _Process = Process.Start(info);
             if (input != null)
@@ -638,8 +635,6 @@ namespace MonoMac.Foundation
             return a.Length > 0 && a.IndexOfAny(new[] { ' ', '"', '\t' }) < 0 ? a : "\"" + a.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
-        public bool IsRunning { get { return _Process != null && !_Process.HasExited; } }
-        public void Terminate() { if (IsRunning) _Process.Kill(); }
     }
 
     public class NSTimer : NSObject

@@ -70,12 +70,11 @@ namespace MonoMac.QTKit
         {
             get
             {
-                var s = _Position + (_Started == null ? 0 : (DateTime.UtcNow - _Started.Value).TotalSeconds * Rate);
+                var s = _Position + (_Started == null ? 0 : (DateTime.UtcNow - _Started.Value).TotalSeconds);
                 return Math.Min(s, DurationSeconds);
             }
         }
 
-        public float Rate { get { return _Started == null ? 0 : 1; } set { if (value > 0) Play(); else Stop(); } }
 
         public QTTime Duration { get { return new QTTime((long)(DurationSeconds * Scale), Scale); } }
 
@@ -158,7 +157,6 @@ namespace MonoMac.WebKit
         public WebFrame MainFrame { get; private set; }
 
         /// <summary>The last page's source text.</summary>
-        public string MainFrameSource { get; private set; }
 
         public string MainFrameUrl
         {
@@ -220,8 +218,6 @@ namespace MonoMac.WebKit
                             });
                             continue;
                         }
-                        using (var reader = new StreamReader(response.GetResponseStream()))
-                            MainFrameSource = reader.ReadToEnd();
                         NSRunLoopQueue.Invoke(() =>
                         {
                             if (load != _Load)

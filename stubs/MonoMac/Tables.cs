@@ -28,28 +28,12 @@ namespace MonoMac.AppKit
         readonly List<NSObject> _Objects = new List<NSObject>();
         NSIndexSet _Selection = new NSIndexSet();
 
-        public NSArrayController() { SelectsInsertedObjects = true; AvoidsEmptySelection = true; PreservesSelection = true; }
-        public NSArrayController(IntPtr handle) : base(handle) { SelectsInsertedObjects = true; AvoidsEmptySelection = true; PreservesSelection = true; }
-        public NSArrayController(NSCoder coder) : base(coder) { SelectsInsertedObjects = true; AvoidsEmptySelection = true; PreservesSelection = true; }
+        public NSArrayController() { SelectsInsertedObjects = true; AvoidsEmptySelection = true; }
+        public NSArrayController(IntPtr handle) : base(handle) { SelectsInsertedObjects = true; AvoidsEmptySelection = true; }
+        public NSArrayController(NSCoder coder) : base(coder) { SelectsInsertedObjects = true; AvoidsEmptySelection = true; }
 
         public bool SelectsInsertedObjects { get; set; }
         public bool AvoidsEmptySelection { get; set; }
-        public bool PreservesSelection { get; set; }
-        public NSSortDescriptor[] SortDescriptors { get; set; }
-
-        public NSObject Content
-        {
-            get { return new NSArray(_Objects); }
-            set
-            {
-                _Objects.Clear();
-                if (value is NSArray)
-                    _Objects.AddRange((NSArray)value);
-                else if (value != null)
-                    _Objects.Add(value);
-                Changed(new NSIndexSet(_Objects.Count > 0 && AvoidsEmptySelection ? new uint[] { 0 } : new uint[0]));
-            }
-        }
 
         public NSObject[] ArrangedObjects() { return _Objects.ToArray(); }
 
@@ -60,7 +44,7 @@ namespace MonoMac.AppKit
         public uint SelectionIndex
         {
             get { return _Selection.FirstIndex; }
-            set { SetSelectionIndex(value); }
+            set { SetSelectionIndexes(value == uint.MaxValue ? new NSIndexSet() : new NSIndexSet(value)); }
         }
 
         void Changed(NSIndexSet selection)
@@ -82,16 +66,6 @@ namespace MonoMac.AppKit
             return true;
         }
 
-        public bool SetSelectionIndex(uint index)
-        {
-            return SetSelectionIndexes(index == uint.MaxValue ? new NSIndexSet() : new NSIndexSet(index));
-        }
-
-        public bool SetSelectionIndex(int index)
-        {
-            return SetSelectionIndex(index < 0 ? uint.MaxValue : (uint)index);
-        }
-
         /// <summary>Keeps the same objects selected after a change of the content (the old selection when it still holds).</summary>
         NSIndexSet Kept(NSObject[] selected)
         {
@@ -110,21 +84,16 @@ namespace MonoMac.AppKit
             Changed(SelectsInsertedObjects ? new NSIndexSet((uint)_Objects.IndexOf(obj)) : Kept(selected));
         }
 
-        public void RemoveObject(NSObject obj) { RemoveObjects(new[] { obj }); }
-
-        public void RemoveObjects(NSObject[] objects)
+        public void RemoveObject(NSObject obj)
         {
             var selection = _Selection.FirstIndex;
             var selected = SelectedObjects;
-            foreach (var o in objects)
-                _Objects.Remove(o);
-            var kept = Kept(selected.Except(objects).ToArray());
+            _Objects.Remove(obj);
+            var kept = Kept(selected.Where(o => o != obj).ToArray());
             if (kept.Count == 0 && _Objects.Count > 0 && AvoidsEmptySelection && selection != uint.MaxValue)
                 kept = new NSIndexSet((uint)Math.Min(selection, _Objects.Count - 1));
             Changed(kept);
         }
-
-        public void Remove(NSObject sender) { RemoveObjects(SelectedObjects); }
     }
 
     #endregion
@@ -134,9 +103,7 @@ namespace MonoMac.AppKit
     public class NSTableColumn : NSObject
     {
         public NSTableColumn() { DataCell = new NSTextFieldCell(); HeaderCell = new NSTextFieldCell(); Width = 100; }
-        public NSTableColumn(IntPtr handle) : this() { }
         public NSTableColumn(NSCoder coder) : this() { }
-        public NSTableColumn(string identifier) : this() { Identifier = identifier; }
 
         public NSCell DataCell { get; set; }
         public NSCell HeaderCell { get; set; }
@@ -204,7 +171,6 @@ namespace MonoMac.AppKit
         public NSTableViewSelectionHighlightStyle SelectionHighlightStyle { get; set; }
         public NSTableViewColumnAutoresizingStyle ColumnAutoresizingStyle { get; set; }
         public NSColor BackgroundColor { get; set; }
-        public NSSortDescriptor[] SortDescriptors { get; set; }
 
         public NSTableColumn[] TableColumns() { return _Columns.ToArray(); }
 
@@ -291,8 +257,6 @@ namespace MonoMac.AppKit
             }
             else if (binding == "content")
                 ReloadData();
-            else if (binding == "sortDescriptors")
-                SortDescriptors = ((NSArrayController)observable).SortDescriptors;
         }
 
         /// <summary>A click in a cell: the delegate's tableView:shouldTrackCell:forTableColumn:row: (when it has one), then the action.</summary>
@@ -346,7 +310,6 @@ namespace MonoMac.AppKit
 
         public virtual bool Selected { get { return _Selected; } set { _Selected = value; } }
         public virtual NSObject RepresentedObject { get { return _RepresentedObject; } set { _RepresentedObject = value; } }
-        public NSCollectionView CollectionView { get; internal set; }
     }
 
     /// <summary>Makes an item (a new one of the prototype's class) for each content object; keeps the selection.</summary>
@@ -393,7 +356,6 @@ namespace MonoMac.AppKit
         public virtual NSCollectionViewItem NewItemForRepresentedObject(NSObject obj)
         {
             var item = ItemPrototype == null ? new NSCollectionViewItem() : (NSCollectionViewItem)Activator.CreateInstance(ItemPrototype.GetType());
-            item.CollectionView = this;
             AddSubview(item.View);
             item.RepresentedObject = obj;
             return item;
@@ -457,15 +419,32 @@ namespace MonoMac.AppKit
 
     public class NSTabViewItem : NSObject
     {
+        NSView _View;
+
         public NSTabViewItem() { }
         public NSTabViewItem(IntPtr handle) : base(handle) { }
         public NSTabViewItem(NSObject identifier) { Identifier = identifier; }
 
         public string Label { get; set; }
         public NSObject Identifier { get; set; }
-        public NSView View { get; set; }
         public string ToolTip { get; set; }
-        public NSTabView TabView { get; internal set; }
+        internal NSTabView TabView;
+
+        public NSView View
+        {
+            get { return _View; }
+            set
+            {
+                if (_View != null && TabView != null)
+                    _View.RemoveFromSuperview();
+                _View = value;
+                if (value != null && TabView != null)
+                {
+                    TabView.AddSubview(value);
+                    value.Hidden = TabView.Selected != this;
+                }
+            }
+        }
 
         public virtual void DrawLabel(bool shouldTruncateLabel, RectangleF labelRect) { }
     }
@@ -480,7 +459,6 @@ namespace MonoMac.AppKit
         public NSTabView(RectangleF frameRect) : base(frameRect) { }
 
         public event EventHandler<NSTabViewItemEventArgs> DidSelect;
-        public event EventHandler<NSTabViewItemEventArgs> WillSelect;
 
         public NSTabViewItem[] Items { get { return _Items.ToArray(); } }
         public int Count { get { return _Items.Count; } }
@@ -522,9 +500,6 @@ namespace MonoMac.AppKit
         {
             if (item == null || item == Selected || !_Items.Contains(item))
                 return;
-            var will = WillSelect;
-            if (will != null)
-                will(this, new NSTabViewItemEventArgs(item));
             Selected = item;
             NSConsole.WriteLine("[tab] " + item.Label);
             foreach (var i in _Items)

@@ -18,7 +18,6 @@ namespace MonoMac.AppKit
         public NSWindowDelegate(IntPtr handle) : base(handle) { }
         public virtual bool WindowShouldClose(NSObject sender) { return true; }
         public virtual void WillClose(NSNotification notification) { }
-        public virtual void DidResize(NSNotification notification) { }
     }
 
     public class NSWindow : NSResponder
@@ -31,7 +30,6 @@ namespace MonoMac.AppKit
         public NSWindow(IntPtr handle) : base(handle) { ContentView = new NSView(); }
         public NSWindow(NSCoder coder) : base(coder) { ContentView = new NSView(); }
         public event EventHandler WillClose;
-        public event EventHandler DidResize;
 
         public NSWindowDelegate Delegate { get; set; }
         public NSWindowController WindowController { get; internal set; }
@@ -40,7 +38,6 @@ namespace MonoMac.AppKit
         public bool ReleasedWhenClosed { get; set; }
         public NSColor BackgroundColor { get; set; }
         public float AlphaValue { get; set; }
-        public NSWindow ParentWindow { get; private set; }
 
         public RectangleF Frame { get { return _Frame; } }
 
@@ -49,9 +46,6 @@ namespace MonoMac.AppKit
             _Frame = frameRect;
             if (_ContentView != null)
                 _ContentView.Frame = new RectangleF(PointF.Empty, frameRect.Size);
-            var h = DidResize;
-            if (h != null)
-                h(this, EventArgs.Empty);
         }
 
         public void SetFrame(RectangleF frameRect, bool display, bool animate) { SetFrame(frameRect, display); }
@@ -115,7 +109,8 @@ namespace MonoMac.AppKit
 
         public void AddChildWindow(NSWindow childWindow, NSWindowOrderingMode place)
         {
-            childWindow.ParentWindow = this;
+            if (IsVisible)
+                childWindow.MakeKeyAndOrderFront(this);
         }
 
         /// <summary>A click on the close button: asks the delegate, then closes.</summary>
@@ -172,7 +167,6 @@ namespace MonoMac.AppKit
                 if (_Window == null && _NibName != null && !_Loading)
                 {
                     _Loading = true;
-                    WindowWillLoad();
                     NibLoader.Load(_NibName, this);
                     if (_Window != null)
                         _Window.WindowController = this;
@@ -188,7 +182,6 @@ namespace MonoMac.AppKit
             }
         }
 
-        public virtual void WindowWillLoad() { }
         public virtual void WindowDidLoad() { }
 
         public void Close() { if (_Window != null) _Window.Close(); }
@@ -205,7 +198,6 @@ namespace MonoMac.AppKit
         public NSViewController(NSCoder coder) : base(coder) { }
         public NSViewController(string nibNameOrNull, NSBundle nibBundleOrNull) { _NibName = nibNameOrNull; }
 
-        public string NibName { get { return _NibName; } }
         public string Title { get; set; }
         public virtual NSObject RepresentedObject { get; set; }
         public bool IsViewLoaded { get { return _View != null; } }
