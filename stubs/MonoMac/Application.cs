@@ -392,9 +392,26 @@ namespace MonoMac.AppKit
         }
 
         /// <summary>The object held by the outlet (else any property or field) of that name on the live nib owners: on screen first, most recent first.
-        /// "name:i" is the view of item i of a collection view (or tab i of a tab view).</summary>
+        /// "name:i" is the view of item i of a collection view (or tab i of a tab view); "name/member" is a property or field of that object.</summary>
         public static NSObject FindOutlet(string name)
         {
+            var slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                var holder = FindOutlet(name.Substring(0, slash));
+                var member = name.Substring(slash + 1);
+                const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                for (var t = holder == null ? null : holder.GetType(); t != null; t = t.BaseType)
+                {
+                    var p = t.GetProperty(member, all | BindingFlags.DeclaredOnly);
+                    if (p != null && p.GetIndexParameters().Length == 0)
+                        return p.GetValue(holder, null) as NSObject;
+                    var f = t.GetField(member, all | BindingFlags.DeclaredOnly);
+                    if (f != null)
+                        return f.GetValue(holder) as NSObject;
+                }
+                return null;
+            }
             var colon = name.LastIndexOf(':');
             int index;
             if (colon > 0 && int.TryParse(name.Substring(colon + 1), out index))
@@ -447,7 +464,7 @@ namespace MonoMac.AppKit
         /// type OUTLET TEXT | click OUTLET | doubleclick OUTLET | rightclick OUTLET [ITEM TITLE] | menu SELECTOR-OR-OUTLET |
         /// state OUTLET on|off | select OUTLET I[,J...] | cell OUTLET ROW COLUMN-ID | drag OUTLET ROWS TARGET-OUTLET |
         /// show OUTLET | alert N | open PATH[|PATH...] | close [WINDOW-OUTLET] | sleep MS | quit.
-        /// OUTLET may be "Name:i" for item i of a collection view or tab view.</summary>
+        /// OUTLET may be "Name:i" for item i of a collection view or tab view, and "OUTLET/Member" for a property or field of it.</summary>
         public static void Do(string line)
         {
             line = line.Trim();
