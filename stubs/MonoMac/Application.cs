@@ -276,22 +276,27 @@ namespace MonoMac.AppKit
         }
     }
 
-    public class NSSavePanel : NSPanel
+    /// <summary>Prints its prompt and takes the paths queued by the user ("open"); none queued is Cancel.</summary>
+    public class NSOpenPanel : NSPanel
     {
-        protected List<string> _Paths = new List<string>();
+        List<string> _Paths = new List<string>();
 
         public string Prompt { get; set; }
-        public string Message { get; set; }
         public string[] AllowedFileTypes { get; set; }
+        public bool CanChooseDirectories { get; set; }
+        public bool CanChooseFiles { get; set; }
+        public bool AllowsMultipleSelection { get; set; }
         public bool CanCreateDirectories { get; set; }
 
         public NSUrl Url { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(_Paths[0]); } }
 
         public NSUrl DirectoryUrl { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(Directory.Exists(_Paths[0]) ? _Paths[0] : Path.GetDirectoryName(_Paths[0])); } }
 
-        public virtual int RunModal()
+        public NSUrl[] Urls { get { return _Paths.Select(NSUrl.FromFilename).ToArray(); } }
+
+        public int RunModal()
         {
-            NSConsole.WriteLine("[open] " + (Prompt ?? Title ?? Message));
+            NSConsole.WriteLine("[open] " + (Prompt ?? Title));
             string[] paths = null;
             lock (NSConsole.OpenAnswers)
                 if (NSConsole.OpenAnswers.Count > 0)
@@ -301,13 +306,6 @@ namespace MonoMac.AppKit
         }
     }
 
-    public class NSOpenPanel : NSSavePanel
-    {
-        public bool CanChooseDirectories { get; set; }
-        public bool CanChooseFiles { get; set; }
-        public bool AllowsMultipleSelection { get; set; }
-        public NSUrl[] Urls { get { return _Paths.Select(NSUrl.FromFilename).ToArray(); } }
-    }
 
     #endregion
 

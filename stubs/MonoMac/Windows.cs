@@ -17,7 +17,6 @@ namespace MonoMac.AppKit
         public NSWindowDelegate() { }
         public NSWindowDelegate(IntPtr handle) : base(handle) { }
         public virtual bool WindowShouldClose(NSObject sender) { return true; }
-        public virtual void WillClose(NSNotification notification) { }
     }
 
     public class NSWindow : NSResponder
@@ -29,6 +28,7 @@ namespace MonoMac.AppKit
         public NSWindow() { ContentView = new NSView(); }
         public NSWindow(IntPtr handle) : base(handle) { ContentView = new NSView(); }
         public NSWindow(NSCoder coder) : base(coder) { ContentView = new NSView(); }
+
         public event EventHandler WillClose;
 
         public NSWindowDelegate Delegate { get; set; }
@@ -37,7 +37,6 @@ namespace MonoMac.AppKit
         public NSWindowStyle StyleMask { get; set; }
         public bool ReleasedWhenClosed { get; set; }
         public NSColor BackgroundColor { get; set; }
-        public float AlphaValue { get; set; }
 
         public RectangleF Frame { get { return _Frame; } }
 
@@ -49,12 +48,6 @@ namespace MonoMac.AppKit
         }
 
         public void SetFrame(RectangleF frameRect, bool display, bool animate) { SetFrame(frameRect, display); }
-
-        public void Center()
-        {
-            var screen = NSScreen.MainScreen.VisibleFrame;
-            _Frame.Location = new PointF((screen.Width - _Frame.Width) / 2, (screen.Height - _Frame.Height) / 2);
-        }
 
         /// <summary>The window's content; a view from a controller nib shows that controller's screen.</summary>
         public NSView ContentView
@@ -123,8 +116,6 @@ namespace MonoMac.AppKit
 
         public void Close()
         {
-            if (Delegate != null)
-                Delegate.WillClose(new NSNotification("NSWindowWillCloseNotification", this));
             var h = WillClose;
             if (h != null)
                 h(this, EventArgs.Empty);
