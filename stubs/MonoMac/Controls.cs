@@ -165,7 +165,6 @@ namespace MonoMac.AppKit
         public bool Selectable { get; set; }
         public bool Bordered { get; set; }
         public NSTextAlignment Alignment { get; set; }
-        public NSObject RepresentedObject { get; set; }
         public NSObject Target { get; set; }
         public Selector Action { get; set; }
         public float DoubleValue { get; set; }
@@ -471,7 +470,6 @@ namespace MonoMac.AppKit
         public NSScrollView(NSCoder coder) : base(coder) { AddSubview(_ContentView); }
         public NSScrollView(RectangleF frameRect) : base(frameRect) { AddSubview(_ContentView); }
         public NSView DocumentView { get { return _ContentView.DocumentView; } set { _ContentView.DocumentView = value; } }
-        public NSClipView ContentView { get { return _ContentView; } }
         public NSColor BackgroundColor { get; set; }
     }
 

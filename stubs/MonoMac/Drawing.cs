@@ -25,7 +25,6 @@ namespace MonoMac.AppKit
         public string Name { get; set; }
         public SizeF Size { get; set; }
 
-        public static NSImage FromFile(string path) { return File.Exists(path) ? new NSImage(path) : null; }
 
         static SizeF ReadSize(string fileName)
         {
@@ -52,7 +51,6 @@ namespace MonoMac.AppKit
             return SizeF.Empty;
         }
 
-        public void Draw(RectangleF rect, RectangleF fromRect, NSCompositingOperation op, float delta) { }
         public void DrawInRect(RectangleF rect, RectangleF fromRect, NSCompositingOperation op, float delta) { }
         public override string ToString() { return FileName ?? Name ?? "NSImage"; }
     }
@@ -73,7 +71,6 @@ namespace MonoMac.AppKit
         public static NSColor Clear { get { return new NSColor("Clear", 0, 0, 0, 0); } }
         public static NSColor KeyboardFocusIndicator { get { return new NSColor("KeyboardFocusIndicator", 0.23f, 0.6f, 0.99f, 1); } }
 
-        public void Set() { }
         public override string ToString() { return ColorName ?? string.Format("rgba({0},{1},{2},{3})", RedComponent, GreenComponent, BlueComponent, AlphaComponent); }
         public override bool Equals(object obj) { var c = obj as NSColor; return c != null && c.RedComponent == RedComponent && c.GreenComponent == GreenComponent && c.BlueComponent == BlueComponent && c.AlphaComponent == AlphaComponent; }
         public override int GetHashCode() { return (RedComponent + GreenComponent * 3 + BlueComponent * 7 + AlphaComponent * 11).GetHashCode(); }
@@ -110,7 +107,6 @@ namespace MonoMac.AppKit
             _Attributes.Add(new KeyValuePair<NSRange, KeyValuePair<NSString, NSObject>>(range, new KeyValuePair<NSString, NSObject>(attributeName, value)));
         }
 
-        public void EndEditing() { }
     }
 
     /// <summary>Printing: what would be printed (the view's class and its table's rows) goes to a text file in the temp folder.</summary>
@@ -208,7 +204,6 @@ namespace MonoMac.CoreAnimation
 
     public class CABasicAnimation : CAAnimation
     {
-        public NSObject To { get; set; }
     }
 }
 

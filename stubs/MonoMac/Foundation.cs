@@ -359,7 +359,6 @@ namespace MonoMac.Foundation
         public NSData(byte[] bytes) { Bytes = bytes; }
         public byte[] Bytes { get; private set; }
         public uint Length { get { return (uint)Bytes.Length; } }
-        public static NSData FromFile(string path) { return File.Exists(path) ? new NSData(File.ReadAllBytes(path)) : null; }
         public override string ToString() { return Encoding.UTF8.GetString(Bytes); }
     }
 
@@ -410,7 +409,6 @@ namespace MonoMac.Foundation
 
         public uint Count { get { return (uint)_Items.Count; } }
 
-        public NSObject[] Keys { get { return _Items.Keys.ToArray(); } }
 
         public NSObject this[NSObject key] { get { return ObjectForKey(key); } }
 
@@ -422,7 +420,6 @@ namespace MonoMac.Foundation
             return _Items.TryGetValue(key, out v) ? v : null;
         }
 
-        public bool ContainsKey(NSObject key) { return _Items.ContainsKey(key); }
 
         public IEnumerator<KeyValuePair<NSObject, NSObject>> GetEnumerator() { return _Items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -442,7 +439,6 @@ namespace MonoMac.Foundation
         public uint LastIndex { get { return _Indexes.Count == 0 ? uint.MaxValue : _Indexes.Max; } }
         public bool Contains(uint index) { return _Indexes.Contains(index); }
         public bool Contains(int index) { return index >= 0 && _Indexes.Contains((uint)index); }
-        public uint[] ToArray() { return _Indexes.ToArray(); }
 
         public override bool Equals(object obj) { return obj is NSIndexSet && ((NSIndexSet)obj)._Indexes.SetEquals(_Indexes); }
         public override int GetHashCode() { return (int)Count; }
@@ -529,7 +525,6 @@ namespace MonoMac.Foundation
         public void SetBool(bool value, string key) { Set(key, value ? "1" : "0"); }
         public void SetInt(int value, string key) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
         public void SetFloat(float value, string key) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public void RemoveObject(string key) { Set(key, null); }
 
         public bool Synchronize()
         {

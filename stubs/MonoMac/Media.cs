@@ -55,7 +55,6 @@ namespace MonoMac.QTKit
         public string FileName { get; private set; }
         public double DurationSeconds { get; private set; }
         public float Volume { get; set; } = 1;
-        public bool IsPlaying { get { return _Started != null && Seconds < DurationSeconds; } }
 
         void Open(string fileName)
         {
@@ -121,7 +120,6 @@ namespace MonoMac.QTKit
 
         public QTMovie Movie { get; set; }
 
-        public void Play(NSObject sender) { if (Movie != null) Movie.Play(); }
         public void Pause(NSObject sender) { if (Movie != null) Movie.Stop(); }
     }
 }

@@ -301,12 +301,10 @@ namespace MonoMac.AppKit
 
         public string Title { get; set; }
         public string KeyEquivalent { get; set; }
-        public int Tag { get; set; }
         public string ToolTip { get; set; }
         public NSImage Image { get; set; }
         public NSObject Target { get; set; }
         public Selector Action { get; set; }
-        public NSObject RepresentedObject { get; set; }
         public bool IsSeparatorItem { get; private set; }
         public NSMenu Menu { get; internal set; }
         public NSMenu Submenu { get { return _Submenu; } set { _Submenu = value; if (value != null) value.Supermenu = Menu; } }
