@@ -317,7 +317,9 @@ namespace MonoMac.AppKit
 
     #region Console user
 
-    /// <summary>The user at the console: reads commands from standard input into the main loop and prints what shows on screen.</summary>
+    /// <summary>The user at the console: reads commands from standard input into the main loop and prints what shows on screen
+    /// ([window], [tab], [alert], [open], [menu], [play], [stop], [web], [print], [show], [error]... lines).
+    /// Tests use the same in-process: Do(line) (from any thread), Lines / Output / WaitFor(text, ms) / ClearLines.</summary>
     public static class NSConsole
     {
         internal static readonly Queue<int> AlertAnswers = new Queue<int>();
@@ -328,6 +330,7 @@ namespace MonoMac.AppKit
         /// <summary>The text field the user is typing in (editing ends when another control is used).</summary>
         internal static NSTextField Editing;
 
+        /// <summary>Ends the editing of the field being typed in (DidEndEditing, EditingEnded).</summary>
         public static void EndEditing()
         {
             var field = Editing;
