@@ -1,4 +1,4 @@
-// Stand-in for MonoMac (Cocoa) for running Wellevia on Mono: images, colours, gradients, paths, attributed strings, printing (nothing is drawn).
+// Stand-in for MonoMac (Cocoa) for running Wellevia on Mono: images, colours, gradients, attributed strings, printing, CoreGraphics and CoreAnimation (nothing is drawn).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -209,6 +209,7 @@ namespace MonoMac.CoreAnimation
 
 namespace MonoMac.ObjCRuntime
 {
+    /// <summary>The program only names this namespace (using MonoMac.ObjCRuntime).</summary>
     public static class Runtime
     {
     }
