@@ -225,7 +225,7 @@ namespace MonoMac.AppKit
                     if (export == null || export.Selector != selector)
                         continue;
                     var ps = m.GetParameters();
-                    m.Invoke(target, ps.Length == 0 ? new object[0] : new object[] { sender });
+                    m.Invoke(target, ps.Length == 0 ? new object[0] : new object[] { ps[0].ParameterType.IsInstanceOfType(sender) ? sender : null });
                     return true;
                 }
             }
