@@ -110,7 +110,7 @@ namespace MonoMac.AppKit
     }
 
     /// <summary>Printing: what would be printed (the view's class and its table's rows) goes to a text file in the temp folder.</summary>
-    public class NSPrintOperation : NSObject
+    internal class NSPrintOperation : NSObject
     {
         NSPrintOperation(NSView view) { View = view; }
 
