@@ -128,8 +128,6 @@ namespace MonoMac.AppKit
 
     #endregion
 
-    public enum NSApplicationTerminateReply { Cancel, Now, Later }
-
     public class NSApplicationDelegate : NSObject
     {
         public virtual void FinishedLaunching(NSObject notification) { }
@@ -150,8 +148,6 @@ namespace MonoMac.AppKit
         public NSMenu MainMenu { get; set; }
 
         public NSWindow MainWindow { get { return Windows.LastOrDefault(w => w.IsVisible); } }
-
-        public NSWindow KeyWindow { get { return MainWindow; } }
 
         public bool IsTerminated { get { return _Terminated; } }
 
@@ -229,51 +225,25 @@ namespace MonoMac.AppKit
                     if (export == null || export.Selector != selector)
                         continue;
                     var ps = m.GetParameters();
-                    m.Invoke(target, ps.Length == 0 ? new object[0] : new object[] { sender });
+                    m.Invoke(target, ps.Length == 0 ? new object[0] : new object[] { ps[0].ParameterType.IsInstanceOfType(sender) ? sender : null });
                     return true;
                 }
             }
             return false;
         }
 
-        /// <summary>Sends an action to the first of target, the app delegate, the live nib owners that has it.</summary>
+        /// <summary>Sends an action to the target, else (no target: the first responder) to the first that has it of the nib owners, most recent first, and the app delegate.</summary>
         public bool SendAction(Selector action, NSObject target, NSObject sender)
         {
             if (SendAction(target, action.Name, sender))
                 return true;
-            foreach (var o in new NSObject[] { Delegate }.Concat(NibLoader.Owners))
+            if (target != null)
+                return false;
+            foreach (var o in NibLoader.Owners.Reverse().Concat(new NSObject[] { Delegate }))
                 if (SendAction(o, action.Name, sender))
                     return true;
             return false;
         }
-
-        public void BeginSheet(NSWindow sheet, NSWindow docWindow)
-        {
-            sheet.MakeKeyAndOrderFront(this);
-        }
-
-        public void EndSheet(NSWindow sheet)
-        {
-            sheet.OrderOut(this);
-        }
-
-        public int RunModalForWindow(NSWindow window)
-        {
-            window.MakeKeyAndOrderFront(this);
-            _ModalStopped = false;
-            while (!_ModalStopped && !_Terminated && window.IsVisible)
-                NSRunLoopQueue.RunOnce(TimeSpan.FromMilliseconds(100));
-            return _ModalCode;
-        }
-
-        bool _ModalStopped;
-        int _ModalCode;
-
-        public void StopModal() { StopModalWithCode(0); }
-
-        public void StopModalWithCode(int code) { _ModalCode = code; _ModalStopped = true; }
-
-        public void ActivateIgnoringOtherApps(bool flag) { }
     }
 
     #region Alerts and panels
@@ -289,7 +259,6 @@ namespace MonoMac.AppKit
         public string MessageText { get; set; }
         public string InformativeText { get; set; }
         public NSAlertStyle AlertStyle { get; set; }
-        public NSImage Icon { get; set; }
 
         public NSButton AddButton(string title)
         {
@@ -307,25 +276,27 @@ namespace MonoMac.AppKit
         }
     }
 
-    public class NSSavePanel : NSPanel
+    /// <summary>Prints its prompt and takes the paths queued by the user ("open"); none queued is Cancel.</summary>
+    public class NSOpenPanel : NSPanel
     {
-        protected List<string> _Paths = new List<string>();
+        List<string> _Paths = new List<string>();
 
         public string Prompt { get; set; }
-        public string Message { get; set; }
-        public string NameFieldStringValue { get; set; }
         public string[] AllowedFileTypes { get; set; }
+        public bool CanChooseDirectories { get; set; }
+        public bool CanChooseFiles { get; set; }
+        public bool AllowsMultipleSelection { get; set; }
         public bool CanCreateDirectories { get; set; }
 
         public NSUrl Url { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(_Paths[0]); } }
 
-        public string Filename { get { return _Paths.FirstOrDefault(); } }
-
         public NSUrl DirectoryUrl { get { return _Paths.Count == 0 ? null : NSUrl.FromFilename(Directory.Exists(_Paths[0]) ? _Paths[0] : Path.GetDirectoryName(_Paths[0])); } }
 
-        public virtual int RunModal()
+        public NSUrl[] Urls { get { return _Paths.Select(NSUrl.FromFilename).ToArray(); } }
+
+        public int RunModal()
         {
-            NSConsole.WriteLine("[open] " + (Prompt ?? Title ?? Message));
+            NSConsole.WriteLine("[open] " + (Prompt ?? Title));
             string[] paths = null;
             lock (NSConsole.OpenAnswers)
                 if (NSConsole.OpenAnswers.Count > 0)
@@ -335,46 +306,20 @@ namespace MonoMac.AppKit
         }
     }
 
-    public class NSOpenPanel : NSSavePanel
-    {
-        public bool CanChooseDirectories { get; set; }
-        public bool CanChooseFiles { get; set; }
-        public bool AllowsMultipleSelection { get; set; }
-        public NSUrl[] Urls { get { return _Paths.Select(NSUrl.FromFilename).ToArray(); } }
-        public string[] Filenames { get { return _Paths.ToArray(); } }
-        public static NSOpenPanel OpenPanel { get { return new NSOpenPanel(); } }
-    }
 
     #endregion
 
     public class NSScreen : NSObject
     {
         public static NSScreen MainScreen { get { return new NSScreen(); } }
-        public RectangleF Frame { get { return new RectangleF(0, 0, 1440, 900); } }
-        public RectangleF VisibleFrame { get { return new RectangleF(0, 0, 1440, 878); } }
-    }
-
-    public class NSWorkspace : NSObject
-    {
-        static NSWorkspace _Shared;
-        public static NSWorkspace SharedWorkspace { get { return _Shared ?? (_Shared = new NSWorkspace()); } }
-
-        public bool OpenUrl(NSUrl url)
-        {
-            NSConsole.WriteLine("[openurl] " + url.AbsoluteString);
-            return true;
-        }
-
-        public bool OpenFile(string path)
-        {
-            NSConsole.WriteLine("[openfile] " + path);
-            return File.Exists(path) || Directory.Exists(path);
-        }
+        public RectangleF VisibleFrame { get { return new RectangleF(0, 0, 1440, 900); } }
     }
 
     #region Console user
 
-    /// <summary>The user at the console: reads commands from standard input into the main loop and prints what shows on screen.</summary>
+    /// <summary>The user at the console: reads commands from standard input into the main loop and prints what shows on screen
+    /// ([window], [tab], [alert], [open], [menu], [play], [stop], [web], [print], [show], [error]... lines).
+    /// Tests use the same in-process: Do(line) (from any thread), Lines / Output / WaitFor(text, ms) / ClearLines.</summary>
     public static class NSConsole
     {
         internal static readonly Queue<int> AlertAnswers = new Queue<int>();
@@ -385,6 +330,7 @@ namespace MonoMac.AppKit
         /// <summary>The text field the user is typing in (editing ends when another control is used).</summary>
         internal static NSTextField Editing;
 
+        /// <summary>Ends the editing of the field being typed in (DidEndEditing, EditingEnded).</summary>
         public static void EndEditing()
         {
             var field = Editing;
@@ -419,19 +365,24 @@ namespace MonoMac.AppKit
             {
                 string line;
                 while ((line = Console.In.ReadLine()) != null)
-                {
-                    var l = line;
-                    if (l.Trim().StartsWith("sleep ", StringComparison.Ordinal))
-                    {
-                        int ms;
-                        if (int.TryParse(l.Trim().Substring(6), out ms))
-                            Thread.Sleep(ms);
-                        continue;
-                    }
-                    NSRunLoopQueue.Invoke(() => Do(l));
-                }
+                    Do(line);
             }) { IsBackground = true, Name = "console" };
             _Reader.Start();
+        }
+
+        /// <summary>Waits (running the main loop when called on it) until a printed line contains the text; false after the timeout.</summary>
+        public static bool WaitFor(string text, int timeoutMs)
+        {
+            Func<bool> seen = () => Lines.Any(l => l.Contains(text));
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!seen() && DateTime.UtcNow < end)
+            {
+                if (NSRunLoopQueue.IsMainThread)
+                    NSRunLoopQueue.RunOnce(TimeSpan.FromMilliseconds(50));
+                else
+                    Thread.Sleep(50);
+            }
+            return seen();
         }
 
         static bool IsOnScreen(NSObject owner)
@@ -442,9 +393,26 @@ namespace MonoMac.AppKit
         }
 
         /// <summary>The object held by the outlet (else any property or field) of that name on the live nib owners: on screen first, most recent first.
-        /// "name:i" is the view of item i of a collection view (or tab i of a tab view).</summary>
+        /// "name:i" is the view of item i of a collection view (or tab i of a tab view); "name/member" is a property or field of that object.</summary>
         public static NSObject FindOutlet(string name)
         {
+            var slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                var holder = FindOutlet(name.Substring(0, slash));
+                var member = name.Substring(slash + 1);
+                const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                for (var t = holder == null ? null : holder.GetType(); t != null; t = t.BaseType)
+                {
+                    var p = t.GetProperty(member, all | BindingFlags.DeclaredOnly);
+                    if (p != null && p.GetIndexParameters().Length == 0)
+                        return p.GetValue(holder, null) as NSObject;
+                    var f = t.GetField(member, all | BindingFlags.DeclaredOnly);
+                    if (f != null)
+                        return f.GetValue(holder) as NSObject;
+                }
+                return null;
+            }
             var colon = name.LastIndexOf(':');
             int index;
             if (colon > 0 && int.TryParse(name.Substring(colon + 1), out index))
@@ -497,12 +465,21 @@ namespace MonoMac.AppKit
         /// type OUTLET TEXT | click OUTLET | doubleclick OUTLET | rightclick OUTLET [ITEM TITLE] | menu SELECTOR-OR-OUTLET |
         /// state OUTLET on|off | select OUTLET I[,J...] | cell OUTLET ROW COLUMN-ID | drag OUTLET ROWS TARGET-OUTLET |
         /// show OUTLET | alert N | open PATH[|PATH...] | close [WINDOW-OUTLET] | sleep MS | quit.
-        /// OUTLET may be "Name:i" for item i of a collection view or tab view.</summary>
+        /// OUTLET may be "Name:i" for item i of a collection view or tab view, and "OUTLET/Member" for a property or field of it.</summary>
         public static void Do(string line)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#"))
                 return;
+            if (!NSRunLoopQueue.IsMainThread)
+            {
+                int ms;
+                if (line.StartsWith("sleep ", StringComparison.Ordinal) && int.TryParse(line.Substring(6), out ms))
+                    Thread.Sleep(ms);
+                else
+                    NSRunLoopQueue.Invoke(() => Do(line));
+                return;
+            }
             var space = line.IndexOf(' ');
             var cmd = space < 0 ? line : line.Substring(0, space);
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
@@ -652,8 +629,6 @@ namespace MonoMac.AppKit
                 ((NSArrayController)control).SetSelectionIndexes(indexes);
             else if (control is NSTabView)
                 ((NSTabView)control).SelectAt((int)indexes.FirstIndex);
-            else if (control is NSPopUpButton)
-                ((NSPopUpButton)control).SelectItem((int)indexes.FirstIndex);
             else if (control is NSComboBox)
                 ((NSComboBox)control).SelectItem((int)indexes.FirstIndex);
             else
@@ -696,8 +671,13 @@ namespace MonoMac.AppKit
             if (control is NSControl)
             {
                 var c = (NSControl)control;
-                return string.Format("value={0} enabled={1} hidden={2}", c.StringValue, c.Enabled, hidden);
+                var field = c as NSTextField;
+                return string.Format("value={0} enabled={1} hidden={2}", c.StringValue, c.Enabled, hidden)
+                    + (field != null && field.BackgroundColor != null ? " background=" + field.BackgroundColor : "")
+                    + (string.IsNullOrEmpty(c.ToolTip) ? "" : " tooltip=" + c.ToolTip);
             }
+            if (control is NSProgressIndicator)
+                return string.Format("busy={0} value={1} hidden={2}", ((NSProgressIndicator)control).IsAnimating, ((NSProgressIndicator)control).DoubleValue, hidden);
             if (control is NSArrayController)
             {
                 var a = (NSArrayController)control;

@@ -55,8 +55,6 @@ namespace MonoMac.QTKit
         public string FileName { get; private set; }
         public double DurationSeconds { get; private set; }
         public float Volume { get; set; } = 1;
-        public bool Muted { get; set; }
-        public bool IsPlaying { get { return _Started != null && Seconds < DurationSeconds; } }
 
         void Open(string fileName)
         {
@@ -71,12 +69,11 @@ namespace MonoMac.QTKit
         {
             get
             {
-                var s = _Position + (_Started == null ? 0 : (DateTime.UtcNow - _Started.Value).TotalSeconds * Rate);
+                var s = _Position + (_Started == null ? 0 : (DateTime.UtcNow - _Started.Value).TotalSeconds);
                 return Math.Min(s, DurationSeconds);
             }
         }
 
-        public float Rate { get { return _Started == null ? 0 : 1; } set { if (value > 0) Play(); else Stop(); } }
 
         public QTTime Duration { get { return new QTTime((long)(DurationSeconds * Scale), Scale); } }
 
@@ -111,8 +108,6 @@ namespace MonoMac.QTKit
             _Started = null;
             NSConsole.WriteLine("[stop] " + Path.GetFileName(FileName));
         }
-
-        public void GotoBeginning() { CurrentTime = new QTTime(0, Scale); }
     }
 
     [Register("QTMovieView")]
@@ -124,10 +119,7 @@ namespace MonoMac.QTKit
         public QTMovieView(RectangleF frameRect) : base(frameRect) { }
 
         public QTMovie Movie { get; set; }
-        public bool ControllerVisible { get; set; }
-        public bool PreservesAspectRatio { get; set; }
 
-        public void Play(NSObject sender) { if (Movie != null) Movie.Play(); }
         public void Pause(NSObject sender) { if (Movie != null) Movie.Stop(); }
     }
 }
@@ -138,12 +130,6 @@ namespace MonoMac.WebKit
     {
         public WebFrameEventArgs(WebFrame forFrame) { ForFrame = forFrame; }
         public WebFrame ForFrame { get; private set; }
-    }
-
-    public class WebFrameErrorEventArgs : WebFrameEventArgs
-    {
-        public WebFrameErrorEventArgs(WebFrame forFrame, NSError error) : base(forFrame) { Error = error; }
-        public NSError Error { get; private set; }
     }
 
     public class WebFrame : NSObject
@@ -165,13 +151,10 @@ namespace MonoMac.WebKit
         public WebView(RectangleF frameRect, string frameName, string groupName) : base(frameRect) { MainFrame = new WebFrame(this); }
 
         public event EventHandler<WebFrameEventArgs> ReceivedServerRedirectForProvisionalLoad;
-        public event EventHandler<WebFrameEventArgs> FinishedLoad;
-        public event EventHandler<WebFrameErrorEventArgs> FailedLoadWithError;
 
         public WebFrame MainFrame { get; private set; }
 
         /// <summary>The last page's source text.</summary>
-        public string MainFrameSource { get; private set; }
 
         public string MainFrameUrl
         {
@@ -233,16 +216,11 @@ namespace MonoMac.WebKit
                             });
                             continue;
                         }
-                        using (var reader = new StreamReader(response.GetResponseStream()))
-                            MainFrameSource = reader.ReadToEnd();
                         NSRunLoopQueue.Invoke(() =>
                         {
                             if (load != _Load)
                                 return;
                             NSConsole.WriteLine("[web] loaded " + _MainFrameUrl);
-                            var h = FinishedLoad;
-                            if (h != null)
-                                h(this, new WebFrameEventArgs(MainFrame));
                         });
                         return;
                     }
@@ -250,13 +228,7 @@ namespace MonoMac.WebKit
             }
             catch (Exception e)
             {
-                NSRunLoopQueue.Invoke(() =>
-                {
-                    NSConsole.WriteLine("[web] failed " + url + ": " + e.GetBaseException().Message);
-                    var h = FailedLoadWithError;
-                    if (h != null)
-                        h(this, new WebFrameErrorEventArgs(MainFrame, new NSError(e.GetBaseException().Message)));
-                });
+                NSConsole.WriteLine("[web] failed " + url + ": " + e.GetBaseException().Message);
             }
         }
     }
