@@ -10,7 +10,8 @@ namespace Wellevia
 	{
 		public static void ArgumentNullException<T>(Expression<Func<T>> argument)
 		{
-			throw new ArgumentNullException(GetName(argument));
+			if (argument.Compile()() == null)
+				throw new ArgumentNullException(GetName(argument));
 		}
 
 		public static void ArgumentException<T>(string message, Expression<Func<T>> argument)
