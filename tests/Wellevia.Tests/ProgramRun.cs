@@ -141,6 +141,17 @@ namespace Wellevia.Tests
 			return new ProgramRun(Home);
 		}
 
+		/// <summary>Starts the program for the first time and creates an account on the New Account screen: the program logs in and shows Home.</summary>
+		protected ProgramRun StartWithNewAccount(string email = "ann@example.com", string password = "secret123")
+		{
+			var run = Start();
+			run.WaitFor("[window] ProfileDetailsController");
+			run.Do("type FirstNameTextField Ann", "type LastNameTextField Lee", "type EmailTextField " + email, "type ConfirmEmailTextField " + email,
+				"type PasswordTextField " + password, "type ConfirmPasswordTextField " + password, "click SubmitButton");
+			run.WaitFor("[window] HomeController");
+			return run;
+		}
+
 		protected string DefaultsPath { get { return Path.Combine(Home, ".wellevia-defaults.xml"); } }
 
 		public virtual void Dispose()
