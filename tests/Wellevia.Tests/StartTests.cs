@@ -32,6 +32,5 @@ namespace Wellevia.Tests
 			Assert.Contains("<entry key=\"Height\">600</entry>", saved);
 			Assert.Contains("<entry key=\"X\">40</entry>", saved);
 		}
-
 	}
 }
