@@ -666,7 +666,8 @@ namespace MonoMac.AppKit
             if (control is NSComboBox)
             {
                 var c = (NSComboBox)control;
-                return string.Format("value={0} items={1} enabled={2} hidden={3}", c.StringValue, c.Count, c.Enabled, hidden);
+                return string.Format("value={0} items={1} enabled={2} hidden={3}", c.StringValue, c.Count, c.Enabled, hidden)
+                    + (string.IsNullOrEmpty(c.ToolTip) ? "" : " tooltip=" + c.ToolTip);
             }
             if (control is NSControl)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the Wellevia web service (WebServiceMac.asmx): the operations the program's proxy calls, with the service's
 // rules on kept state (accounts, authorised computers, one trial per computer, trial downloads and timer, profiles, passwords).
-// Billing can't be had: upgrades and payment updates are always declined; only the test call MarkPaid marks an account paid.
+// Billing can't be had: card payments are always declined; only the test call MarkPaid marks an account paid (an upgrade of it then answers paid).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -294,8 +294,10 @@ namespace Wellevia.StubServer
             if (string.IsNullOrEmpty(clientUser.MachineId) || !account.Machines.Contains(clientUser.MachineId))
                 return Error(ErrorCodes.DeviceNotAuthorized, "This computer is not authorized for this account.");
 
-            Console.WriteLine("  billing: card payment for " + account.Email + " declined");
             var user = ToClientUser(account, clientUser.MachineId);
+            if (account.IsPaid)
+                return user;
+            Console.WriteLine("  billing: card payment for " + account.Email + " declined");
             user.ErrorMessage = Declined;
             return user;
         }
