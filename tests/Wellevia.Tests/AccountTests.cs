@@ -118,7 +118,7 @@ namespace Wellevia.Tests
 			using (var run = StartWithNewAccount()) {
 				run.Do("menu MyAccountUpdateProfileMenuItem_Action:");
 				run.WaitFor("[tab] Profile Details");
-				Assert.Contains("value=Ann ", Show(run, "sleep 1000", "FirstNameTextField"));
+				Assert.Contains("value=Ann ", ShowUntil(run, "FirstNameTextField", "value=Ann "));
 				run.Do("type FirstNameTextField Annie", "click SubmitButton");
 				run.WaitFor("[alert] Your changes have been saved!");
 
@@ -139,7 +139,7 @@ namespace Wellevia.Tests
 				run.Do("type PasswordTextField newpass456", "click LoginButton");
 				run.WaitFor("[window] HomeController");
 				run.Do("menu MyAccountUpdateProfileMenuItem_Action:");
-				Assert.Contains("value=Annie ", Show(run, "sleep 1000", "FirstNameTextField"));
+				Assert.Contains("value=Annie ", ShowUntil(run, "FirstNameTextField", "value=Annie "));
 			}
 		}
 
@@ -175,9 +175,8 @@ namespace Wellevia.Tests
 				ToLogin(run);
 				run.Do("type EmailTextField ann@example.com", "type PasswordTextField secret123", "click LoginButton");
 				run.WaitFor("[window] HomeController");
-				Assert.Contains("hidden=True", Show(run, "sleep 1000", "TrialCountdownBox"));
-				var timer = Show(run, "", "TrialTimerField");
-				Assert.Matches("value=1[56][0-9]:[0-5][0-9] .*hidden=False", timer);
+				Assert.Contains("hidden=True", Show(run, "", "TrialCountdownBox"));
+				Assert.Matches("value=1[56][0-9]:[0-5][0-9] .*hidden=False", ShowUntil(run, "TrialTimerField", ":"));
 			}
 		}
 
@@ -216,6 +215,15 @@ namespace Wellevia.Tests
 				run.Do(action);
 			run.Do("show " + outlet);
 			return run.WaitFor("[show] " + outlet + " ");
+		}
+
+		/// <summary>Shows the outlet until the printed line contains the text (a value filled in from the service), at most 10 s.</summary>
+		private static string ShowUntil(ProgramRun run, string outlet, string text)
+		{
+			string line = null;
+			for (int i = 0; i < 20 && (line == null || !line.Contains(text)); i++)
+				line = Show(run, i == 0 ? "" : "sleep 500", outlet);
+			return line;
 		}
 
 		#endregion

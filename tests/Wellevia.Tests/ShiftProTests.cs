@@ -65,7 +65,7 @@ namespace Wellevia.Tests
 				run.WaitFor("[alert] Congratulations you have successfully upgraded to Wellevia Pro!");
 
 				Assert.DoesNotContain("Shift Pro", AccountTests.Show(run, "", "SearchTabView"));
-				foreach (var hidden in new[] { "ShiftProButton", "TrialCountdownBox", "TrialTimerBox" })
+				foreach (var hidden in new[] { "ShiftProButton", "FileShiftToProMenuItem", "TrialCountdownBox", "TrialTimerBox" })
 					Assert.Contains("hidden=True", AccountTests.Show(run, "", hidden));
 				foreach (var shown in new[] { "OptionsDeauthorizeMenuItem", "MyAccountUpdatePaymentDetailsMenuItem" })
 					Assert.Contains("enabled=True hidden=False", AccountTests.Show(run, "", shown));
