@@ -103,7 +103,7 @@ namespace MonoMac.AppKit
                 foreach (var t in _Timers.Where(t => t.IsValid && t.Due <= now).ToList())
                 {
                     var timer = t;
-                    work.Add(() => timer.Fire());
+                    work.Add(t.Repeats ? (Action)(() => timer.Fire()) : () => timer.Action()); // a one-shot timer is spent before it fires
                     if (t.Repeats)
                         t.Due = now.AddSeconds(Math.Max(t.Interval, 0.001));
                     else

@@ -197,10 +197,15 @@ namespace MonoMac.WebKit
                     HttpWebResponse response;
                     try { response = (HttpWebResponse)request.GetResponse(); }
                     catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
-                    using (response)
+                    string location;
+                    int status;
+                    using (response) // closed before the main thread is waited on: the page's handlers make requests of their own
                     {
-                        var location = response.Headers["Location"];
-                        if ((int)response.StatusCode / 100 == 3 && location != null)
+                        location = response.Headers["Location"];
+                        status = (int)response.StatusCode;
+                    }
+                    {
+                        if (status / 100 == 3 && location != null)
                         {
                             url = Unmap(location, url);
                             var redirected = url;

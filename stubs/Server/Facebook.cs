@@ -1,6 +1,7 @@
 // Stand-in for Facebook for running Wellevia without the internet: the OAuth sign-in dialog
 // (/www.facebook.com/dialog/oauth, redirecting with an access token), the page it redirects to
 // (/www.songapp.example/...) and the Graph API (/graph/me, /graph/me/feed) for the tokens it issued.
+// For tests: GET /graph/test/posts lists the posts made; POST /graph/test/deny makes the user deny the next sign-in.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -34,6 +35,7 @@ namespace Wellevia.StubServer
 		static readonly object _Locker = new object ();
 		static readonly Dictionary<string, Token> _Tokens = new Dictionary<string, Token> ();
 		static readonly List<Post> _Posts = new List<Post> ();
+		static bool _DenyNext;
 
 		/// <summary>
 		/// The Facebook account signed in on this machine's browser
@@ -110,7 +112,17 @@ namespace Wellevia.StubServer
 				return;
 			}
 			string location;
-			if (string.IsNullOrEmpty (query ["client_id"]))
+			bool deny;
+			lock (_Locker)
+			{
+				deny = _DenyNext;
+				_DenyNext = false;
+			}
+			if (deny)
+			{
+				location = redirect + (redirect.Contains ("?") ? "&" : "?") + "error=access_denied&error_code=200&error_description=Permissions+error&error_reason=user_denied";
+			}
+			else if (string.IsNullOrEmpty (query ["client_id"]))
 			{
 				location = redirect + (redirect.Contains ("?") ? "&" : "?") + "error=invalid_request&error_description=" + Uri.EscapeDataString ("Missing client_id parameter.");
 			}
@@ -159,6 +171,15 @@ namespace Wellevia.StubServer
 						"{{\"id\":{0},\"from\":{1},\"message\":{2},\"created_time\":{3}}}", Json (p.Id), Json (p.UserId), Json (p.Message),
 						Json (p.Created.ToString ("yyyy-MM-ddTHH:mm:ss+0000", CultureInfo.InvariantCulture))))) + "]}");
 				}
+				return;
+			}
+			if (path == "test/deny" && context.Request.HttpMethod == "POST")
+			{
+				lock (_Locker)
+				{
+					_DenyNext = true;
+				}
+				Send (context, 200, "application/json", "{}");
 				return;
 			}
 			if (path != "me" && path != "me/feed")

@@ -233,7 +233,9 @@ namespace Wellevia
                             LastName = FacebookHelper.LastName,
                             Email = FacebookHelper.Username,
                             Password = randPw,
-                            FacebookId = FacebookHelper.FacebookId
+                            FacebookId = FacebookHelper.FacebookId,
+                            FacebookAccessToken = FacebookHelper.AccessToken,
+                            FacebookAccessExpires = FacebookHelper.Expires
                         };
 
                         result = DataAccessLayer.CreateFacebookUser(user);

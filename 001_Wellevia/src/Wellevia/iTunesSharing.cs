@@ -112,6 +112,7 @@ namespace Wellevia
 						}
 					}
 				}
+				SaveXML();
 				_IsSyncing = false;
 			}
 			catch(Exception e)
@@ -206,6 +207,7 @@ namespace Wellevia
 				}
 				finally
 				{
+					SaveXML();
 					_IsSyncing = false;
 					if(SyncCompleted != null)
 						SyncCompleted(null, null);
