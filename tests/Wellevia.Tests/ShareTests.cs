@@ -143,7 +143,7 @@ namespace Wellevia.Tests
 				run.Do("click FacebookLoginButton");
 				run.WaitFor("[window] HomeController");
 				run.Quit();
-				Assert.Single(run.Output.Split('\n'), l => l.Contains("Do you already have"));
+				Assert.DoesNotContain("Do you already have", run.Output);
 			}
 		}
 
@@ -185,7 +185,8 @@ namespace Wellevia.Tests
 		// Searches from the start page and downloads the first result into the selected playlist.
 		private void Download(ProgramRun run, string query, string title, string playlist = "Default")
 		{
-			run.Do("type SearchField " + query);
+			Until(run, "show SearchField", "enabled=True");
+			run.Do("type SearchField " + query, "show PlaylistsCollectionView"); // the next command on another control ends the typing
 			Until(run, "show SearchScrollView", "0: " + title);
 			run.Do("cell SearchScrollView 0 Shift");
 			Poll(() => File.Exists(Path.Combine(Library, playlist, title + ".mp3")));
