@@ -204,31 +204,29 @@ namespace MonoMac.WebKit
                         location = response.Headers["Location"];
                         status = (int)response.StatusCode;
                     }
+                    if (status / 100 == 3 && location != null)
                     {
-                        if (status / 100 == 3 && location != null)
-                        {
-                            url = Unmap(location, url);
-                            var redirected = url;
-                            NSRunLoopQueue.Invoke(() =>
-                            {
-                                if (load != _Load)
-                                    return;
-                                _MainFrameUrl = redirected;
-                                NSConsole.WriteLine("[web] redirect " + redirected);
-                                var h = ReceivedServerRedirectForProvisionalLoad;
-                                if (h != null)
-                                    h(this, new WebFrameEventArgs(MainFrame));
-                            });
-                            continue;
-                        }
+                        url = Unmap(location, url);
+                        var redirected = url;
                         NSRunLoopQueue.Invoke(() =>
                         {
                             if (load != _Load)
                                 return;
-                            NSConsole.WriteLine("[web] loaded " + _MainFrameUrl);
+                            _MainFrameUrl = redirected;
+                            NSConsole.WriteLine("[web] redirect " + redirected);
+                            var h = ReceivedServerRedirectForProvisionalLoad;
+                            if (h != null)
+                                h(this, new WebFrameEventArgs(MainFrame));
                         });
-                        return;
+                        continue;
                     }
+                    NSRunLoopQueue.Invoke(() =>
+                    {
+                        if (load != _Load)
+                            return;
+                        NSConsole.WriteLine("[web] loaded " + _MainFrameUrl);
+                    });
+                    return;
                 }
             }
             catch (Exception e)
