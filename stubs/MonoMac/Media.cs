@@ -197,33 +197,36 @@ namespace MonoMac.WebKit
                     HttpWebResponse response;
                     try { response = (HttpWebResponse)request.GetResponse(); }
                     catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
-                    using (response)
+                    string location;
+                    int status;
+                    using (response) // closed before the main thread is waited on: the page's handlers make requests of their own
                     {
-                        var location = response.Headers["Location"];
-                        if ((int)response.StatusCode / 100 == 3 && location != null)
-                        {
-                            url = Unmap(location, url);
-                            var redirected = url;
-                            NSRunLoopQueue.Invoke(() =>
-                            {
-                                if (load != _Load)
-                                    return;
-                                _MainFrameUrl = redirected;
-                                NSConsole.WriteLine("[web] redirect " + redirected);
-                                var h = ReceivedServerRedirectForProvisionalLoad;
-                                if (h != null)
-                                    h(this, new WebFrameEventArgs(MainFrame));
-                            });
-                            continue;
-                        }
+                        location = response.Headers["Location"];
+                        status = (int)response.StatusCode;
+                    }
+                    if (status / 100 == 3 && location != null)
+                    {
+                        url = Unmap(location, url);
+                        var redirected = url;
                         NSRunLoopQueue.Invoke(() =>
                         {
                             if (load != _Load)
                                 return;
-                            NSConsole.WriteLine("[web] loaded " + _MainFrameUrl);
+                            _MainFrameUrl = redirected;
+                            NSConsole.WriteLine("[web] redirect " + redirected);
+                            var h = ReceivedServerRedirectForProvisionalLoad;
+                            if (h != null)
+                                h(this, new WebFrameEventArgs(MainFrame));
                         });
-                        return;
+                        continue;
                     }
+                    NSRunLoopQueue.Invoke(() =>
+                    {
+                        if (load != _Load)
+                            return;
+                        NSConsole.WriteLine("[web] loaded " + _MainFrameUrl);
+                    });
+                    return;
                 }
             }
             catch (Exception e)
