@@ -1,5 +1,6 @@
 // Stand-in for YouTube (GData video search feed, watch pages, media and thumbnails) for running Wellevia
-// without the internet: a small catalogue of short tone recordings kept in media/ (catalogue.txt, ID.mp3, ID.png).
+// without the internet: a small catalogue of short tone recordings kept in media/ (catalogue.txt, ID.mp3, ID.png;
+// an entry may name another entry's files in a sixth column).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,6 +23,7 @@ namespace Wellevia.StubServer
 			public string Artist;
 			public int Seconds;
 			public double Rating;
+			public string Media;
 		}
 
 		static readonly string _MediaDirectory = Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "media");
@@ -36,7 +38,7 @@ namespace Wellevia.StubServer
 					_Videos = File.ReadAllLines (Path.Combine (_MediaDirectory, "catalogue.txt"))
 						.Where (l => l.Length > 0 && !l.StartsWith ("#"))
 						.Select (l => l.Split ('\t'))
-						.Select (f => new Video { Id = f [0], Title = f [1], Artist = f [2], Seconds = int.Parse (f [3]), Rating = double.Parse (f [4], CultureInfo.InvariantCulture) })
+						.Select (f => new Video { Id = f [0], Title = f [1], Artist = f [2], Seconds = int.Parse (f [3]), Rating = double.Parse (f [4], CultureInfo.InvariantCulture), Media = f.Length > 5 ? f [5] : f [0] })
 						.ToList ();
 				}
 				return _Videos;
@@ -75,11 +77,11 @@ namespace Wellevia.StubServer
 				}
 				else if (rest.StartsWith ("media/", StringComparison.Ordinal) && rest.EndsWith (".mp3", StringComparison.Ordinal) && Find (rest.Substring (6, rest.Length - 10)) != null)
 				{
-					SendFile (context, Path.Combine (_MediaDirectory, rest.Substring (6)), "audio/mpeg");
+					SendFile (context, Path.Combine (_MediaDirectory, Find (rest.Substring (6, rest.Length - 10)).Media + ".mp3"), "audio/mpeg");
 				}
 				else if (rest.StartsWith ("thumb/", StringComparison.Ordinal) && rest.EndsWith (".png", StringComparison.Ordinal) && Find (rest.Substring (6, rest.Length - 10)) != null)
 				{
-					SendFile (context, Path.Combine (_MediaDirectory, rest.Substring (6)), "image/png");
+					SendFile (context, Path.Combine (_MediaDirectory, Find (rest.Substring (6, rest.Length - 10)).Media + ".png"), "image/png");
 				}
 				else
 				{
