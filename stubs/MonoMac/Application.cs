@@ -393,7 +393,7 @@ namespace MonoMac.AppKit
         }
 
         /// <summary>The object held by the outlet (else any property or field) of that name on the live nib owners: on screen first, most recent first.
-        /// "name:i" is the view of item i of a collection view (or tab i of a tab view); "name/member" is a property or field of that object.</summary>
+        /// "name:i" is the view of item i of a collection view (or tab i of a tab view, else subview i); "name/member" is a property or field of that object.</summary>
         public static NSObject FindOutlet(string name)
         {
             var slash = name.LastIndexOf('/');
@@ -422,6 +422,8 @@ namespace MonoMac.AppKit
                     return ((NSCollectionView)holder).ItemAtIndex(index).View;
                 if (holder is NSTabView)
                     return ((NSTabView)holder).Item(index).View;
+                if (holder is NSView)
+                    return ((NSView)holder).Subviews[index];
                 throw new ArgumentException(name.Substring(0, colon) + " has no items");
             }
             var owners = new NSObject[] { NSApplication.SharedApplication.Delegate }.Concat(NibLoader.Owners).Where(o => o != null).Reverse().ToList();

@@ -109,6 +109,12 @@ namespace Wellevia
                     song.RaiseEditClicked();
                     break;
 
+                case "Status":
+                    if(song.HasCachingFailed) {
+                        song.RaiseDownloadRetry();
+                    }
+                    break;
+
                 default:
                     break;
             }

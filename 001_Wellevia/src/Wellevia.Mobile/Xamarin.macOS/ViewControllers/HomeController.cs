@@ -1617,6 +1617,7 @@ namespace Wellevia
 
 		private void Playlist_DownloadRetry (object sender, DownloadEventArgs e)
 		{
+			Download (e.Songs, sender as PlaylistViewModel, true);
 		}
 
 		private void Playlist_DownloadCanceled (object sender, SongEventArgs e)
@@ -1700,6 +1701,7 @@ namespace Wellevia
 			playlist.Deleting += Playlist_Deleting;
 			playlist.DropCompleted += SongsTable_DropCompleted;
 			playlist.DownloadCompleted += Playlist_DownloadCompleted;
+			playlist.DownloadRetry += Playlist_DownloadRetry;
 			playlist.SyncToiTunesInitiated += Playlist_SyncToiTunesInitiated;
 			playlist.Exporting += Playlist_Exporting;
 			playlist.SongDeleted_Clicked += Playlist_SongDeleted_Clicked;
@@ -1740,6 +1742,7 @@ namespace Wellevia
 				playlist.Deleting -= Playlist_Deleting;
 				playlist.DropCompleted -= SongsTable_DropCompleted;
 				playlist.DownloadCompleted -= Playlist_DownloadCompleted;
+				playlist.DownloadRetry -= Playlist_DownloadRetry;
 				playlist.SyncToiTunesInitiated -= Playlist_SyncToiTunesInitiated;
 				playlist.Exporting -= Playlist_Exporting;
 				playlist.SongDeleted_Clicked -= Playlist_SongDeleted_Clicked;

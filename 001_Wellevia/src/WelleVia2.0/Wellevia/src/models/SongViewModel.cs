@@ -358,6 +358,8 @@ namespace Wellevia
 			get {
 				if (IsCaching) {
 					return string.Format ("{0} ({1}%)", "Time Shifting", CachingProgress);
+				} else if (HasCachingFailed) {
+					return "Failed - click to retry";
 				} else if (IsLocal) {
 					return string.Empty;
 				} else {
@@ -810,6 +812,16 @@ namespace Wellevia
 		public void RaiseDownloadClicked ()
 		{
 			DownloadClicked.RaiseSafe (null, new DownloadEventArgs (new SongViewModel[] {
+				this
+			}));
+		}
+
+		/// <summary>
+		/// Fires the download retry event
+		/// </summary>
+		public void RaiseDownloadRetry ()
+		{
+			DownloadRetry.RaiseSafe (null, new DownloadEventArgs (new SongViewModel[] {
 				this
 			}));
 		}
