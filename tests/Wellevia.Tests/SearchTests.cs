@@ -127,6 +127,10 @@ namespace Wellevia.Tests
 				run.WaitFor("[play] ");
 				run.Do("click PlayButton");
 				run.WaitFor("[stop] ");
+				run.Do("click PlayButton");
+				run.WaitFor("[play] ");
+				run.Do("click PlayButton");
+				run.WaitFor("[stop] ");
 				Show(run, "CurrentSongTitle", "value=Tide Pool - Wave 1 ");
 				Show(run, "SongProgressTotalTime", "value=00:03");
 				Show(run, "PreviewPanel", "title=Tide Pool - Wave 1 visible=True");
@@ -138,10 +142,6 @@ namespace Wellevia.Tests
 
 				run.Do("type SongProgressSlider 2", "click SongProgressSlider");
 				Show(run, "SongProgressCurrentTime", "value=00:02");
-				run.Do("click PlayButton");
-				run.WaitFor("[play] ");
-				run.Do("click PlayButton");
-				run.WaitFor("[stop] ");
 
 				run.Do("menu ControlsNextSongMenuItem_Action:");
 				run.WaitFor("[play] ");
