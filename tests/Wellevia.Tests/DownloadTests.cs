@@ -65,6 +65,31 @@ namespace Wellevia.Tests
 		}
 
 		[Fact]
+		public void APaidUser_DragsSelectedResultsOntoAPlaylist_ATrialUserCannot()
+		{
+			using (var run = StartWithNewAccount()) {
+				Search(run, "tide").WaitFor("[tab] tide");
+				Show(run, "SearchScrollView", "rows=25");
+				run.Do("drag SearchScrollView 0 PlaylistsCollectionView:0");
+				run.WaitFor("[drop] False");
+				run.Quit();
+			}
+			using (var client = new System.Net.WebClient())
+				client.UploadString(new Uri(ServerUrl, "/test/markpaid?email=ann%40example.com"), string.Empty);
+			using (var run = Start()) {
+				run.WaitFor("[window] LoginController");
+				run.Do("type EmailTextField ann@example.com", "type PasswordTextField secret123", "click LoginButton");
+				run.WaitFor("[window] HomeController");
+				Search(run, "tide").WaitFor("[tab] tide");
+				Show(run, "SearchScrollView", "rows=25");
+				run.Do("drag SearchScrollView 0,1 PlaylistsCollectionView:0");
+				run.WaitFor("[drop] True");
+				WaitForFile(Playlist("Default", "Tide Pool - Wave 1.mp3"));
+				WaitForFile(Playlist("Default", "Tide Pool - Wave 2.mp3"));
+			}
+		}
+
+		[Fact]
 		public void TrialLimit_StopsADownloadWithTheServicesMessage()
 		{
 			using (var run = StartWithNewAccount()) {
