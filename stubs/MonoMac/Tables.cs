@@ -372,7 +372,6 @@ namespace MonoMac.AppKit
                 if (rows.Equals(_Selection))
                     return;
                 _Selection = rows;
-                ApplySelection();
                 KeyValuePair<NSObject, string> b;
                 if (!_Syncing && Bindings.TryGetValue("selectionIndexes", out b) && b.Key is NSArrayController)
                 {
@@ -380,6 +379,7 @@ namespace MonoMac.AppKit
                     try { ((NSArrayController)b.Key).SetSelectionIndexes(rows); }
                     finally { _Syncing = false; }
                 }
+                ApplySelection(); // after the bound controller: a deselected item's owner reads the new selection there
                 DidChangeValue("selectionIndexes");
             }
         }

@@ -457,7 +457,7 @@ namespace Wellevia
                 {
                     foreach (SongViewModel song in _Songs)
                     {
-                        string originalFullPath = System.IO.Path.Combine(newDirectoryPath, song.Title + ".mp3");
+                        string originalFullPath = System.IO.Path.Combine(newDirectoryPath, System.IO.Path.GetFileName(song.OriginalPath));
                         song.OriginalPath = originalFullPath;
                     }
                 }
