@@ -79,6 +79,14 @@ namespace Wellevia.Tests
 				run.WaitFor("[alert] Are you sure you want to delete the (Jazz) playlist?");
 				Assert.Contains("items=Rock | Default", Show(run, "PlaylistsCollectionView"));
 				Assert.False(Directory.Exists(Path.Combine(Library, "Jazz")));
+
+				// the renamed playlist's songs are deleted from its new folder
+				run.Do("select PlaylistsCollectionView 0", "rightclick PlaylistsCollectionView:0 Edit Playlist", "type PlaylistsCollectionView:0/PlaylistNameLabel Rock Hits",
+					"select SongsScrollView 0", "alert 1", "rightclick SongsScrollView Delete from Playlist");
+				run.WaitFor("[alert] Are you sure you want to delete the selected songs?");
+				Assert.Contains("rows=1", Show(run, "SongsScrollView"));
+				run.Do("sleep 500");
+				Assert.Equal(new[] { "b.mp3" }, Directory.GetFiles(Path.Combine(Library, "Rock Hits")).Select(Path.GetFileName));
 				run.Quit();
 			}
 		}
@@ -121,6 +129,81 @@ namespace Wellevia.Tests
 				run.Do("select SongsScrollView 0", "open " + export2, "menu FileExportSongsMenuItem_Action:");
 				run.WaitFor("[alert] Your export has successfully completed!");
 				Assert.Single(Directory.GetFiles(export2));
+				run.Quit();
+			}
+		}
+	
+		[Fact]
+		public void EditSongDetails_DuplicatesCleanup()
+		{
+			var a = MakeSong(Path.Combine(Library, "Rock"), "a.mp3", "sineMorning", "Morning Tune", "Ann Band");
+			var b = MakeSong(Path.Combine(Library, "Rock"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+			var c = MakeSong(Path.Combine(Library, "Pop"), "c.mp3", "sineMorning", "Morning Tune", "Ann Band");
+			var cover = Path.Combine(ProgramRun.Root, "stubs", "Server", "media", "sineMorning.png");
+
+			using (var run = Loaded(StartWithNewAccount())) {
+				var items = Show(run, "PlaylistsCollectionView");
+				run.Do("select PlaylistsCollectionView " + (items.Contains("items=Rock") ? 0 : 1), "select SongsScrollView 0", "rightclick SongsScrollView Edit");
+				run.Do("type TitleField Sunrise", "type ArtistField Cleo", "select _GenreComboBox 17", "open " + cover, "click BrowseButton", "click OKButton");
+				Show(run, "SongsScrollView");
+				Assert.Contains("0: Sunrise; ", run.WaitFor("0: "));
+				using (var tags = TagLib.File.Create(a)) {
+					Assert.Equal(new[] { "Sunrise", "Cleo", "Jazz" }, new[] { tags.Tag.Title, tags.Tag.FirstAlbumArtist, tags.Tag.FirstGenre });
+					Assert.Single(tags.Tag.Pictures);
+				}
+
+				// the same song (by its url) in Pop and Rock: the one chosen goes
+				run.Do("menu FileDisplayDuplicatesMenuItem_Action:", "sleep 500");
+				Assert.Contains("count=2", Show(run, "_GenericPanelController/SongsArrayController"));
+				run.Do("select _GenericPanelController/SongsArrayController 0", "alert 1", "click DeleteButton");
+				run.WaitFor("[alert] Are you sure you want to delete the selected songs");
+				run.Do("sleep 500");
+				Assert.False(File.Exists(c), run.Output);
+				Assert.True(File.Exists(a));
+				run.Quit();
+			}
+		}
+	
+		/// <summary>Dragging songs and choosing several are the program's own paid-only rules (CustomTableView): a trial user's drag is refused;
+		/// once the account is paid (the test's own call to the stub server) and logged in again, several songs are edited at once and the drop adds them.</summary>
+		[Fact]
+		public void DragSongsOntoAPlaylist_AndEditSeveral_PaidOnly()
+		{
+			var a = MakeSong(Path.Combine(Library, "Default"), "a.mp3", "sineMorning", "Morning Tune", "Ann Band");
+			var b = MakeSong(Path.Combine(Library, "Default"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+			MakeSong(Path.Combine(Library, "Pop"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+
+			using (var run = Loaded(StartWithNewAccount())) {
+				var first = Show(run, "PlaylistsCollectionView").Contains("items=Default") ? 0 : 1;
+				run.Do("select PlaylistsCollectionView " + first, "select SongsScrollView 0,1", "drag SongsScrollView 0 PlaylistsCollectionView:" + (1 - first));
+				run.WaitFor("[drop] False");
+				Assert.Contains("selected=0 ", Show(run, "SongsScrollView"));
+				run.Quit();
+			}
+
+			using (var client = new WebClient())
+				client.UploadString(new System.Uri(ServerUrl, "/test/markpaid?email=ann@example.com"), "");
+
+			using (var run = Start()) {
+				run.WaitFor("[window] LoginController");
+				run.Do("type EmailTextField ann@example.com", "type PasswordTextField secret123", "click LoginButton");
+				run.WaitFor("[window] HomeController");
+				var first = Show(Loaded(run), "PlaylistsCollectionView").Contains("items=Default") ? 0 : 1;
+				run.Do("select PlaylistsCollectionView " + first, "select SongsScrollView 0,1", "rightclick SongsScrollView Edit");
+				run.WaitFor("[window] EditSongViewController");
+				run.Do("type AlbumField Best Of", "type ArtistField Various", "click OKButton");
+				Show(run, "SongsScrollView");
+				foreach (var path in new[] { a, b })
+					using (var tags = TagLib.File.Create(path))
+						Assert.Equal(new[] { "Best Of", "Various" }, new[] { tags.Tag.Album, tags.Tag.FirstAlbumArtist });
+
+				// Bell Light is in Pop already: left out with its alert; Morning Tune is added
+				run.Do("select SongsScrollView 0,1", "drag SongsScrollView 0,1 PlaylistsCollectionView:" + (1 - first));
+				run.WaitFor("[alert] The following songs have already been added to the [Pop] playlist and will be ignored:");
+				run.WaitFor("[drop] True");
+				run.Do("sleep 2000", "select PlaylistsCollectionView " + (1 - first));
+				Assert.Contains("rows=2", Show(run, "SongsScrollView"));
+				Assert.Equal(2, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
 				run.Quit();
 			}
 		}
