@@ -34,6 +34,13 @@ namespace Wellevia.Tests
 			return run;
 		}
 
+		/// <summary>Lets the program's background work end: waits until a sleep has passed on its main loop.</summary>
+		private static void Pause(ProgramRun run)
+		{
+			run.Do("sleep 700");
+			Show(run, "PlaylistInfo");
+		}
+
 		private static string Show(ProgramRun run, string outlet)
 		{
 			run.Do("show " + outlet);
@@ -85,7 +92,7 @@ namespace Wellevia.Tests
 					"select SongsScrollView 0", "alert 1", "rightclick SongsScrollView Delete from Playlist");
 				run.WaitFor("[alert] Are you sure you want to delete the selected songs?");
 				Assert.Contains("rows=1", Show(run, "SongsScrollView"));
-				run.Do("sleep 500");
+				Pause(run);
 				Assert.Equal(new[] { "b.mp3" }, Directory.GetFiles(Path.Combine(Library, "Rock Hits")).Select(Path.GetFileName));
 				run.Quit();
 			}
@@ -113,7 +120,7 @@ namespace Wellevia.Tests
 				// a song already in the playlist is asked about: No imports nothing
 				run.Do("open " + a, "alert 2", "menu FileImportFileMenuItem_Action:");
 				run.WaitFor("[alert] The following songs already exist in the Default playlist:");
-				run.Do("sleep 500");
+				Pause(run);
 				Assert.Equal(2, Directory.GetFiles(playlist).Length);
 
 				run.Do("open " + folder, "menu FileImportFolderMenuItem_Action:");
@@ -157,8 +164,8 @@ namespace Wellevia.Tests
 				Assert.Contains("count=2", Show(run, "_GenericPanelController/SongsArrayController"));
 				run.Do("select _GenericPanelController/SongsArrayController 0", "alert 1", "click DeleteButton");
 				run.WaitFor("[alert] Are you sure you want to delete the selected songs");
-				run.Do("sleep 500");
-				Assert.False(File.Exists(c), run.Output);
+				Pause(run);
+				Assert.False(File.Exists(c));
 				Assert.True(File.Exists(a));
 				run.Quit();
 			}
@@ -206,6 +213,49 @@ namespace Wellevia.Tests
 				Assert.Equal(2, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
 				run.Quit();
 			}
+		}
+	
+		[Fact]
+		public void ShuffleRepeatAutosync_ButtonsAndMenusInStep_Kept_RepeatAtTheEnd_Print()
+		{
+			MakeSong(Path.Combine(Library, "Default"), "a.mp3", "sineMorning", "Morning Tune", "Ann Band");
+			MakeSong(Path.Combine(Library, "Default"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+
+			using (var run = Loaded(StartWithNewAccount())) {
+				run.Do("click PlaylistShuffleButton");
+				Assert.Contains("state=On", Show(run, "PlaylistShuffleButton"));
+				Assert.Contains("state=On", Show(run, "ControlsShuffleMenuItem"));
+
+				// repeat from the menu turns shuffle off, on the buttons and in the menu
+				run.Do("menu ControlsRepeatMenuItem_Action:");
+				Assert.Contains("state=On", Show(run, "PlaylistRepeatButton"));
+				Assert.Contains("state=Off", Show(run, "PlaylistShuffleButton"));
+				Assert.Contains("state=On", Show(run, "ControlsRepeatMenuItem"));
+				Assert.Contains("state=Off", Show(run, "ControlsShuffleMenuItem"));
+
+				run.Do("menu OptionsAutosyncMenuItem_Action:");
+				Assert.Contains("state=On", Show(run, "PlaylistiTunesAutoSyncButton"));
+				Assert.Contains("state=On", Show(run, "OptionsAutosyncMenuItem"));
+
+				run.Do("menu FilePrintMenuItem_Action:");
+				var printed = run.WaitFor("[print] ");
+				var text = File.ReadAllText(printed.Substring(printed.IndexOf("[print] ") + 8).Trim());
+				Assert.Contains("Morning Tune", text);
+				Assert.Contains("Bell Light", text);
+
+				// at the end of the playlist's last song repeat starts it again from its first
+				run.Do("cell SongsScrollView 1 Play");
+				run.WaitFor("[play]");
+				Assert.Contains("value=Bell Light", Show(run, "CurrentSongTitle"));
+				run.WaitFor("[play]", 20);
+				Assert.Contains("value=Morning Tune", Show(run, "CurrentSongTitle"));
+				run.Quit();
+			}
+
+			var saved = File.ReadAllText(DefaultsPath);
+			Assert.Contains("<entry key=\"PlaylistRepeat\">1</entry>", saved);
+			Assert.Contains("<entry key=\"iTunesAutoSync\">1</entry>", saved);
+			Assert.Contains("<entry key=\"PlaylistShuffle\">0</entry>", saved);
 		}
 	}
 }
