@@ -211,6 +211,19 @@ namespace Wellevia.Tests
 				run.Do("sleep 2000", "select PlaylistsCollectionView " + (1 - first));
 				Assert.Contains("rows=2", Show(run, "SongsScrollView"));
 				Assert.Equal(2, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
+
+				// a search result downloading into one playlist is left out of a drop on another
+				run.Do("type MainSearchField bell", "show PlaylistInfo");
+				run.WaitFor("[tab] bell");
+				run.Do("sleep 2000", "select PlaylistsCollectionView " + first, "drag SearchScrollView 0 PlaylistsCollectionView:" + first);
+				for (int i = 0; i < 40 && !Show(run, "SongsScrollView").Contains("rows=3"); i++)
+					run.Do("sleep 100");
+				run.Do("select PlaylistsCollectionView " + (1 - first), "drag SearchScrollView 0 PlaylistsCollectionView:" + (1 - first));
+				run.WaitFor("[alert] The following songs are already downloading to another playlist and will be ignored:");
+				run.Do("sleep 4000");
+				Pause(run);
+				Assert.Equal(3, Directory.GetFiles(Path.Combine(Library, "Default")).Length);
+				Assert.Equal(2, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
 				run.Quit();
 			}
 		}
