@@ -69,6 +69,11 @@ namespace Wellevia.Tests
 				Assert.Contains("items=Rock | Jazz", Show(run, "PlaylistsCollectionView"));
 				Assert.True(Directory.Exists(Path.Combine(Library, "Jazz")));
 				Assert.False(Directory.Exists(Path.Combine(Library, "Default")));
+				run.Do("rightclick PlaylistsCollectionView:1 Edit Playlist", "type PlaylistsCollectionView:1/PlaylistNameLabel Rock", "show PlaylistInfo");
+				run.WaitFor("[alert] A Playlist named Rock already exists!");
+				run.Do("rightclick PlaylistsCollectionView:1 Edit Playlist", "type PlaylistsCollectionView:1/PlaylistNameLabel", "show PlaylistInfo");
+				run.WaitFor("[alert] Please enter a name for your Playlist!");
+				Assert.True(Directory.Exists(Path.Combine(Library, "Jazz")));
 
 				run.Do("menu FileNewPlaylistMenuItem_Action:", "menu FileNewPlaylistMenuItem_Action:");
 				run.WaitFor("[alert] You have reached the maximum number of playlists allowed for the trial version");
@@ -79,6 +84,9 @@ namespace Wellevia.Tests
 				Assert.Contains("value=2 songs with", Show(run, "PlaylistInfo"));
 				Assert.Contains("rows=2", Show(run, "SongsScrollView"));
 
+				// the playlist's own menu names the playlist it deletes, selected or not
+				run.Do("alert 2", "rightclick PlaylistsCollectionView:1 Delete Playlist");
+				run.WaitFor("[alert] Are you sure you want to delete the (Jazz) playlist?");
 				run.Do("select PlaylistsCollectionView 1", "alert 2", "menu FileDeletePlaylistMenuItem_Action:");
 				run.WaitFor("[alert] Are you sure you want to delete the (Jazz) playlist?");
 				Assert.True(Directory.Exists(Path.Combine(Library, "Jazz")));

@@ -1716,7 +1716,7 @@ namespace Wellevia
 					return;
 				}
 				
-				string message = "Are you sure you want to delete the (" + (PlaylistSelected.Name) + ") playlist?" + Environment.NewLine +
+				string message = "Are you sure you want to delete the (" + (playlist.Name) + ") playlist?" + Environment.NewLine +
 				"All the songs in this playlist will also be deleted and this action can NOT be undone!";
 				bool? result = AppDelegate.RadAlertConfirm (message, Wellevia.Shared.Enums.RadWindowTypes.Confirm, NSAlertStyle.Critical);
 
