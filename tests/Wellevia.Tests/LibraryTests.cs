@@ -131,9 +131,13 @@ namespace Wellevia.Tests
 				Pause(run);
 				Assert.Equal(2, Directory.GetFiles(playlist).Length);
 
+				run.Do("open " + export1, "menu FileImportFolderMenuItem_Action:");
+				run.WaitFor("[alert] No valid music files (.mp3, .wav) found!");
 				run.Do("open " + folder, "menu FileImportFolderMenuItem_Action:");
 				run.WaitFor("[window] ImportSongsController");
-				run.Do("sleep 500", "select SongsArrayController 0", "click SubmitButton", "sleep 1000");
+				run.Do("sleep 500", "click SubmitButton");
+				run.WaitFor("[alert] You must choose at least 1 song to import");
+				run.Do("select SongsArrayController 0", "click SubmitButton", "sleep 1000");
 				Assert.Contains("rows=3", Show(run, "SongsScrollView"));
 				Assert.True(File.Exists(Path.Combine(playlist, "c.mp3")));
 
@@ -141,6 +145,8 @@ namespace Wellevia.Tests
 				run.WaitFor("[alert] Your export has successfully completed!");
 				Assert.Equal(new[] { "a.mp3", "b.mp3", "c.mp3" }, Directory.GetFiles(Path.Combine(export1, "Default")).Select(Path.GetFileName).OrderBy(n => n));
 
+				run.Do("open " + Path.Combine(Home, "gone"), "menu FileExportPlaylistMenuItem_Action:");
+				run.WaitFor("[alert] An error occurred during your export - please try again.");
 				run.Do("select SongsScrollView 0", "open " + export2, "menu FileExportSongsMenuItem_Action:");
 				run.WaitFor("[alert] Your export has successfully completed!");
 				Assert.Single(Directory.GetFiles(export2));
@@ -175,6 +181,8 @@ namespace Wellevia.Tests
 				Pause(run);
 				Assert.False(File.Exists(c));
 				Assert.True(File.Exists(a));
+				run.Do("menu FileDisplayDuplicatesMenuItem_Action:");
+				run.WaitFor("[alert] There are no duplicates to display");
 				run.Quit();
 			}
 		}
@@ -270,13 +278,19 @@ namespace Wellevia.Tests
 				Assert.Contains("value=Bell Light", Show(run, "CurrentSongTitle"));
 				run.WaitFor("[play]", 20);
 				Assert.Contains("value=Morning Tune", Show(run, "CurrentSongTitle"));
+
+				// shuffle chooses another song of the playlist (there is one other)
+				run.Do("menu ControlsShuffleMenuItem_Action:");
+				Assert.Contains("state=Off", Show(run, "ControlsRepeatMenuItem"));
+				run.WaitFor("[play]", 20);
+				Assert.Contains("value=Bell Light", Show(run, "CurrentSongTitle"));
 				run.Quit();
 			}
 
 			var saved = File.ReadAllText(DefaultsPath);
-			Assert.Contains("<entry key=\"PlaylistRepeat\">1</entry>", saved);
+			Assert.Contains("<entry key=\"PlaylistRepeat\">0</entry>", saved);
 			Assert.Contains("<entry key=\"iTunesAutoSync\">1</entry>", saved);
-			Assert.Contains("<entry key=\"PlaylistShuffle\">0</entry>", saved);
+			Assert.Contains("<entry key=\"PlaylistShuffle\">1</entry>", saved);
 		}
 	}
 }
