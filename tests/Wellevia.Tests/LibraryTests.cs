@@ -123,6 +123,7 @@ namespace Wellevia.Tests
 				run.WaitFor("[open] Select Music Files to Import");
 				run.Do("sleep 1000");
 				Assert.Contains("rows=2", Show(run, "SongsScrollView"));
+				Assert.Contains("value=2 songs with", Show(run, "PlaylistInfo"));
 				Assert.True(File.Exists(Path.Combine(playlist, "a.mp3")) && File.Exists(Path.Combine(playlist, "b.mp3")));
 
 				// a song already in the playlist is asked about: No imports nothing

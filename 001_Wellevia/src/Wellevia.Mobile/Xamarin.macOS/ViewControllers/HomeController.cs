@@ -2078,6 +2078,7 @@ namespace Wellevia
 					importSongs.ForEach (importSong => {
 						SongsArrayController.Insert (importSong.Song, 0);
 					});
+					SetPlaylistInfo ();
 				} catch (Exception ex) {
 					ErrorHandling.LogError (ex);
 				}
