@@ -174,6 +174,13 @@ namespace Wellevia.Tests
 					Assert.Single(tags.Tag.Pictures);
 				}
 
+				// Next asks whether to save the changes first: No keeps the file as it was and shows the next song
+				run.Do("select SongsScrollView 0", "rightclick SongsScrollView Edit", "type TitleField Dawn", "alert 2", "click NextButton");
+				run.WaitFor("[alert] Would you like to save your changes before continuing?");
+				Assert.Contains("value=Bell Light", Show(run, "TitleField"));
+				run.Do("click CancelButton");
+				Assert.Equal("Sunrise", TagLib.File.Create(a).Tag.Title);
+
 				// the same song (by its url) in Pop and Rock: the one chosen goes
 				run.Do("menu FileDisplayDuplicatesMenuItem_Action:", "sleep 500");
 				Assert.Contains("count=2", Show(run, "_GenericPanelController/SongsArrayController"));
