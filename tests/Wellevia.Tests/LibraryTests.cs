@@ -270,9 +270,13 @@ namespace Wellevia.Tests
 				Assert.Contains("state=On", Show(run, "ControlsRepeatMenuItem"));
 				Assert.Contains("state=Off", Show(run, "ControlsShuffleMenuItem"));
 
+				run.Do("click PlaylistiTunesAutoSyncButton");
+				Assert.Contains("state=On", Show(run, "OptionsAutosyncMenuItem"));
+				run.Do("menu OptionsAutosyncMenuItem_Action:");
+				Assert.Contains("state=Off", Show(run, "PlaylistiTunesAutoSyncButton"));
+				Assert.Contains("state=Off", Show(run, "OptionsAutosyncMenuItem"));
 				run.Do("menu OptionsAutosyncMenuItem_Action:");
 				Assert.Contains("state=On", Show(run, "PlaylistiTunesAutoSyncButton"));
-				Assert.Contains("state=On", Show(run, "OptionsAutosyncMenuItem"));
 
 				run.Do("menu FilePrintMenuItem_Action:");
 				var printed = run.WaitFor("[print] ");
