@@ -11,7 +11,7 @@ namespace Wellevia.Tests
 		private string Library { get { return Path.Combine(Home, "Music", "Wellevia"); } }
 
 		/// <summary>Copies a small mp3 of the stub server's catalogue to the folder and tags it (the url goes where the program keeps it: the lyrics).</summary>
-		private string MakeSong(string folder, string file, string media, string title, string artist, string url = null)
+		private string MakeSong(string folder, string file, string media, string title, string artist)
 		{
 			Directory.CreateDirectory(folder);
 			var path = Path.Combine(folder, file);
@@ -20,7 +20,7 @@ namespace Wellevia.Tests
 				tags.Tag.Title = title;
 				tags.Tag.Performers = new[] { artist };
 				tags.Tag.Album = "Tests";
-				tags.Tag.Lyrics = url ?? "http://songs.example/" + media;
+				tags.Tag.Lyrics = "http://songs.example/" + media;
 				tags.Save();
 			}
 			return path;
@@ -44,10 +44,7 @@ namespace Wellevia.Tests
 		private static string Show(ProgramRun run, string outlet)
 		{
 			run.Do("show " + outlet);
-			var line = run.WaitFor("[show] " + outlet + " ");
-			if (outlet.EndsWith("ScrollView"))
-				run.Do("sleep 1"); // the rows follow on their own lines
-			return line;
+			return run.WaitFor("[show] " + outlet + " ");
 		}
 
 		[Fact]
