@@ -301,5 +301,25 @@ namespace Wellevia.Tests
 			Assert.Contains("<entry key=\"iTunesAutoSync\">1</entry>", saved);
 			Assert.Contains("<entry key=\"PlaylistShuffle\">1</entry>", saved);
 		}
+
+		[Fact]
+		public void TestGridAndTestTabViewScreens_ListTheLibrarysSongsAndTheTabItems()
+		{
+			MakeSong(Path.Combine(Library, "Rock"), "a.mp3", "sineMorning", "Morning Tune", "Ann Band");
+			MakeSong(Path.Combine(Library, "Jazz"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+
+			using (var run = Loaded(StartWithNewAccount())) {
+				run.Do("menu HelpTestGridMenuItem_Action:");
+				run.WaitFor("[window] TestGridController");
+				Assert.Contains("rows=2 ", Show(run, "GridScrollView"));
+				var rows = run.WaitFor("  0: ") + run.WaitFor("  1: ");
+				Assert.Contains("Bell Light;", rows);
+				Assert.Contains("Morning Tune;", rows);
+
+				run.Do("menu HelpTestTabViewMenuItem_Action:");
+				run.WaitFor("[window] TestTabViewController");
+				Assert.Contains("count=15 ", Show(run, "TabsCollectionView"));
+			}
+		}
 	}
 }

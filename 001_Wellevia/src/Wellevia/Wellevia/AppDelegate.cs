@@ -920,6 +920,32 @@ namespace Wellevia
             }
         }
 
+        [Action("HelpTestGridMenuItem_Action:")]
+        void HelpTestGridMenuItem_Action(NSMenuItem sender)
+        {
+            try
+            {
+                MainWindowController.Controller = new TestGridController();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandling.LogError(ex);
+            }
+        }
+
+        [Action("HelpTestTabViewMenuItem_Action:")]
+        void HelpTestTabViewMenuItem_Action(NSMenuItem sender)
+        {
+            try
+            {
+                MainWindowController.Controller = new TestTabViewController();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandling.LogError(ex);
+            }
+        }
+
         #endregion
 
         #region Context Menu
