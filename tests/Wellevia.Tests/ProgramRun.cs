@@ -152,6 +152,12 @@ namespace Wellevia.Tests
 			return run;
 		}
 
+		/// <summary>Stops the stub server: to the program, the internet is gone.</summary>
+		protected void StopServer()
+		{
+			_Server.Close();
+		}
+
 		protected string DefaultsPath { get { return Path.Combine(Home, ".wellevia-defaults.xml"); } }
 
 		public virtual void Dispose()

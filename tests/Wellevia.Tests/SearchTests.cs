@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -105,7 +103,7 @@ namespace Wellevia.Tests
 			using (var run = StartWithNewAccount()) {
 				Search(run, "tide").WaitFor("[tab] tide");
 				Show(run, "NoInternetBox", "hidden=True");
-				((HttpListener)typeof(ProgramTestBase).GetField("_Server", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this)).Close();
+				StopServer();
 
 				Show(run, "NoInternetBox", "hidden=False", 45);
 				Show(run, "MainSearchField", "enabled=False");
