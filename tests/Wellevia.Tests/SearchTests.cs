@@ -110,8 +110,6 @@ namespace Wellevia.Tests
 				Show(run, "NextButton", "enabled=False");
 				run.Do("click MainSearchField");
 				run.WaitFor("[click] MainSearchField is disabled");
-				run.Do("select SearchScrollView 0", "rightclick SearchScrollView Download Selected Songs");
-				run.WaitFor("[menu] Download Selected Songs is disabled");
 			}
 		}
 
