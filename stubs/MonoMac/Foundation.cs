@@ -490,10 +490,14 @@ namespace MonoMac.Foundation
 
         public static NSUserDefaults StandardUserDefaults { get { return _Standard ?? (_Standard = new NSUserDefaults()); } }
 
+        /// <summary>Raised when a value or a registered default changes: bindings to the defaults controller follow it.</summary>
+        internal static event Action Changed = delegate { };
+
         public void RegisterDefaults(NSDictionary registrationDictionary)
         {
             foreach (var kv in registrationDictionary)
                 _Defaults[kv.Key.ToString()] = kv.Value is NSNumber && ((NSNumber)kv.Value).Value is bool ? (((NSNumber)kv.Value).BoolValue ? "1" : "0") : kv.Value.ToString();
+            Changed();
         }
 
         string Get(string key)
@@ -504,11 +508,15 @@ namespace MonoMac.Foundation
 
         void Set(string key, string value)
         {
-            if (value == null)
-                _Values.Remove(key);
-            else
-                _Values[key] = value;
-            Synchronize();
+            lock (_Values)
+            {
+                if (value == null)
+                    _Values.Remove(key);
+                else
+                    _Values[key] = value;
+                Synchronize();
+            }
+            Changed();
         }
 
         static double Number(string v)
@@ -528,8 +536,8 @@ namespace MonoMac.Foundation
 
         public bool Synchronize()
         {
-            var doc = new XDocument(new XElement("defaults", _Values.Select(kv => new XElement("entry", new XAttribute("key", kv.Key), kv.Value))));
-            doc.Save(_Path);
+            lock (_Values) // one write at a time, whichever thread sets a value
+                new XDocument(new XElement("defaults", _Values.Select(kv => new XElement("entry", new XAttribute("key", kv.Key), kv.Value)))).Save(_Path);
             return true;
         }
     }
@@ -537,8 +545,8 @@ namespace MonoMac.Foundation
     /// <summary>The user defaults seen through bindings ("values.Key").</summary>
     public class NSUserDefaultsController : NSObject
     {
-        public NSUserDefaultsController() { }
-        public NSUserDefaultsController(NSCoder coder) : base(coder) { }
+        public NSUserDefaultsController() { NSUserDefaults.Changed += () => DidChangeValue("values"); }
+        public NSUserDefaultsController(NSCoder coder) : base(coder) { NSUserDefaults.Changed += () => DidChangeValue("values"); }
 
         /// <summary>Read by bindings through the key path "values.Key".</summary>
         public NSObject Values { get { return new DefaultsValues(); } }

@@ -10,8 +10,8 @@ namespace Wellevia.Tests
 	{
 		private string Library { get { return Path.Combine(Home, "Music", "Wellevia"); } }
 
-		/// <summary>Copies a small mp3 of the stub server's catalogue to the folder and tags it (the url goes where the program keeps it: the lyrics).</summary>
-		private string MakeSong(string folder, string file, string media, string title, string artist)
+		/// <summary>Copies a small mp3 of the stub server's catalogue to the folder and tags it (the url goes where the program keeps it: the lyrics; an imported song has none).</summary>
+		private string MakeSong(string folder, string file, string media, string title, string artist, bool imported = false)
 		{
 			Directory.CreateDirectory(folder);
 			var path = Path.Combine(folder, file);
@@ -20,7 +20,7 @@ namespace Wellevia.Tests
 				tags.Tag.Title = title;
 				tags.Tag.Performers = new[] { artist };
 				tags.Tag.Album = "Tests";
-				tags.Tag.Lyrics = "http://songs.example/" + media;
+				tags.Tag.Lyrics = imported ? null : "http://songs.example/" + media;
 				tags.Save();
 			}
 			return path;
@@ -158,6 +158,8 @@ namespace Wellevia.Tests
 			var a = MakeSong(Path.Combine(Library, "Rock"), "a.mp3", "sineMorning", "Morning Tune", "Ann Band");
 			var b = MakeSong(Path.Combine(Library, "Rock"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
 			var c = MakeSong(Path.Combine(Library, "Pop"), "c.mp3", "sineMorning", "Morning Tune", "Ann Band");
+			MakeSong(Path.Combine(Library, "Pop"), "d.mp3", "humQuietRiv", "Quiet River", "Low Hum", true);
+			MakeSong(Path.Combine(Library, "Pop"), "e.mp3", "sqNightDrv1", "Night Drive", "Square", true);
 			var cover = Path.Combine(ProgramRun.Root, "stubs", "Server", "media", "sineMorning.png");
 
 			using (var run = Loaded(StartWithNewAccount())) {
@@ -178,7 +180,7 @@ namespace Wellevia.Tests
 				run.Do("click CancelButton");
 				Assert.Equal("Sunrise", TagLib.File.Create(a).Tag.Title);
 
-				// the same song (by its url) in Pop and Rock: the one chosen goes
+				// the same song (by its url) in Pop and Rock: the one chosen goes; two imported songs (no url) are no copies of each other
 				run.Do("menu FileDisplayDuplicatesMenuItem_Action:", "sleep 500");
 				Assert.Contains("count=2", Show(run, "_GenericPanelController/SongsArrayController"));
 				run.Do("select _GenericPanelController/SongsArrayController 0", "alert 1", "click DeleteButton");
@@ -199,7 +201,9 @@ namespace Wellevia.Tests
 		{
 			var a = MakeSong(Path.Combine(Library, "Default"), "a.mp3", "sineMorning", "Morning Tune", "Ann Band");
 			var b = MakeSong(Path.Combine(Library, "Default"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+			MakeSong(Path.Combine(Library, "Default"), "c.mp3", "humQuietRiv", "Quiet River", "Low Hum", true);
 			MakeSong(Path.Combine(Library, "Pop"), "b.mp3", "bellSongLgt", "Bell Light", "Bo");
+			MakeSong(Path.Combine(Library, "Pop"), "d.mp3", "sqNightDrv1", "Night Drive", "Square", true);
 
 			using (var run = Loaded(StartWithNewAccount())) {
 				var first = Show(run, "PlaylistsCollectionView").Contains("items=Default") ? 0 : 1;
@@ -230,21 +234,27 @@ namespace Wellevia.Tests
 				run.WaitFor("[alert] The following songs have already been added to the [Pop] playlist and will be ignored:");
 				run.WaitFor("[drop] True");
 				run.Do("sleep 2000", "select PlaylistsCollectionView " + (1 - first));
-				Assert.Contains("rows=2", Show(run, "SongsScrollView"));
-				Assert.Equal(2, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
+				Assert.Contains("rows=3", Show(run, "SongsScrollView"));
+
+				// an imported song lands on a playlist that holds another imported song
+				run.Do("select PlaylistsCollectionView " + first, "select SongsScrollView 2", "drag SongsScrollView 2 PlaylistsCollectionView:" + (1 - first));
+				run.WaitFor("[drop] True");
+				run.Do("sleep 2000", "select PlaylistsCollectionView " + (1 - first));
+				Assert.Contains("rows=4", Show(run, "SongsScrollView"));
+				Assert.Equal(4, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
 
 				// a search result downloading into one playlist is left out of a drop on another
 				run.Do("type MainSearchField bell", "show PlaylistInfo");
 				run.WaitFor("[tab] bell");
 				run.Do("sleep 2000", "select PlaylistsCollectionView " + first, "drag SearchScrollView 0 PlaylistsCollectionView:" + first);
-				for (int i = 0; i < 40 && !Show(run, "SongsScrollView").Contains("rows=3"); i++)
+				for (int i = 0; i < 40 && !Show(run, "SongsScrollView").Contains("rows=4"); i++)
 					run.Do("sleep 100");
 				run.Do("select PlaylistsCollectionView " + (1 - first), "drag SearchScrollView 0 PlaylistsCollectionView:" + (1 - first));
 				run.WaitFor("[alert] The following songs are already downloading to another playlist and will be ignored:");
 				run.Do("sleep 4000");
 				Pause(run);
-				Assert.Equal(3, Directory.GetFiles(Path.Combine(Library, "Default")).Length);
-				Assert.Equal(2, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
+				Assert.Equal(4, Directory.GetFiles(Path.Combine(Library, "Default")).Length);
+				Assert.Equal(4, Directory.GetFiles(Path.Combine(Library, "Pop")).Length);
 				run.Quit();
 			}
 		}
@@ -315,11 +325,23 @@ namespace Wellevia.Tests
 				var rows = run.WaitFor("  0: ") + run.WaitFor("  1: ");
 				Assert.Contains("Bell Light;", rows);
 				Assert.Contains("Morning Tune;", rows);
+				run.Do("close");
 
 				run.Do("menu HelpTestTabViewMenuItem_Action:");
 				run.WaitFor("[window] TestTabViewController");
 				Assert.Contains("count=15 ", Show(run, "TabsCollectionView"));
+				run.Do("close");
+
+				// each opened in a panel of its own: Home is still the main window's screen, and saves its settings at quit
+				var jazz = Show(run, "PlaylistsCollectionView").Contains("items=Jazz") ? 0 : 1;
+				foreach (var playlist in new[] { jazz, 1 - jazz }) {
+					run.Do("select PlaylistsCollectionView " + playlist);
+					Show(run, "SongsScrollView");
+					Assert.Contains(playlist == jazz ? "Bell Light;" : "Morning Tune;", run.WaitFor("  0: "));
+				}
+				run.Quit();
 			}
+			Assert.Contains("MainSplitView_Frame1_Height", File.ReadAllText(DefaultsPath));
 		}
 	}
 }

@@ -22,6 +22,8 @@ namespace Wellevia.Tests
 		public void SyncSelectedSongs_CopiesThemMakesThePlaylistAddsEachTrackOnceAndDatesTheSong()
 		{
 			var songs = AddSongs("Mix", "bellLastSng", "humQuietRiv");
+			foreach (var song in songs)
+				Tag(song, null, null); // imported songs: no url
 			StartITunes();
 			using (var run = StartWithNewAccount()) {
 				Until(run, "show SongsScrollView", "rows=2");
@@ -154,6 +156,7 @@ namespace Wellevia.Tests
 			var shared = "downloaded Bright Bell - Last Song by Bright Bell with Wellevia";
 			var posts = new[] { Posts(shared), Posts("Morning Light"), Posts("Evening Light") };
 			using (var run = StartWithNewAccount()) {
+				Assert.Contains("state=On", Until(run, "show FacebookAutoShareMenuItem", "state"));
 				Until(run, "show SongsScrollView", "rows=1");
 				run.Do("cell SongsScrollView 0 Facebook");
 				run.WaitFor("[window] LoginFacebookController \"Login with Facebook\"");
@@ -161,13 +164,17 @@ namespace Wellevia.Tests
 				Poll(() => Tag(song).Conductor == "True");
 				Download(run, "Morning", "The Sine Waves - Morning Light", "Mix");
 				Poll(() => Posts("Morning Light") == posts[1] + 1);
-				run.Do("menu FacebookAutoShareMenuItem_Action:");
+				run.Do("menu FacebookAutoShareMenuItem");
+				Assert.Contains("state=Off", Until(run, "show FacebookAutoShareMenuItem", "state"));
 				Download(run, "Evening", "The Sine Waves - Evening Light", "Mix");
 				Thread.Sleep(5000);
 				run.Quit();
 			}
 			Assert.Equal(posts[2], Posts("Evening Light"));
-			Assert.Contains("<entry key=\"AutoShareFacebook\">0</entry>", File.ReadAllText(DefaultsPath));
+			using (var run = Start()) {
+				run.WaitFor("[window] LoginController");
+				Assert.Contains("state=Off", Until(run, "show FacebookAutoShareMenuItem", "state"));
+			}
 		}
 
 		// Copies songs of the stand-in catalogue into a playlist folder, with their video's URL in the tag as a download has it.

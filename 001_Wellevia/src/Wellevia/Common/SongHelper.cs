@@ -50,6 +50,9 @@ namespace Wellevia
 			var song = new SongViewModel ();
 			song.OriginalPath = path;
 			song.PlayListPath = Path.GetDirectoryName (path);
+			// a file without a url tag (imported) is known by its path in its playlist, as a search result is by its path until it
+			// is downloaded; the playlist and file name stay the same in the copy synced to iTunes
+			song.Url = Path.Combine (Path.GetFileName (song.PlayListPath), Path.GetFileName (path));
 			song.IsLocal = true;
 			song.IsCached = true;
 
@@ -66,7 +69,8 @@ namespace Wellevia
 					song.Artist = tag.FirstAlbumArtist ?? tag.FirstPerformer ?? string.Empty;
 					song.Album = tag.Album ?? string.Empty;
 					song.Genre = tag.FirstGenre ?? string.Empty;
-					song.Url = tag.Lyrics;
+					if (!string.IsNullOrEmpty (tag.Lyrics))
+						song.Url = tag.Lyrics;
 
 					if (file.Properties != null) {
 						song.Duration = file.Properties.Duration;

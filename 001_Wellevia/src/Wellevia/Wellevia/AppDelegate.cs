@@ -925,7 +925,7 @@ namespace Wellevia
         {
             try
             {
-                MainWindowController.Controller = new TestGridController();
+                ShowTestPanel(new TestGridController(), "Test Grid");
             }
             catch (Exception ex)
             {
@@ -938,12 +938,21 @@ namespace Wellevia
         {
             try
             {
-                MainWindowController.Controller = new TestTabViewController();
+                ShowTestPanel(new TestTabViewController(), "Test Tab View");
             }
             catch (Exception ex)
             {
                 ErrorHandling.LogError(ex);
             }
+        }
+
+        /// <summary>Opens a test screen in a panel of its own over the main window, which keeps its screen.</summary>
+        void ShowTestPanel(NSViewController controller, string title)
+        {
+            var panel = new NSPanel { Title = title, StyleMask = NSWindowStyle.Titled | NSWindowStyle.Closable | NSWindowStyle.Utility };
+            panel.SetFrame(MainWindowController.Window.Frame, true);
+            panel.ContentView = controller.View;
+            panel.MakeKeyAndOrderFront(this);
         }
 
         #endregion
