@@ -546,7 +546,7 @@ namespace MonoMac.Foundation
     public class NSUserDefaultsController : NSObject
     {
         public NSUserDefaultsController() { NSUserDefaults.Changed += () => DidChangeValue("values"); }
-        public NSUserDefaultsController(NSCoder coder) : base(coder) { NSUserDefaults.Changed += () => DidChangeValue("values"); }
+        public NSUserDefaultsController(NSCoder coder) : this() { }
 
         /// <summary>Read by bindings through the key path "values.Key".</summary>
         public NSObject Values { get { return new DefaultsValues(); } }
