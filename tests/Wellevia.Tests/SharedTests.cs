@@ -79,6 +79,14 @@ namespace Wellevia.Tests
 			Assert.Throws<Exception>(() => new Encryption().StrToByteArray(string.Empty));
 		}
 
+		[Theory]
+		[InlineData("not a url")]
+		[InlineData("ftp://songs.example/song.mp3")]
+		public void IsUrlOk_IsFalseForARelativeAddressOrAnotherScheme(string url)
+		{
+			Assert.False(url.IsUrlOk());
+		}
+
 		[Fact]
 		public void GeneratePassword_GivesEightCharactersFromItsAlphabet()
 		{

@@ -23,7 +23,7 @@ namespace Wellevia.Shared
             Boolean isCorrectEmail = false;
             foreach (String domain in masterDomainNames)
             {
-                if (email.Contains(domain))
+                if (email.EndsWith(domain))
                 {
                     isCorrectEmail = true;
                     break;

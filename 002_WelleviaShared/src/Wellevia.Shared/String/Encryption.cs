@@ -103,6 +103,7 @@ namespace Wellevia.Shared
             encryptedStream.Position = 0;
             Byte[] decryptedBytes = new Byte[encryptedStream.Length];
             encryptedStream.Read(decryptedBytes, 0, decryptedBytes.Length);
+            decryptStream.Close();
             encryptedStream.Close();
             #endregion
 

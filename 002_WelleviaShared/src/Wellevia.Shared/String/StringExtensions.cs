@@ -22,6 +22,8 @@ namespace Wellevia.Shared
                     random.GetBytes(buffer);
                     return s[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)s.Length)];
                 }).ToArray());
+                if (!result.IsValidPassword())
+                    return GeneratePassword();
                 return result;
             }
         }
@@ -51,7 +53,7 @@ namespace Wellevia.Shared
 
                 return (status == "OK");
             }
-            catch (WebException)
+            catch (Exception ex) when (ex is WebException || ex is UriFormatException || ex is InvalidCastException || ex is NotSupportedException)
             {
                 return false;
             }
@@ -81,7 +83,7 @@ namespace Wellevia.Shared
             if (String.IsNullOrEmpty(value))
                 return false;
 
-            String regEx = @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
+            String regEx = @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$";
 
             Boolean result = Regex.IsMatch(value, regEx);
             if (result)
