@@ -74,6 +74,15 @@ namespace MonoMac.AppKit
 
         public virtual RectangleF Frame { get { return _Frame; } set { _Frame = value; } }
         public SizeF FrameSize { get { return _Frame.Size; } set { _Frame.Size = value; } }
+        public RectangleF Bounds { get { return new RectangleF(PointF.Empty, _Frame.Size); } }
+
+        /// <summary>A point of the view's window (view null) or of an enclosing view, in this view's own coordinates.</summary>
+        public PointF ConvertPointFromView(PointF point, NSView view)
+        {
+            for (var v = this; v != null && v != view; v = v.Superview)
+                point = new PointF(point.X - v.Frame.X, point.Y - v.Frame.Y);
+            return point;
+        }
 
         /// <summary>Set through Animator, the animation kept in Animations under "frameCenterRotation" runs.</summary>
         public virtual float FrameCenterRotation

@@ -140,6 +140,10 @@ namespace Wellevia.Tests
 				run.WaitFor("[window] HomeController");
 				run.Do("menu MyAccountUpdateProfileMenuItem_Action:");
 				Assert.Contains("value=Annie ", ShowUntil(run, "FirstNameTextField", "value=Annie "));
+
+				StopServer();
+				run.Do("type FirstNameTextField Anna", "click SubmitButton");
+				run.WaitFor("[alert] Error saving your changes - please contact support@musicapp.example");
 			}
 		}
 

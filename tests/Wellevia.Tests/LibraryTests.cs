@@ -223,11 +223,11 @@ namespace Wellevia.Tests
 				var first = Show(Loaded(run), "PlaylistsCollectionView").Contains("items=Default") ? 0 : 1;
 				run.Do("select PlaylistsCollectionView " + first, "select SongsScrollView 0,1", "rightclick SongsScrollView Edit");
 				run.WaitFor("[window] EditSongViewController");
-				run.Do("type AlbumField Best Of", "type ArtistField Various", "click OKButton");
+				run.Do("type ArtistField Various", "click OKButton");
 				Show(run, "SongsScrollView");
 				foreach (var path in new[] { a, b })
 					using (var tags = TagLib.File.Create(path))
-						Assert.Equal(new[] { "Best Of", "Various" }, new[] { tags.Tag.Album, tags.Tag.FirstAlbumArtist });
+						Assert.Equal(new[] { "Tests", "Various" }, new[] { tags.Tag.Album, tags.Tag.FirstAlbumArtist }); // the fields left empty change nothing
 
 				// Bell Light is in Pop already: left out with its alert; Morning Tune is added
 				run.Do("select SongsScrollView 0,1", "drag SongsScrollView 0,1 PlaylistsCollectionView:" + (1 - first));
@@ -330,6 +330,7 @@ namespace Wellevia.Tests
 				run.Do("menu HelpTestTabViewMenuItem_Action:");
 				run.WaitFor("[window] TestTabViewController");
 				Assert.Contains("count=15 ", Show(run, "TabsCollectionView"));
+				Assert.Contains("title=Test Tab", Show(run, "TabsCollectionView:0/TabButton"));
 				run.Do("close");
 
 				// each opened in a panel of its own: Home is still the main window's screen, and saves its settings at quit

@@ -200,7 +200,7 @@ namespace Wellevia {
 				return result;
 			} catch (Exception ex) {
 				ErrorHandling.LogError(ex);
-				return null;
+				return "Error saving your changes - please contact support@musicapp.example";
 			}
 		}
 
@@ -291,6 +291,7 @@ namespace Wellevia {
 				AppDelegate.CurrentUser = result;
 			} catch (Exception ex) {
 				ErrorHandling.LogError(ex);
+				return "Error creating your account - please contact support@musicapp.example";
 			}
 
 			return string.Empty;

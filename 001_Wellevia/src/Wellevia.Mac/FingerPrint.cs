@@ -23,7 +23,7 @@ namespace Wellevia {
 		}
 
 		private static string GetMacOSxKey() {
-			var sensorList = new string[] { "-rd1", "-c", "IOPlatformExpertDevice", "|", "grep", "model" };
+			var sensorList = new string[] { "-rd1", "-c", "IOPlatformExpertDevice" };
 			var sensorTask = new NSTask();
 			sensorTask.LaunchPath = "/usr/sbin/ioreg";
 			sensorTask.Arguments = sensorList;

@@ -158,6 +158,7 @@ namespace Wellevia
                         }
                         catch (Exception ex)
                         {
+                            duplicates = null;
                             ErrorHandling.LogError(ex);
                         }
                     }

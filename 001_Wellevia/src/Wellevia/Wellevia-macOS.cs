@@ -162,8 +162,7 @@ namespace Wellevia
 		private void Button1Clicked (MonoMac.AppKit.NSButton sender)
 		{
 			try {
-				this._Controller = new LoginController ();
-				base.Window.ContentView = this._Controller.View;
+				this.LoginConnect ();
 			} catch (Exception ex) {
 				ErrorHandling.LogError (ex);
 			}

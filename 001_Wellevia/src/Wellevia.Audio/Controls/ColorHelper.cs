@@ -17,7 +17,7 @@ namespace Wellevia
 				public static NSGradient GetHeaderLineGradient ()
 				{
 						NSColor colorTop = NSColor.FromCalibratedRgba (191 / 255f, 219 / 255f, 1.0f, 1.0f);
-						NSColor colorBottom = NSColor.FromCalibratedRgba (143f, 164f, 186f, 0.20f);
+						NSColor colorBottom = NSColor.FromCalibratedRgba (143f / 255f, 164f / 255f, 186f / 255f, 0.20f);
 						NSGradient gradient = new NSGradient (new NSColor[] { colorTop, colorBottom }, new float[] { 0.0f, 0.75f });
 						return gradient;
 				}

@@ -48,7 +48,7 @@ namespace Wellevia
             }
             else if (dividerIndex == 2) // Playlist Collection
             {
-                return proposedMaxed + _MinPlaylistHeight;
+                return proposedMaxed - _MinPlaylistHeight;
             }
             return proposedMaxed;
         }

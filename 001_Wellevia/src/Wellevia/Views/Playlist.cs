@@ -236,6 +236,7 @@ namespace Wellevia
         #region Disposal
         protected override void Dispose(bool disposing)
         {
+            if (disposing) {
                 if(MenuItemDelete != null) {
                     MenuItemDelete.Dispose ();
                     MenuItemDelete = null;
@@ -287,6 +288,7 @@ namespace Wellevia
                 if(PlaylistVM != null) {
                     PlaylistVM.Dispose ();
                 }
+            }
             base.Dispose(disposing);
         }
         #endregion

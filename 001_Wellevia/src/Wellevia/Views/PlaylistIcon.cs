@@ -38,6 +38,7 @@ namespace Wellevia
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing) {
                 if(_Image != null) {
                     _Image.Dispose ();
                     _Image = null;
@@ -46,6 +47,7 @@ namespace Wellevia
                     _ImageView.Dispose ();
                     _ImageView = null;
                 }
+            }
                 base.Dispose(disposing);
         }
     }

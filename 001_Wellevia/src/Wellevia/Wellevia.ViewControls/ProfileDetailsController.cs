@@ -244,7 +244,7 @@ namespace Wellevia
 									NewAccountCreated.RaiseSafe(this, EventArgs.Empty);
 								} else {
 
-									AppDelegate.RadAlertConfirm("Your changes have been saved!", RadWindowTypes.Alert, NSAlertStyle.Critical );
+									AppDelegate.RadAlertConfirm("Your changes have been saved!", RadWindowTypes.Alert, NSAlertStyle.Informational );
 								}
 							}
 						} catch (Exception ex) {

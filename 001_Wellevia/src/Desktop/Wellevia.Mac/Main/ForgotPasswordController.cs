@@ -121,7 +121,8 @@ namespace Wellevia
 		[Action ("EmailTextField_Action:")]
 		void EmailTextField_Action (NSTextField sender)
 		{
-			ResetPasswordButton_Action (this.ResetPasswordButton);
+			if (this.ResetPasswordButton.Enabled)
+				ResetPasswordButton_Action (this.ResetPasswordButton);
 		}
 
 		[Action ("ResetPasswordButton_Action:")]

@@ -46,13 +46,15 @@ namespace Wellevia
 			}
 		}
 
+        PaymentDetailsController paymentDetailsController;
+
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
 
             try
             {
-                var paymentDetailsController = new PaymentDetailsController();
+                paymentDetailsController = new PaymentDetailsController();
                 paymentDetailsController.Closing += new EventHandler<EventArgs>(PaymentDetailsController_Closing);
                 PaymentDetailsContainer.AddSubview(paymentDetailsController.View);
 

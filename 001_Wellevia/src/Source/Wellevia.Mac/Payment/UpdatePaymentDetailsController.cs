@@ -48,6 +48,8 @@ namespace Wellevia
 			}
 		}
 
+        PaymentDetailsController paymentDetailsController;
+
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
@@ -59,7 +61,7 @@ namespace Wellevia
                 var box = new CustomBox(CustomBoxTypes.HeaderLine) { Frame = new RectangleF(20, 221, 400, 3) };
                 BoxWhite.AddSubview(box);
 
-                var paymentDetailsController = new PaymentDetailsController();               
+                paymentDetailsController = new PaymentDetailsController();               
                 PaymentDetailsContainer.AddSubview(paymentDetailsController.View);
             }
             catch (Exception ex)

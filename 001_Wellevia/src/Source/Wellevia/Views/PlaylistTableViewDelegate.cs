@@ -58,13 +58,13 @@ namespace Wellevia
         }
 
         [Export("tableView:shouldTrackCell:forTableColumn:row:")]
-        public void ShouldTrackCellForRow(NSTableView tableView, NSCell cell, NSTableColumn tableColumn, int row)
+        public bool ShouldTrackCellForRow(NSTableView tableView, NSCell cell, NSTableColumn tableColumn, int row)
         {
-            if (ArrayController == null) {return;}
+            if (ArrayController == null) {return false;}
             string columnIdentifier = tableColumn.Identifier != null ? tableColumn.Identifier.ToString() : string.Empty;
-            if(string.IsNullOrEmpty(columnIdentifier)) {return;}
+            if(string.IsNullOrEmpty(columnIdentifier)) {return false;}
             var song = Songs.ElementAtOrDefault(row);
-            if(song == null) {return;}
+            if(song == null) {return false;}
             switch (columnIdentifier)
             {
                 case "Play":
@@ -118,6 +118,7 @@ namespace Wellevia
                 default:
                     break;
             }
+            return true;
         }
     }
 }

@@ -12,6 +12,7 @@ namespace Wellevia
 		#region Private Variables
 		private PlaylistViewModel _Playlist;
 		private IEnumerable<SongViewModel> _Songs;
+		private EditSongViewController _Controller;
 		#endregion
 
 		#region Constructors
@@ -50,8 +51,9 @@ namespace Wellevia
 
 		public override void AwakeFromNib() {
 			base.AwakeFromNib ();
-			EditSongViewController controller = new EditSongViewController (_Playlist, _Songs);
-			Window.ContentView = controller.View;
+			_Controller = new EditSongViewController (_Playlist, _Songs);
+			_Controller.Closing += (sender, e) => Close ();
+			Window.ContentView = _Controller.View;
 		}
 
 		void ReleaseDesignerOutlets ()

@@ -174,14 +174,16 @@ namespace Wellevia
 				var result = open.RunModal();
 				if (result != (int)NSPanelButtonType.Ok)
 					return;
-				_Artwork = open.Url.Path;
 				NSImage image = null;
-				var coverArt = Image.FromFile (_Artwork);
+				var coverArt = Image.FromFile (open.Url.Path);
 				if (!(coverArt is Bitmap)) {
+					coverArt.Dispose ();
 					return;
 				}
 				image = ((Bitmap)coverArt).ToNSImage();
+				coverArt.Dispose ();
 				if (image == null) { image = new NSImage(ImageHelper.NoCover); }
+				_Artwork = open.Url.Path;
 				CoverArtImage.Image = image;
 				
 			} catch (Exception ex) {
@@ -245,17 +247,17 @@ namespace Wellevia
 				var title = TitleField.StringValue;
 				var genre = _GenreComboBox.SelectedValue != null ? _GenreComboBox.SelectedValue.ToString () : string.Empty;
 
-				if (album != song.Album) {
+				if ((!IsEditingMultiple || !string.IsNullOrEmpty(album)) && album != song.Album) {
 					hasData = true;
 					song.Album = album;
 				}
 
-				if (artist != song.Artist) {
+				if ((!IsEditingMultiple || !string.IsNullOrEmpty(artist)) && artist != song.Artist) {
 					hasData = true;
 					song.Artist = artist;
 				}
 
-				if (genre != song.Genre) {
+				if ((!IsEditingMultiple || !string.IsNullOrEmpty(genre)) && genre != song.Genre) {
 					hasData = true;
 					song.Genre = genre;
 				}

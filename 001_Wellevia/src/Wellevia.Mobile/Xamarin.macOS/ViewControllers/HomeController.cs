@@ -1171,7 +1171,7 @@ namespace Wellevia
 		{
 			try {
 				if (PreviewQTMovieView.Movie != null) {
-					float volume = (float) (VolumeSlider.DoubleValue / 20);
+					float volume = (float) (VolumeSlider.DoubleValue / 100);
 					PreviewQTMovieView.Movie.Volume = volume;
 				}
 				
@@ -1237,7 +1237,7 @@ namespace Wellevia
 					restart = false;
 					var playlist = GetPlaylist (_Song2Play);
 					if (_Song2Play.IsLocal && PlaylistShuffle) {
-						if (CurrentPlayingPlaylist == null || playlist.Songs == null || _Song2Play == null) {
+						if (playlist == null || playlist.Songs == null || _Song2Play == null) {
 							return;
 						}
 						int count = playlist.Songs.Count;
@@ -2069,7 +2069,6 @@ namespace Wellevia
 					try {
 						foreach (ImportSongViewModel importSong in importSongs) {
 							importSong.Import ();
-							playlist.Songs.Add (importSong.Song);
 						}
 					} catch (Exception ex) {
 						ErrorHandling.LogError (ex);
@@ -2079,6 +2078,7 @@ namespace Wellevia
 			bg.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e) {
 				try {
 					importSongs.ForEach (importSong => {
+						playlist.Songs.Add (importSong.Song);
 						SongsArrayController.Insert (importSong.Song, 0);
 					});
 					SetPlaylistInfo ();
@@ -2179,7 +2179,7 @@ namespace Wellevia
 								var exportPath = System.IO.Path.Combine (exportDirectory, playlist.Name);
 								int i = 1;
 								while (System.IO.Directory.Exists (exportPath)) {
-									exportPath = exportPath + i.ToString ();
+									exportPath = System.IO.Path.Combine (exportDirectory, playlist.Name) + i.ToString ();
 									i++;
 								}
 								

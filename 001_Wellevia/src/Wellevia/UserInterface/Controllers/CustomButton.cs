@@ -38,7 +38,7 @@ namespace Wellevia
         private void InitializeNew()
         {
             this.Title = "Blah";
-            this.AddTrackingRect(this.Frame, this, IntPtr.Zero, true);
+            this.AddTrackingRect(this.Bounds, this, IntPtr.Zero, true);
         }
 
         public override void MouseEntered(NSEvent theEvent)

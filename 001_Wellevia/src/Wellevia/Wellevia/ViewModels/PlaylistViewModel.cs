@@ -441,7 +441,7 @@ namespace Wellevia
                     string tempPath = newDirectoryPath;
                     int count = 1;
 
-                    while (Directory.Exists(tempPath))
+                    while (Directory.Exists(tempPath) || tempPath == newDirectoryPath)
                     {
                         tempPath += count.ToString();
                         count++;
@@ -521,7 +521,7 @@ namespace Wellevia
         {
             try
             {
-                songs.ForEach(song =>
+                songs.Where(song => !File.Exists(song.OriginalPath)).ForEach(song =>
                 {
                     _Songs.Remove(song);
                     song.Dispose();

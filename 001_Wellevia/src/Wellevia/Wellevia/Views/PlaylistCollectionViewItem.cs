@@ -55,6 +55,11 @@ namespace Wellevia
             }
             set
             {
+                if (_PlaylistVM != null)
+                {
+                    _PlaylistVM.PropertyChanged -= PlaylistVM_PropertyChanged;
+                    _PlaylistVM = null;
+                }
                 if (value == null)
                 {
                     base.RepresentedObject = EMPTY_NSSTRING;

@@ -95,7 +95,7 @@ namespace Wellevia
 		public override void DragImage (NSImage anImage, PointF viewLocation, SizeF initialOffset, NSEvent theEvent, NSPasteboard pboard, NSObject sourceObj, bool slideFlag)
 		{
 			anImage = new NSImage (ImageHelper.AudioFile_64x64);
-			viewLocation.X = theEvent.LocationInWindow.X;
+			viewLocation.X = ConvertPointFromView (theEvent.LocationInWindow, null).X;
             
 			base.DragImage (anImage, viewLocation, initialOffset, theEvent, pboard, sourceObj, slideFlag);
 		}
@@ -119,6 +119,7 @@ namespace Wellevia
 			if (cell != null)
 			{
 				column.DataCell = cell;
+				cell.Alignment = align;
 			}
 
 			if (!String.IsNullOrEmpty (binding))

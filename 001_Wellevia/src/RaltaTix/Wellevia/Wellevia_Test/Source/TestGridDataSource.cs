@@ -79,7 +79,7 @@ namespace Wellevia
 				return false;
 			}
 
-			string rows = rowIndexes.FirstIndex + "," + rowIndexes.LastIndex + "," + (!IsDropEnabled);//"isSearchSource flag""
+			string rows = string.Join (",", rowIndexes) + "," + (!IsDropEnabled);//"isSearchSource flag""
 			pboard.SetStringForType (rows, _DragType);
 			return true;
 		}

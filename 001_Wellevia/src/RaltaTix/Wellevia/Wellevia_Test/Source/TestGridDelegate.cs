@@ -53,25 +53,25 @@ namespace Wellevia
 		#region Public Methods
 
 		[Export ("tableView:shouldTrackCell:forTableColumn:row:")]
-		public void ShouldTrackCellForRow (NSTableView tableView, NSCell cell, NSTableColumn tableColumn, int row)
+		public bool ShouldTrackCellForRow (NSTableView tableView, NSCell cell, NSTableColumn tableColumn, int row)
 		{
 			if (ArrayController == null)
 			{
-				return;
+				return false;
 			}
 			
 			string identifier = tableColumn.Identifier != null ? tableColumn.Identifier.ToString () : string.Empty;
 			
 			if (String.IsNullOrEmpty (identifier))
 			{
-				return;
+				return false;
 			}
 			
 			SongViewModel song = Songs.ElementAtOrDefault (row);
 			
 			if (song == null)
 			{
-				return;
+				return false;
 			}
 			
 			switch (identifier)
@@ -121,6 +121,7 @@ namespace Wellevia
 					break;
 				}
 			}
+			return true;
 		}
 
 		#endregion

@@ -77,7 +77,7 @@ namespace Wellevia
 
 		public TabBarItem () : base (new RectangleF (0f, 0f, 100f, 32f))
 		{
-			NSButton TabButton = new NSButton (new RectangleF (0f, 0f, 100f, 28f));
+			TabButton = new NSButton (new RectangleF (0f, 0f, 100f, 28f));
 			TabButton.SetButtonType (NSButtonType.PushOnPushOff);
 			TabButton.Title = "Test Tab";
 			TabButton.BezelStyle = NSBezelStyle.SmallSquare;

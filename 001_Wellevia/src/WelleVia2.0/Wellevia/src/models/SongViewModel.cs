@@ -180,7 +180,7 @@ namespace Wellevia
 
 						/* Set the youtube video title to the download title if title is populated */
 						string titleText = _AudioDownloader.Video.Title;
-						if (!string.IsNullOrEmpty (titleText) && titleText.Contains ("/")) {
+						if (!string.IsNullOrEmpty (titleText) && titleText.Contains ("\\")) {
 							titleText = titleText.Substring (titleText.LastIndexOf ("\\") + 1);
 							if (titleText.Contains (".")) {
 								titleText = titleText.Substring (0, titleText.LastIndexOf ("."));
@@ -594,6 +594,7 @@ namespace Wellevia
 					return;
 				_SyncToiTunesLastDate = value;
 				_SyncToiTunesLastDateString = null;
+				_SyncToiTunesLastDateInt = 0;
 				SetValueForKey (new NSString (_SyncToiTunesLastDate.GetValueOrDefault ().ToString ()),
 								new NSString ("SyncToiTunesLastDateString"));
 				SetValueForKey (new NSString (string.Empty),
