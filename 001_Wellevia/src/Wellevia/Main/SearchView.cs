@@ -312,6 +312,10 @@ namespace Wellevia
 
 			youtubeSearch.Finished += (s, e) => {
 				try {
+					//A newer search has taken the table
+					if (youtubeSearch.SearchFor != (SearchFor ?? string.Empty) || pageIndex != _PageIndex)
+						return;
+
 					//Add the new ones
 					foreach (var svm in youtubeSearch.SongsFound) {
 						svm.SongPlay_Clicked += Song_SongPlay_Clicked;
