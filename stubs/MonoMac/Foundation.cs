@@ -537,7 +537,15 @@ namespace MonoMac.Foundation
         public bool Synchronize()
         {
             lock (_Values) // one write at a time, whichever thread sets a value
-                new XDocument(new XElement("defaults", _Values.Select(kv => new XElement("entry", new XAttribute("key", kv.Key), kv.Value)))).Save(_Path);
+            {
+                // written beside the file and moved over it, so that a write cut short leaves the old file whole
+                var next = _Path + ".new";
+                new XDocument(new XElement("defaults", _Values.Select(kv => new XElement("entry", new XAttribute("key", kv.Key), kv.Value)))).Save(next);
+                if (File.Exists(_Path))
+                    File.Replace(next, _Path, null);
+                else
+                    File.Move(next, _Path);
+            }
             return true;
         }
     }
