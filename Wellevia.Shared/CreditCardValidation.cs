@@ -1,5 +1,4 @@
 using System;
-using Wellevia.Shared;
 
 namespace Wellevia.Shared
 {

@@ -60,11 +60,11 @@ namespace Wellevia.Shared
         }
 
         // extension function that returns last n characters from a string
-        public static string GetLast(this string value, int tail_length)
+        public static string GetLast(this string value, int tailLength)
         {
-            if (tail_length >= value.Length)
+            if (tailLength >= value.Length)
                 return value;
-            return value.Substring(value.Length - tail_length);
+            return value.Substring(value.Length - tailLength);
         }
 
         public static Boolean IsValidPassword(this String value)

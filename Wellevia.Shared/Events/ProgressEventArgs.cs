@@ -2,7 +2,7 @@ using System;
 
 namespace Wellevia.Shared.Events
 { 
-    public class ProgressEventArgs : System.EventArgs
+    public class ProgressEventArgs : EventArgs
     {
         public ProgressEventArgs(decimal percentageCompleted)
         {
