@@ -25,7 +25,7 @@ namespace Wellevia.Tests
 		private readonly List<string> _Lines = new List<string>();
 		private int _Read;
 
-		public static readonly string Exe = Path.Combine(Root, "001_Wellevia", "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')).Parent.Name, "net48", "Wellevia.exe");
+		public static readonly string Exe = Path.Combine(Root, "Wellevia", "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')).Parent.Name, "net48", "Wellevia.exe");
 
 		public ProgramRun(string home)
 		{
