@@ -642,7 +642,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioOptionsBestMenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioQualityType = 0;
+                    CurrentUserSettings.AudioQualityType = (int)AudioQualityTypes.VBR;
                 ToggleAudioQualityOptionsOff();
                 OptionsAudioOptionsBestMenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -662,7 +662,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioOptions128MenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioQualityType = 1;
+                    CurrentUserSettings.AudioQualityType = (int)AudioQualityTypes.ABR128;
                 ToggleAudioQualityOptionsOff();
                 OptionsAudioOptions128MenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -682,7 +682,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioOptions192MenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioQualityType = 2;
+                    CurrentUserSettings.AudioQualityType = (int)AudioQualityTypes.ABR192;
                 ToggleAudioQualityOptionsOff();
                 OptionsAudioOptions192MenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -702,7 +702,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioOptions256MenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioQualityType = 3;
+                    CurrentUserSettings.AudioQualityType = (int)AudioQualityTypes.ABR256;
                 ToggleAudioQualityOptionsOff();
                 OptionsAudioOptions256MenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -722,7 +722,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioOptions320MenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioQualityType = 4;
+                    CurrentUserSettings.AudioQualityType = (int)AudioQualityTypes.ABR320;
                 ToggleAudioQualityOptionsOff();
                 OptionsAudioOptions320MenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -751,7 +751,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioFormatAACMenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioFileType = 1;
+                    CurrentUserSettings.AudioFileType = (int)AudioFileTypes.aac;
                 ToggleAudioFormatOptionsOff();
                 OptionsAudioFormatAACMenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -771,7 +771,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioFormatAIFFMenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioFileType = 2;
+                    CurrentUserSettings.AudioFileType = (int)AudioFileTypes.aif;
                 ToggleAudioFormatOptionsOff();
                 OptionsAudioFormatAIFFMenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -791,7 +791,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioFormatM4AMenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioFileType = 5;
+                    CurrentUserSettings.AudioFileType = (int)AudioFileTypes.m4a;
                 ToggleAudioFormatOptionsOff();
                 OptionsAudioFormatM4AMenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -811,7 +811,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioFormatMP3MenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioFileType = 0;
+                    CurrentUserSettings.AudioFileType = (int)AudioFileTypes.mp3;
                 ToggleAudioFormatOptionsOff();
                 OptionsAudioFormatMP3MenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }
@@ -831,7 +831,7 @@ namespace Wellevia
                 bool isSelected = OptionsAudioFormatWAVMenuItem.State == NSCellStateValue.On;
                 isSelected = !isSelected;
                 if (isSelected)
-                    CurrentUserSettings.AudioFileType = 6;
+                    CurrentUserSettings.AudioFileType = (int)AudioFileTypes.wav;
                 ToggleAudioFormatOptionsOff();
                 OptionsAudioFormatWAVMenuItem.State = isSelected ? NSCellStateValue.On : NSCellStateValue.Off;
             }

@@ -330,7 +330,7 @@ namespace Wellevia
 					
 					//Only set total pages count if this is a the first page
 					if (pageIndex == 0)
-						_TotalPages = (ItemCount + 24) / 25;
+						_TotalPages = (ItemCount + YoutubeSearch.PageSize - 1) / YoutubeSearch.PageSize;
 					
 					BackButton.Enabled = pageIndex > 0;
 					NextButton.Enabled = pageIndex < (_TotalPages - 1);
