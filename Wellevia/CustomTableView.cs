@@ -107,12 +107,12 @@ namespace Wellevia
 			string binding = null, NSTextAlignment align = NSTextAlignment.Left, string sortDescriptor = null, 
 			NSTableColumnResizing resize = NSTableColumnResizing.None)
 		{
-			string hiddenStringWithoutSpaces = title.Replace (" ", string.Empty);
+			string titleWithoutSpaces = title.Replace (" ", string.Empty);
 			NSTableColumn column = new NSTableColumn ()
 			{
 				DataCell = { Alignment = align },
 				HeaderCell =  { Alignment = NSTextAlignment.Center, Title =  title },
-				Identifier = hiddenStringWithoutSpaces,
+				Identifier = titleWithoutSpaces,
 				ResizingMask = resize
 			};
 

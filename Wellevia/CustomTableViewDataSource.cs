@@ -57,8 +57,7 @@ namespace Wellevia
         [Export("dragImageForRowsWithIndexes:tableColumns:event:offset:")]
         public NSImage DragImageForRowsWithIndexes (NSIndexSet dragRows, NSTableColumn[] tableColumns, NSEvent dragEvent, PointF dragImageOffset)
         {
-            NSImage image = new NSImage(ImageHelper.Add);
-            return image;
+            return new NSImage(ImageHelper.Add);
         }
 
         #region Dragging
@@ -114,18 +113,18 @@ namespace Wellevia
                 if(!IsDropEnabled) {return false;}
                 bool isValid = Array.IndexOf(draggingInfo.DraggingPasteboard.Types, _DragType) >= 0;
                 if(!isValid) {return false;}
-                var dragIndexes = draggingInfo.DraggingPasteboard.GetStringForType("SongViewModel").Split(new char[] {','});
-                var eventHandler = new SongDragEventArgs(){DragIndexes=new List<int>()};
+                var dragIndexes = draggingInfo.DraggingPasteboard.GetStringForType(_DragType).Split(new char[] {','});
+                var args = new SongDragEventArgs(){DragIndexes=new List<int>()};
                 foreach(string index in dragIndexes) {
-                    int i=-1;bool b=false;
+                    int i=-1;bool isSourceSearch=false;
                     if(int.TryParse(index,out i)) {
-                        eventHandler.DragIndexes.Add(i);
+                        args.DragIndexes.Add(i);
                     }
-                    else if(bool.TryParse(index,out b)) {
-                        eventHandler.IsSourceSearch=b;
+                    else if(bool.TryParse(index,out isSourceSearch)) {
+                        args.IsSourceSearch=isSourceSearch;
                     }
                 }
-                DropCompleted.RaiseSafe(null,eventHandler);
+                DropCompleted.RaiseSafe(null,args);
                 return true;
             }
             catch(Exception ex)

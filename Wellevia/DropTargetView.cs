@@ -56,18 +56,18 @@ namespace Wellevia
             bool isValid = Array.IndexOf(pasteboard.Types, "SongViewModel") >= 0;
             if(isValid) {
                 var dragIndexes = pasteboard.GetStringForType ("SongViewModel").Split (new char [] {','});
-                var eventHandler = new SongDragEventArgs (){DragIndexes=new List<int>()};
+                var dragArgs = new SongDragEventArgs (){DragIndexes=new List<int>()};
                 foreach(string index in dragIndexes) {
                     int i = -1;
                     bool b = false;
                     if(int.TryParse(index, out i)) {
-                        eventHandler.DragIndexes.Add(i);
+                        dragArgs.DragIndexes.Add(i);
                     }
                     else if(bool.TryParse(index, out b)) {
-                        eventHandler.IsSourceSearch=b;
+                        dragArgs.IsSourceSearch=b;
                     }
                 }
-                DropCompleted.RaiseSafe(null,eventHandler);
+                DropCompleted.RaiseSafe(null,dragArgs);
                 return true;
             }
             return false;

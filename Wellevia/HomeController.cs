@@ -448,7 +448,7 @@ namespace Wellevia
 				} else {
 					float previewWidth = 500;
 					float previewHeight = 420;
-					float x = AppDelegate.MainWindowController.Window.Frame.X + ((AppDelegate.MainWindowController.Window.Frame.Width / 2) - (previewWidth / 2));;
+					float x = AppDelegate.MainWindowController.Window.Frame.X + ((AppDelegate.MainWindowController.Window.Frame.Width / 2) - (previewWidth / 2));
 					float y = AppDelegate.MainWindowController.Window.Frame.Y + ((AppDelegate.MainWindowController.Window.Frame.Height / 2) - (previewHeight / 2));
 					
 					PreviewPanel.SetFrame (new RectangleF (x, y, previewWidth, previewHeight), false);
@@ -492,29 +492,29 @@ namespace Wellevia
 				MainSearchField.EditingEnded += MainSearchField_EditingEnded;
 
 				//Trial DSM
-				BlankTabController _TrialBlank = null;
-				NSTabViewItem _TrialBlankTabViewItem = null;
+				BlankTabController blankTab = null;
+				NSTabViewItem blankTabViewItem = null;
 
 				//Start Page
 				if (!IsTrialExpired) {
-					_TrialBlank = new BlankTabController {
+					blankTab = new BlankTabController {
 						IsDeleteTab = true,
 					};					
-					_SearchControllers.Add (_TrialBlank);
-					_TrialBlankTabViewItem = new NSTabViewItem {
+					_SearchControllers.Add (blankTab);
+					blankTabViewItem = new NSTabViewItem {
 						Label = "-",
-						View = _TrialBlank.View,
+						View = blankTab.View,
 					};
-					SearchTabView.Add (_TrialBlankTabViewItem);
+					SearchTabView.Add (blankTabViewItem);
 
 					var startPageController = new StartPageController ();
 					startPageController.SearchStarted += StartPageController_SearchStarted;
 					_SearchControllers.Add (startPageController);
-					var _tabViewItem = new NSTabViewItem {
+					var startPageTabViewItem = new NSTabViewItem {
 						Label = "Start Page",
 						View = startPageController.View,
 					};
-					SearchTabView.Add (_tabViewItem);
+					SearchTabView.Add (startPageTabViewItem);
 				}
 				
 				//Upgrade Pro
@@ -522,13 +522,13 @@ namespace Wellevia
 
 				//Add Plus
 				if (!IsTrialExpired) {
-					_TrialBlank = new BlankTabController ();
-					_SearchControllers.Add (_TrialBlank);
-					_TrialBlankTabViewItem = new NSTabViewItem {
+					blankTab = new BlankTabController ();
+					_SearchControllers.Add (blankTab);
+					blankTabViewItem = new NSTabViewItem {
 						Label = "+",
-						View = _TrialBlank.View,
+						View = blankTab.View,
 					};
-					SearchTabView.Add (_TrialBlankTabViewItem);
+					SearchTabView.Add (blankTabViewItem);
 				}
 
 				var searchTabViewCount = SearchTabView.Items.Count ();
@@ -565,9 +565,9 @@ namespace Wellevia
 				PlaylistiTunesAutoSyncButton.Activated += PlaylistiTunesAutoSyncButton_Activated;
 
 				//Shift Pro
-				var shiftProImge = new NSImage (ImageHelper.ShiftPro);
-				shiftProImge.Size = new SizeF (172, 30);
-				ShiftProButton.Image = shiftProImge;
+				var shiftProImage = new NSImage (ImageHelper.ShiftPro);
+				shiftProImage.Size = new SizeF (172, 30);
+				ShiftProButton.Image = shiftProImage;
 				ShiftProButton.Activated += ShiftProButton_Activated;
 
 				PlaylistToggleButton.Activated += PlaylistToggleButton_Activated;
@@ -639,18 +639,18 @@ namespace Wellevia
 				return;
 			}
 
-			var tabViewitemPlusNew = SearchTabView.Items.FirstOrDefault (t => t.Label == "Start Page");
-			if (tabViewitemPlusNew != null) {
-				selectIndex = SearchTabView.Items.ToList ().IndexOf (tabViewitemPlusNew) + 1;
+			var tabViewItem = SearchTabView.Items.FirstOrDefault (t => t.Label == "Start Page");
+			if (tabViewItem != null) {
+				selectIndex = SearchTabView.Items.ToList ().IndexOf (tabViewItem) + 1;
 			}
 			tabController = new ShiftProController ();
 			tabController.Closing += ShiftProController_Closing;
 			_SearchControllers.Insert (selectIndex, tabController);
-			tabViewitemPlusNew = new NSTabViewItem {
+			tabViewItem = new NSTabViewItem {
 				Label = "Shift Pro",
 				View = tabController.View,
 			};
-			SearchTabView.Insert (tabViewitemPlusNew, selectIndex);
+			SearchTabView.Insert (tabViewItem, selectIndex);
 		}
 
 		protected void ShiftProController_Closing (object sender, EventArgs e)
@@ -2235,7 +2235,7 @@ namespace Wellevia
 				var x = AppDelegate.MainWindowController.Window.Frame.X + ((AppDelegate.MainWindowController.Window.Frame.Width / 2) - (width / 2));
 				var y = AppDelegate.MainWindowController.Window.Frame.Y + ((AppDelegate.MainWindowController.Window.Frame.Height / 2) - (height / 2));
 				
-				GenericPanel.SetFrame (new RectangleF ((float)x, (float)y, width, height), true);
+				GenericPanel.SetFrame (new RectangleF (x, y, width, height), true);
 				GenericPanel.ContentView = songDuplicates.View;
 				GenericPanel.IsVisible = true;
 			} catch (Exception ex) {
@@ -2257,17 +2257,17 @@ namespace Wellevia
 		public void DoProgramUpdates()
 		{
 			try {
-				var programUpdativesController = new ProgramUpdatesController ();
-				programUpdativesController.Closing += ProgramUpdatesController_Closing;
-				_GenericPanelController = programUpdativesController;
+				var programUpdatesController = new ProgramUpdatesController ();
+				programUpdatesController.Closing += ProgramUpdatesController_Closing;
+				_GenericPanelController = programUpdatesController;
 
 				var width = 510;
 				var height = 370;
 				var x = AppDelegate.MainWindowController.Window.Frame.X + ((AppDelegate.MainWindowController.Window.Frame.Width / 2) - (width / 2));
 				var y = AppDelegate.MainWindowController.Window.Frame.Y + ((AppDelegate.MainWindowController.Window.Frame.Height / 2) - (height / 2));
 
-				GenericPanel.SetFrame (new RectangleF ((float)x, (float)y, width, height), true);
-				GenericPanel.ContentView = programUpdativesController.View;
+				GenericPanel.SetFrame (new RectangleF (x, y, width, height), true);
+				GenericPanel.ContentView = programUpdatesController.View;
 				GenericPanel.StyleMask = NSWindowStyle.Titled | NSWindowStyle.Utility | NSWindowStyle.Hud;
 				GenericPanel.Title = "Configuring Wellevia...";
 				GenericPanel.IsVisible = true;
@@ -2301,7 +2301,7 @@ namespace Wellevia
 					songDupes = null;
 				} else if (_GenericPanelController is LoginFacebookController) {
 					var loginFacebook = (LoginFacebookController)_GenericPanelController;
-					loginFacebook.LoginCompleted -= LoginfacebookVM_LoginCompleted;
+					loginFacebook.LoginCompleted -= LoginFacebookController_LoginCompleted;
 					loginFacebook.Dispose ();
 					loginFacebook = null;
 				} else if (_GenericPanelController is ProgramUpdatesController) {
@@ -2531,9 +2531,9 @@ namespace Wellevia
 			
 			string problemTracks = string.Empty;
 			if (localTrackCheckList != null && localTrackCheckList.Count > 0) {
-				foreach (var locaTrackCheck in localTrackCheckList) {
-					problemTracks += (!string.IsNullOrEmpty (problemTracks) ? Environment.NewLine : string.Empty) + locaTrackCheck.Title;
-					songs.Remove (locaTrackCheck);
+				foreach (var localTrackCheck in localTrackCheckList) {
+					problemTracks += (!string.IsNullOrEmpty (problemTracks) ? Environment.NewLine : string.Empty) + localTrackCheck.Title;
+					songs.Remove (localTrackCheck);
 				}
 				AppDelegate.RadAlertConfirm ("The following songs have been moved or deleted and cannot be edited:" + Environment.NewLine + problemTracks, alertStyle: NSAlertStyle.Warning);
 			}
@@ -2885,7 +2885,7 @@ namespace Wellevia
 			ShareOnFacebook (e.Song);
 		}
 
-		private void LoginfacebookVM_LoginCompleted (object sender, EventArgs e)
+		private void LoginFacebookController_LoginCompleted (object sender, EventArgs e)
 		{
 			try {
 				GenericPanel.IsVisible = false;
@@ -2915,7 +2915,7 @@ namespace Wellevia
 					var loginFacebook = new LoginFacebookController (true) {
 						SongToShare = song,
 					};
-					loginFacebook.LoginCompleted += LoginfacebookVM_LoginCompleted;
+					loginFacebook.LoginCompleted += LoginFacebookController_LoginCompleted;
 					_GenericPanelController = loginFacebook;
 					
 					GenericPanel.StyleMask = NSWindowStyle.Titled | NSWindowStyle.Closable | NSWindowStyle.Utility | NSWindowStyle.Hud;
@@ -2926,7 +2926,7 @@ namespace Wellevia
 					var x = AppDelegate.MainWindowController.Window.Frame.X + ((AppDelegate.MainWindowController.Window.Frame.Width / 2) - (width / 2));
 					var y = AppDelegate.MainWindowController.Window.Frame.Y + ((AppDelegate.MainWindowController.Window.Frame.Height / 2) - (height / 2));
 					
-					GenericPanel.SetFrame (new RectangleF ((float)x, (float)y, width, height), true);
+					GenericPanel.SetFrame (new RectangleF (x, y, width, height), true);
 					GenericPanel.StyleMask = NSWindowStyle.Titled | NSWindowStyle.Closable | NSWindowStyle.Utility | NSWindowStyle.Hud;
 					GenericPanel.ContentView = loginFacebook.View;
 					GenericPanel.IsVisible = true;

@@ -40,17 +40,17 @@ namespace Wellevia
         }
 
         [Export("splitView:constrainMaxCoordinate:ofSubviewAt:")]
-        public float ConstrainMaxCoordinate(NSSplitView splitview, float proposedMaxed, int dividerIndex)
+        public float ConstrainMaxCoordinate(NSSplitView splitview, float proposedMax, int dividerIndex)
         {
             if (dividerIndex == 1) // Search List
             {
-                return proposedMaxed - _MinPlaylistHeight;
+                return proposedMax - _MinPlaylistHeight;
             }
             else if (dividerIndex == 2) // Playlist Collection
             {
-                return proposedMaxed - _MinPlaylistHeight;
+                return proposedMax - _MinPlaylistHeight;
             }
-            return proposedMaxed;
+            return proposedMax;
         }
 
         public override RectangleF GetEffectiveRect(NSSplitView splitView, RectangleF proposedEffectiveRect, RectangleF drawnRect, int dividerIndex)

@@ -11,13 +11,12 @@ namespace Wellevia
 
 		public override bool WindowShouldClose (NSObject sender)
 		{
-			var confirm = true;
 			if (AppDelegate.MainWindowController.ControllerHome == null) { return true; }
 			var containsSongsDownloading = AppDelegate.MainWindowController.ControllerHome.HasSongsDownloading ();
 			if (containsSongsDownloading) {
 				var message = "There are still songs downloading - are you sure you want to exit and cancel them?";
 				var continueNext = AppDelegate.RadAlertConfirm (message, Wellevia.Shared.Enums.RadWindowTypes.Confirm, NSAlertStyle.Critical);
-				if (continueNext != confirm) {
+				if (continueNext != true) {
 					return false;
 				}
 			}

@@ -22,7 +22,7 @@ namespace Wellevia
 		public PlaylistImageType PlaylistImageType {
 			get { return _PlaylistImageType; }
 			set {
-				_PlaylistImageType = (PlaylistImageType)value;
+				_PlaylistImageType = value;
 			}
 		}
 

@@ -12,10 +12,10 @@ namespace Wellevia
     {
         #region Constructors
 
-        // Called when created from unmanaged code
+        // Called when created from code
         public PlaylistImageView() { }
 
-        // Called when created directly from a XIB file
+        // Called when created from unmanaged code
         public PlaylistImageView(IntPtr ptr) : base(ptr) { }
 
         // Constructor with a frame

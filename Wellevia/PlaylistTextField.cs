@@ -12,10 +12,10 @@ namespace Wellevia
     {
         #region Constructors
 
-        // Called when created from unmanaged code
+        // Called when created from code
         public PlaylistTextField() { }
 
-        // Called when created directly from a XIB file
+        // Called when created from unmanaged code
         public PlaylistTextField(IntPtr ptr) : base(ptr) { }
 
         // Constructor with a frame

@@ -481,7 +481,7 @@ namespace Wellevia
             if (_Songs == null)
                 return;
 
-            bool iTunesInstalled = Util.InstalliTunes();
+            bool iTunesInstalled = Util.IsiTunesInstalled();
 
             if (!iTunesInstalled)
                 return;

@@ -98,7 +98,7 @@ namespace Wellevia
 
 		[Export]
 		public bool IsNewUser {
-			get { return !(AppDelegate.CurrentUser != null); }
+			get { return AppDelegate.CurrentUser == null; }
 		}
 
 		public new ProfileDetails View { get { return (ProfileDetails)base.View; } }

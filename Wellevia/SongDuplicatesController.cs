@@ -94,7 +94,6 @@ namespace Wellevia
         [Action("DeleteButton_Action:")]
         void DeleteButton_Action(NSButton sender)
         {
-            const bool YES = true;
             try
             {
                 if (DuplicateSongs == null || DuplicateSongs.Count() == 0)
@@ -104,7 +103,7 @@ namespace Wellevia
                 }
 
                 var result = AppDelegate.RadAlertConfirm("Are you sure you want to delete the selected songs - this action can NOT be undone?", Wellevia.Shared.Enums.RadWindowTypes.Confirm, NSAlertStyle.Warning);
-                if (result != YES) return;
+                if (result != true) return;
 
                 foreach (var song in DuplicateSongs)
                 {

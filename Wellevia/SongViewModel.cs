@@ -710,8 +710,7 @@ namespace Wellevia
 		public NSImage PlayButtonImage {
 			get {
 				if (_PlayButtonImage == null) {
-					var img = new NSImage (ImageHelper.Play_Blue_16x16) { Name = ImageHelper.Play_Blue_16x16.ToString () };
-					_PlayButtonImage = img;
+					_PlayButtonImage = new NSImage (ImageHelper.Play_Blue_16x16) { Name = ImageHelper.Play_Blue_16x16 };
 				}
 				return _PlayButtonImage;
 			}
@@ -895,7 +894,7 @@ namespace Wellevia
 					return null;
 
 				/* Create the temp file path for Streaming Play */
-				var tempFilePath = IOHelpers.GenerateTempFilePath (Util.GetFileExtensionFromUserSettings ().ToString (), true);
+				var tempFilePath = IOHelpers.GenerateTempFilePath (Util.GetFileExtensionFromUserSettings (), true);
 
 				/* Copy from original file path to temp location */
      	    	System.IO.File.Copy (OriginalPath, tempFilePath, true);
@@ -935,7 +934,7 @@ namespace Wellevia
 				}
 
 				/* Generate temp file path to store downloaded audio at first */
-				string tempFilePath = IOHelpers.GenerateTempFilePath (Util.GetFileExtensionFromUserSettings ().ToString (), true);
+				string tempFilePath = IOHelpers.GenerateTempFilePath (Util.GetFileExtensionFromUserSettings (), true);
 
 				/* Create video item */
 				var video = new VideoInfo (Url, Title, 1);
@@ -1017,7 +1016,7 @@ namespace Wellevia
 		/// <summary>
 		/// Equals the specified song.
 		/// </summary>
-		/// <param name="song">Song.</param>
+		/// <param name="other">Song.</param>
 		public bool Equals (SongViewModel other)
 		{
 			return other != null && (OriginalPath == other.OriginalPath || Url == other.Url);
@@ -1167,7 +1166,7 @@ namespace Wellevia
 		public void SyncToiTunes (bool raiseEvent = true, bool useBackground = true)
 		{
 			/* Perform iTunes Sync if iTunes is installed */
-			bool isInstalled = Util.InstalliTunes ();
+			bool isInstalled = Util.IsiTunesInstalled ();
 			if (!isInstalled) {
 				return;
 			}

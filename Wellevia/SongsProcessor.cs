@@ -9,20 +9,20 @@ using System.Linq;
 namespace Wellevia {
 	class SongsProcessor : IDisposable {
 		ObservableCollection<SongProcessor> _SongProcessors;
-		int _TasksCountMask = 3;
+		int _MaxRunningTasks = 3;
 		object _TaskLocker = new object();
 
 		public SongsProcessor() {
 			_SongProcessors = new ObservableCollection<SongProcessor>();
 			_SongProcessors.CollectionChanged += new NotifyCollectionChangedEventHandler(SongProcessors_CollectionChanged);
 			
-			_TasksCountMask = Environment.ProcessorCount;
+			_MaxRunningTasks = Environment.ProcessorCount;
 			
-			if (_TasksCountMask > 1) {
-				_TasksCountMask--;
+			if (_MaxRunningTasks > 1) {
+				_MaxRunningTasks--;
 			}
-			if (_TasksCountMask < 3) {
-				_TasksCountMask = 3;
+			if (_MaxRunningTasks < 3) {
+				_MaxRunningTasks = 3;
 			}
 		}
 
@@ -87,17 +87,17 @@ namespace Wellevia {
 					}
 
 					int working = _SongProcessors.Count(s => s.IsStarted == true && s.IsCanceled == false);
-					if (working >= _TasksCountMask) {
+					if (working >= _MaxRunningTasks) {
 						return;
 					}
 
-					int iter = _TasksCountMask - working;
-					for (int i = 0; i <= (iter - 1); i++) {
-						SongProcessor w = idleWorkers.ElementAtOrDefault(i);
+					int freeSlots = _MaxRunningTasks - working;
+					for (int i = 0; i <= (freeSlots - 1); i++) {
+						SongProcessor worker = idleWorkers.ElementAtOrDefault(i);
 
-						if (w != null && w.IsStarted == false) {
-							w.IsStarted = true;
-							w.RunWorkerAsync();
+						if (worker != null && worker.IsStarted == false) {
+							worker.IsStarted = true;
+							worker.RunWorkerAsync();
 						}
 					}
 				} catch(Exception ex) {

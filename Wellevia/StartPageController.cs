@@ -94,9 +94,9 @@ namespace Wellevia
             {
 				SearchField.EditingEnded += SearchField_EditingEnded;
 				HeaderImage.Image = new NSImage(ImageHelper.WelleviaLogo);
-				CustomBox box1 = new CustomBox(CustomBoxTypes.HeaderLine);
-				box1.Frame = new System.Drawing.RectangleF(60, 56, 400, 3);
-				BoxWhite.AddSubview(box1);
+				CustomBox headerLine = new CustomBox(CustomBoxTypes.HeaderLine);
+				headerLine.Frame = new System.Drawing.RectangleF(60, 56, 400, 3);
+				BoxWhite.AddSubview(headerLine);
             }
             catch(Exception e)
             {

@@ -73,7 +73,7 @@ namespace Wellevia
 
 	public class TabBarItem : NSView
 	{
-		NSButton op;
+		NSButton _TabButton;
 
 		public TabBarItem () : base (new RectangleF (0f, 0f, 100f, 32f))
 		{
@@ -87,10 +87,10 @@ namespace Wellevia
 
 		public NSButton TabButton {
 			get {
-				return op;
+				return _TabButton;
 			}
 			set {
-				op = value;
+				_TabButton = value;
 			}
 		}
 	}

@@ -79,7 +79,7 @@ namespace Wellevia
 				return false;
 			}
 
-			string rows = string.Join (",", rowIndexes) + "," + (!IsDropEnabled);//"isSearchSource flag""
+			string rows = string.Join (",", rowIndexes) + "," + (!IsDropEnabled);//isSearchSource flag
 			pboard.SetStringForType (rows, _DragType);
 			return true;
 		}
@@ -117,22 +117,22 @@ namespace Wellevia
 				return false;
 			}
 
-			string[] dragRowIndexes = draggingInfo.DraggingPasteboard.GetStringForType ("SongViewModel").Split (',');
+			string[] dragRowIndexes = draggingInfo.DraggingPasteboard.GetStringForType (_DragType).Split (',');
 			
 			SongDragEventArgs args = new SongDragEventArgs () { DragIndexes = new List<int> () };
 			
 			foreach (string dragIndex in dragRowIndexes)
 			{
 				int intRow = -1;
-				bool bit = false;
+				bool isSourceSearch = false;
 
 				if (int.TryParse (dragIndex, out intRow))
 				{
 					args.DragIndexes.Add (intRow);
 				}
-				else if (bool.TryParse (dragIndex, out bit))
+				else if (bool.TryParse (dragIndex, out isSourceSearch))
 				{
-					args.IsSourceSearch = bit;
+					args.IsSourceSearch = isSourceSearch;
 				}
 
 			}

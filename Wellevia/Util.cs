@@ -88,7 +88,7 @@ namespace Wellevia
 		/// <summary>
 		/// Checks that iTunes is installed (its helper process runs) and keeps the answer in the user settings.
 		/// </summary>
-		public static bool InstalliTunes ()
+		public static bool IsiTunesInstalled ()
 		{
 			bool isInstalled = RegistryHelper.IsiTunesInstalled ();
 			if (AppDelegate.CurrentUserSettings != null)
